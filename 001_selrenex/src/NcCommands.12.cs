@@ -7,7 +7,7 @@ using Itjp.Ijcad.Runtime;
 namespace selrenex
 
 {
-    public class NcCommands : Form1
+    public partial class NcCommands : Form1
     {
         //クラスをここから始める
         public NcCommands()

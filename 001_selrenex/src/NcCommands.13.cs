@@ -11,7 +11,7 @@ using Application = Itjp.Ijcad.ApplicationServices.Application;
 
 namespace selrenex
 {
-    public class NcCommands : Form1
+    public partial class NcCommands : Form1
     {
 
         [DllImport("gccore.dll", EntryPoint = "gcedInvoke", CharSet = CharSet.Unicode)]

@@ -14,7 +14,7 @@ namespace selrenex
     /// <summary>
     /// The command class derives from Form1, but the command only uses Form6 and editor prompts.
     /// </summary>
-    public class NcCommands :
+    public partial class NcCommands :
          Form1
     {
         [CommandMethod("NC-ana2")]

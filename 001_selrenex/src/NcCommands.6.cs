@@ -24,7 +24,7 @@ using System.Runtime.InteropServices;
 
 namespace selrenex
 {
-    public class NcCommands : Form1
+    public partial class NcCommands : Form1
     {
         [DllImport("gccore.dll", EntryPoint = "gcedCmdS", CharSet = CharSet.Unicode)]
         public static extern int acedCmd(IntPtr request);

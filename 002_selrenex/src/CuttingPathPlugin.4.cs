@@ -16,7 +16,7 @@ namespace selrenex
     /// Command class for the NC-ana2 command. It inherits Form1, and all of its work happens in
     /// calberia2 below.
     /// </summary>
-    public class CuttingPathPlugin: Form1
+    public partial class CuttingPathPlugin: Form1
     {
         
         /// <summary>

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 
 namespace selrenex
 {
-public class CuttingPathPlugin : Form1
+public partial class CuttingPathPlugin : Form1
 
 {
 		[DllImport("gced.dll", EntryPoint = "gcedInvoke", CharSet = CharSet.Unicode)]
@@ -34,7 +34,7 @@ public class CuttingPathPlugin : Form1
 		[CommandMethod("NC-EDIT")]
         public void edit5()
         {
-            Form9 form1 = new Form9();
+            Form7 form1 = new Form7();
 
             Document document = Application.DocumentManager.MdiActiveDocument;
             Database database = document.Database;

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Xunit;
+
+namespace selrenex.Tests
+{
+    public class CommandTests
+    {
+        const string Trial = "体験期限が過ぎました";
+
+        static readonly string[] TrialCommands = { "NC-EDIT" };
+
+        public static IEnumerable<object[]> TrialRuns()
+        {
+            foreach (string name in TrialCommands)
+            {
+                yield return new object[] { "ijcad", name };
+                yield return new object[] { "gstarcad", name };
+            }
+        }
+
+        static Assembly Plugin(string plugin) => plugin == "ijcad" ? HostRunner.Ijcad : HostRunner.Gstarcad;
+
+        [Theory]
+        [MemberData(nameof(TrialRuns))]
+        public void Command_past_the_trial_shows_the_expiry_box_and_asks_nothing(string plugin, string name)
+        {
+            var (caption, text, unread) = HostRunner.Run(Plugin(plugin), name);
+
+            Assert.Equal(("体験版", Trial), (caption, text));
+            Assert.Equal("pending\n", unread);
+        }
+
+        [Theory]
+        [InlineData("ijcad", "Sample Works製\u3000IJCAD版CAMｿﾌﾄ  Version24a.0   '25.1.1")]
+        [InlineData("gstarcad", "Sample Works製　IJCAD版CAMｿﾌﾄ  Version5.23   '25.1.1")]
+        public void Version_shows_the_plugins_version_box(string plugin, string version)
+        {
+            var (caption, text, unread) = HostRunner.Run(Plugin(plugin), "nc-ver");
+
+            Assert.Equal(("Version", version), (caption, text));
+            Assert.Equal("pending\n", unread);
+        }
+    }
+}
