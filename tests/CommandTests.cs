@@ -8,7 +8,10 @@ namespace selrenex.Tests
     {
         const string Trial = "体験期限が過ぎました";
 
-        static readonly string[] TrialCommands = { "NC-EDIT" };
+        static readonly string[] TrialCommands =
+        {
+            "NC-EDIT", "NC-ANA", "NC-ANA1", "NC-ana2", "NC-ANA3", "NC-ANA4", "NC-ANA5",
+        };
 
         public static IEnumerable<object[]> TrialRuns()
         {

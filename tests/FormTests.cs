@@ -6,6 +6,19 @@ namespace selrenex.Tests
 {
     public class FormTests
     {
+        [Theory]
+        [InlineData("OK", DialogResult.OK)]
+        [InlineData("キャンセル", DialogResult.Cancel)]
+        public void Form6_returns_OK_to_go_on_and_Cancel_to_stop(string button, DialogResult expected)
+        {
+            using (var form = new Form6 { testData111 = "A.NC" })
+            {
+                DialogResult result = HostRunner.Answer(form, () =>
+                    HostRunner.Find<Button>(form, b => b.Text == button).PerformClick());
+                Assert.Equal(expected, result);
+            }
+        }
+
         [Fact]
         public void Form7_shows_the_file_and_writes_the_edit_back()
         {

@@ -26,9 +26,6 @@ namespace selrenex
 {
     public partial class NcCommands : Form1
     {
-        [DllImport("gccore.dll", EntryPoint = "gcedCmdS", CharSet = CharSet.Unicode)]
-        public static extern int acedCmd(IntPtr request);
-
         /// <summary>
         /// Command that reads a saved step list and writes it into the drawing as text lines, one
         /// per file line, above a picked point.

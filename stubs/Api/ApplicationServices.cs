@@ -27,6 +27,8 @@ namespace GrxCAD.ApplicationServices
         }
 
         public static DialogResult ShowModalDialog(Form form) => form.ShowDialog();
+
+        public static void ShowModelessDialog(Form form) => form.Show();
     }
 
 #if IJCAD
@@ -51,6 +53,7 @@ namespace GrxCAD.ApplicationServices
     {
         public Database Database { get; } = new Database();
         public Editor Editor { get; }
+        public TransactionManager TransactionManager => Database.TransactionManager;
 
         public Document()
         {
