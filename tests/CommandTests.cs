@@ -10,7 +10,7 @@ namespace selrenex.Tests
 
         static readonly string[] TrialCommands =
         {
-            "NC-EDIT", "NC-ANA", "NC-ANA1", "NC-ana2", "NC-ANA3", "NC-ANA4", "NC-ANA5",
+            "NC-EDIT", "NC-ANA", "NC-ANA1", "NC-ana2", "NC-ANA3", "NC-ANA4", "NC-ANA5", "NC-CH", "NC-ARA",
         };
 
         public static IEnumerable<object[]> TrialRuns()
