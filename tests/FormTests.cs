@@ -6,6 +6,22 @@ namespace selrenex.Tests
 {
     public class FormTests
     {
+        [Fact]
+        public void Form5_hands_back_the_value_the_user_edited()
+        {
+            using (var form = new Form5 { testData1 = "300.000", testData6 = "1.000" })
+            {
+                DialogResult result = HostRunner.Answer(form, () =>
+                {
+                    HostRunner.Find<TextBox>(form, t => t.Text == "1.000").Text = "0.500";
+                    HostRunner.Find<Button>(form, b => b.Text == "OK").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, result);
+                Assert.Equal("0.500", form.testData6);
+                Assert.Equal("300.000", form.testData1);
+            }
+        }
+
         [Theory]
         [InlineData("OK", DialogResult.OK)]
         [InlineData("キャンセル", DialogResult.Cancel)]

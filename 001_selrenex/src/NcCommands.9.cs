@@ -72,7 +72,7 @@ namespace selrenex
 
             // acCurDb and acCurDb2 refer to the same drawing database. The two names are used by
             // separate transactions further down.
-            Document acDoc = Core.Application.DocumentManager.MdiActiveDocument;
+            Document acDoc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Database acCurDb2 = acDoc.Database;
             Editor acEd = acDoc.Editor;
@@ -925,7 +925,7 @@ namespace selrenex
 
                                             mr.Clear();
 
-                                            Document acDoc2 = Core.Application.DocumentManager.MdiActiveDocument;
+                                            Document acDoc2 = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                                             Editor acEd2 = acDoc2.Editor;
                                             // SelectLast is relied on to return the polyline just
                                             // created by OFFSET. If the last entity is not an

@@ -8,6 +8,7 @@ using Itjp.Ijcad.DatabaseServices;
 using Itjp.Ijcad.Geometry;
 using Itjp.Ijcad.EditorInput;
 using selrenex;
+namespace selrenex;
 
 public partial class NcCommands : Form1
 {
@@ -393,12 +394,13 @@ public partial class NcCommands : Form1
                                 double angle2;
                                 double dCenterX;
                                 double dCenterY;
+                                PromptPointResult pprr;
                                 using (Transaction trz1 = doc.TransactionManager.StartTransaction())
                                 {
                                     // The approach point. A small circle is drawn there and
                                     // trimmed, and it serves as the base for the start-point
                                     // vector.
-                                    PromptPointResult pprr = ed.GetPoint("\nアプローチポイントは：");
+                                    pprr = ed.GetPoint("\nアプローチポイントは：");
                                     if (pprr.Status != PromptStatus.OK)
                                     {
                                         return;
