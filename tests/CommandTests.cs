@@ -11,7 +11,7 @@ namespace selrenex.Tests
         static readonly string[] TrialCommands =
         {
             "NC-EDIT", "NC-ANA", "NC-ANA1", "NC-ana2", "NC-ANA3", "NC-ANA4", "NC-ANA5", "NC-CH", "NC-ARA",
-            "NC-POK", "NC-POK1", "NC-POK2", "NC-POK3",
+            "NC-POK", "NC-POK1", "NC-POK2", "NC-POK3", "NC-WED", "NC-WED1",
         };
 
         public static IEnumerable<object[]> TrialRuns()

@@ -242,10 +242,10 @@ namespace selrenex{
                                                 // along +X from the center. The vector to it is the
                                                 // 0-radian reference that vertex angles are measured
                                                 // against.
-                                                Point2d referencePoint = this.Polar2Points(center, 0.0, 10.0);
+                                                Point2d referencePoint = Polar2Points(center, 0.0, 10.0);
                                                 Point2d previousPoint = new Point2d(lastX, lastY);
                                                 Point2d followingPoint = new Point2d(nextX, nextY);
-                                                this.Polar2Points(center, 0.0, 10.0);
+                                                Polar2Points(center, 0.0, 10.0);
                                                 Vector2d referenceVector = center.GetVectorTo(referencePoint);
                                                 Vector2d startVector = center.GetVectorTo(previousPoint);
                                                 Vector2d endVector;
@@ -279,7 +279,7 @@ namespace selrenex{
                                                     segmentAngle = 6.28318 - segmentAngle;
                                                     segmentEndAngle = 6.28318 - segmentEndAngle;
                                                 }
-                                                this.Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
+                                                Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
                                                 // A radius of exactly 1 centred exactly on (0,0) is
                                                 // how a straight segment comes back from
                                                 // GetArcSegmentAt here. Such segments are recorded
@@ -358,7 +358,7 @@ namespace selrenex{
                                                 // itself, because no previous end point exists yet.
                                                 CircularArc3d arc = polyline.GetArcSegmentAt(vertexIndex);
                                                 Point2d center = new Point2d(arc.Center.X, arc.Center.Y);
-                                                Point2d referencePoint = this.Polar2Points(center, 0.0, 10.0);
+                                                Point2d referencePoint = Polar2Points(center, 0.0, 10.0);
                                                 Vector2d referenceVector = center.GetVectorTo(referencePoint);
                                                 Vector2d startVector = center.GetVectorTo(new Point2d(polyline.GetPoint3dAt(vertexIndex).X, polyline.GetPoint3dAt(vertexIndex).Y));
                                                 Vector2d endVector;
@@ -381,7 +381,7 @@ namespace selrenex{
                                                     segmentAngle = 6.28318 - segmentAngle;
                                                     segmentEndAngle = 6.28318 - segmentEndAngle;
                                                 }
-                                                this.Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
+                                                Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
                                                 if (arc.Radius == 1.0 && arc.Center.X == 0.0 && arc.Center.Y == 0.0)
                                                 {
                                                     if (vertexIndex == polyline.NumberOfVertices - 1)
@@ -623,7 +623,7 @@ namespace selrenex{
                                                     }
                                                     CircularArc3d arc = selectedPolyline.GetArcSegmentAt(index);
                                                     Point2d center = new Point2d(arc.Center.X, arc.Center.Y);
-                                                    Point2d referencePoint = this.Polar2Points(center, 0.0, 10.0);
+                                                    Point2d referencePoint = Polar2Points(center, 0.0, 10.0);
                                                     Vector2d referenceVector = center.GetVectorTo(referencePoint);
                                                     Vector2d startVector = center.GetVectorTo(new Point2d(lastX, lastY));
                                                     Vector2d endVector;
@@ -644,7 +644,7 @@ namespace selrenex{
                                                         segmentAngle = 6.28318 - segmentAngle;
                                                         segmentEndAngle = 6.28318 - segmentEndAngle;
                                                     }
-                                                    this.Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
+                                                    Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
                                                     if (arc.Radius == 1.0 && arc.Center.X == 0.0 && arc.Center.Y == 0.0)
                                                     {
                                                         if (index == selectedPolyline.NumberOfVertices - 1)
@@ -704,7 +704,7 @@ namespace selrenex{
                                                 {
                                                     CircularArc3d arc = selectedPolyline.GetArcSegmentAt(index);
                                                     Point2d center = new Point2d(arc.Center.X, arc.Center.Y);
-                                                    Point2d referencePoint = this.Polar2Points(center, 0.0, 10.0);
+                                                    Point2d referencePoint = Polar2Points(center, 0.0, 10.0);
                                                     Vector2d referenceVector = center.GetVectorTo(referencePoint);
                                                     Vector2d startVector = center.GetVectorTo(new Point2d(selectedPolyline.GetPoint3dAt(index).X, selectedPolyline.GetPoint3dAt(index).Y));
                                                     Vector2d endVector;
@@ -725,7 +725,7 @@ namespace selrenex{
                                                         segmentAngle = 6.28318 - segmentAngle;
                                                         segmentEndAngle = 6.28318 - segmentEndAngle;
                                                     }
-                                                    this.Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
+                                                    Polar2Points(center, segmentAngle + arc.EndAngle, arc.Radius);
                                                     if (arc.Radius == 1.0 && arc.Center.X == 0.0 && arc.Center.Y == 0.0)
                                                     {
                                                         if (index == selectedPolyline.NumberOfVertices - 1)
@@ -1106,8 +1106,8 @@ namespace selrenex{
                                                         // and start angle minus it gives the other sense.
                                                         // The actual end is compared with them to choose the
                                                         // rotation code.
-                                                        Point2d forwardEnd = this.Polar2Points(new Point2d(centerX, centerY), recordAngle + recordEndAngle, recordRadius);
-                                                        Point2d reverseEnd = this.Polar2Points(new Point2d(centerX, centerY), recordAngle - recordEndAngle, recordRadius);
+                                                        Point2d forwardEnd = Polar2Points(new Point2d(centerX, centerY), recordAngle + recordEndAngle, recordRadius);
+                                                        Point2d reverseEnd = Polar2Points(new Point2d(centerX, centerY), recordAngle - recordEndAngle, recordRadius);
                                                         if (direction == 1)
                                                         {
                                                             // If the recorded end point lies within 0.1 drawing
