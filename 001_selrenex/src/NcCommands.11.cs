@@ -934,9 +934,7 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        // Prints the status of the output file prompt, not of this
-                                        // prompt.
-                                        ed.WriteMessage("\nステータス {0}", pr2.Status);
+                                        ed.WriteMessage("\nステータス {0}", pr1.Status);
                                     }
 
 
@@ -1360,7 +1358,7 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", pr2.Status);
+                                        ed.WriteMessage("\nステータス {0}", pr3.Status);
                                     }
                                 }
 

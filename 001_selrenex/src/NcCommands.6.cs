@@ -706,6 +706,7 @@ namespace selrenex
 
                                                     //M98Phosejyo追記../--
                                                     string maker_memo = "";
+                                                    makerC = "";
                                                     //２文字っていう悲しい
                                                     if (maker01.Length < 3)
                                                     {
@@ -734,7 +735,7 @@ namespace selrenex
                                                             // cycle line but still get their own M98 call.
                                                             if (makerS0035 != maker_memo)//文字列
                                                             {
-                                                                s.WriteLine(maker02 + " " + makerS0035 + " " + maker03 + " " + maker04 + " " + maker09);
+                                                                s.WriteLine(maker06 + " " + makerS0035 + " " + maker07 + " " + maker08 + " " + maker09);
                                                             }
                                                             maker_memo = makerS0035;
 

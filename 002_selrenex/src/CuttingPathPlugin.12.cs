@@ -754,9 +754,7 @@ namespace selrenex
                                         }
                                         else
                                         {
-                                            // This message prints the status of the output-file
-                                            // prompt, opt, not of Stset.
-                                            ed.WriteMessage("\nステータス {0}", opt.Status);
+                                            ed.WriteMessage("\nステータス {0}", Stset.Status);
                                         }
                                         #endregion
                                         {
@@ -1169,7 +1167,7 @@ namespace selrenex
                                             }
                                             else
                                             {
-                                                ed.WriteMessage("\nステータス {0}", opt.Status);
+                                                ed.WriteMessage("\nステータス {0}", FINset.Status);
                                             }
                                             #endregion
                                         }
