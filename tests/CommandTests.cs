@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -44,6 +46,29 @@ namespace selrenex.Tests
 
             Assert.Equal(("Version", version), (caption, text));
             Assert.Equal("pending\n", unread);
+        }
+
+        [Theory]
+        [InlineData("ijcad", "selrenex.NcCommands")]
+        [InlineData("gstarcad", "selrenex.CuttingPathPlugin")]
+        public void Polar_points_lie_at_the_distance_in_the_direction_given_in_radians(string plugin, string commands)
+        {
+            Type type = Plugin(plugin).GetType(commands);
+            object Polar(string name, params double[] start)
+            {
+                MethodInfo polar = type.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static);
+                object point = Activator.CreateInstance(polar.GetParameters()[0].ParameterType, start.Cast<object>().ToArray());
+                return polar.Invoke(null, new[] { point, Math.PI / 2, 3.0 });
+            }
+            double Get(object point, string axis) => (double)point.GetType().GetProperty(axis).GetValue(point);
+
+            object flat = Polar("Polar2Points", 1, 2), raised = Polar("Polar3Points", 1, 2, 7);
+
+            Assert.Equal(1, Get(flat, "X"), 9);
+            Assert.Equal(5, Get(flat, "Y"), 9);
+            Assert.Equal(1, Get(raised, "X"), 9);
+            Assert.Equal(5, Get(raised, "Y"), 9);
+            Assert.Equal(7, Get(raised, "Z"), 9);
         }
     }
 }

@@ -18,6 +18,7 @@ namespace GrxCAD.DatabaseServices
     public class Database
     {
         readonly List<DBObject> objects = new List<DBObject>();
+        long lastHandle;
 
         public Database()
         {
@@ -31,7 +32,7 @@ namespace GrxCAD.DatabaseServices
         internal ObjectId Add(DBObject obj, bool print = true)
         {
             objects.Add(obj);
-            obj.Handle = objects.Count;
+            obj.Handle = ++lastHandle;
             obj.ObjectId = new ObjectId(obj);
             if (print)
                 Console.WriteLine("\n" + obj.GetType().Name + " " + obj.Handle.ToString("X"));
@@ -101,10 +102,10 @@ namespace GrxCAD.DatabaseServices
         public ObjectId ObjectId { get; internal set; }
         internal long Handle { get; set; }
         internal bool IsErased { get; private set; }
-        internal bool IsWriteEnabled { get; set; }
 
-        public void UpgradeOpen() => IsWriteEnabled = true;
-        public void DowngradeOpen() => IsWriteEnabled = false;
+        // The in-memory drawing keeps no open modes: every object it hands out may be written.
+        public void UpgradeOpen() { }
+        public void DowngradeOpen() { }
         public void Erase() => IsErased = true;
         public void Dispose() { }
     }
@@ -268,7 +269,6 @@ namespace GrxCAD.DatabaseServices
                 throw new Exception("eNullObjectId");
             if (id.Object.IsErased && !openErased)
                 throw new Exception("eWasErased");
-            id.Object.IsWriteEnabled = mode == OpenMode.ForWrite;
             return id.Object;
         }
 
