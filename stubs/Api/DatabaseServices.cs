@@ -320,7 +320,7 @@ namespace GrxCAD.DatabaseServices
     }
 
     /// <summary>A list of typed values, as handed to the host's command engine.</summary>
-    public class ResultBuffer : IDisposable, IEnumerable
+    public class ResultBuffer : IDisposable
     {
         readonly List<TypedValue> values = new List<TypedValue>();
 
@@ -336,7 +336,6 @@ namespace GrxCAD.DatabaseServices
         /// <summary>The native resbuf chain: the stand-in has no native host, so there is none.</summary>
         public IntPtr ResbufObject => IntPtr.Zero;
 
-        public IEnumerator GetEnumerator() => values.GetEnumerator();
         public void Dispose() { }
     }
 }

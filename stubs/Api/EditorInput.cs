@@ -18,7 +18,6 @@ namespace GrxCAD.EditorInput
 
     public enum PromptStatus
     {
-        None = 5000,
         OK = 5100,
         Cancel = -5002,
         Error = -5001,
