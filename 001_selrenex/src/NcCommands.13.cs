@@ -20,7 +20,7 @@ namespace selrenex
         [DllImport("gccore.dll", EntryPoint = "gcedCmdS", CharSet = CharSet.Unicode)]
         public extern static int acedCmd(IntPtr request);
 
-        [DllImport("gccore.dll", EntryPoint = "?gcedPostCommand@@YA_NPEB_W@Z", CharSet = CharSet.Unicode)]
+        [DllImport("gccore.dll", EntryPoint = "?gcedPostCommand@@YA_NPB_W@Z", CharSet = CharSet.Unicode)]
         public extern static bool acedPostCommand32(string cmd);
 
         [DllImport("gccore.dll", EntryPoint = "?gcedPostCommand@@YA_NPEB_W@Z", CharSet = CharSet.Unicode)]
@@ -84,6 +84,7 @@ if(koshin == 1){
 } else {
 	MessageBox.Show("体験期限が過ぎました", "体験版");
 }
+			testDialog.Dispose();
 		}
 
 	    [Itjp.Ijcad.Runtime.CommandMethodAttribute("NC-VER")]

@@ -71,7 +71,7 @@ public partial class CuttingPathPlugin : Form1
                 if (pr.Status == PromptStatus.OK)
                 {
                     editor.WriteMessage("\n結果は {0} です", pr.StringResult);
-                    // Form9 gets the chosen path before it is shown.
+                    // Form7 gets the chosen path before it is shown.
                     form1.testData1 = pr.StringResult;
                     
 					// ShowModalDialog blocks until the dialog closes, so Close runs only after the
@@ -89,6 +89,7 @@ public partial class CuttingPathPlugin : Form1
 			{
 				System.Windows.Forms.MessageBox.Show("体験期限が過ぎました", "体験版");
 			}
+			form1.Dispose();
 
 		}
 
