@@ -276,7 +276,7 @@ namespace selrenex
 
                                             acLine.UpgradeOpen();
                                             acLine.ColorIndex = 3;
-                                            acLine.Linetype = "Continous";
+                                            acLine.Linetype = "Continuous";
                                             acLine.DowngradeOpen();
                                         }
                                     }
@@ -313,13 +313,13 @@ namespace selrenex
 
 
                                     }
-                                    if (i > 0 && !(i1 > 0))
+                                    if (i > 0 && !(i1 > 0) && !(i2 > 0))
                                     {
                                         String X_String = tagLine.Substring((tagLine.IndexOf("X") + 1));
                                         X_Ato = Double.Parse(X_String);
                                     }
-                                    // When Y is absent but Z follows X, this overrides the
-                                    // to-end-of-line slice taken just above.
+                                    // When Y is absent but Z follows X, X is read up to the
+                                    // Z instead of to the end of the line.
                                     if (i > 0 && !(i1 > 0) && i2 > 0)
                                     {
                                         String X_String = tagLine.Substring((tagLine.IndexOf("X") + 1), (tagLine.IndexOf("Z") - tagLine.IndexOf("X") - 1));
@@ -331,7 +331,7 @@ namespace selrenex
                                         String Y_String = tagLine.Substring((tagLine.IndexOf("Y") + 1), (tagLine.IndexOf("Z") - tagLine.IndexOf("Y") - 1));
                                         Y_Ato = Double.Parse(Y_String);
                                     }
-                                    if (i1 > 0 && i3 > 0 && !(i5 > 0))
+                                    if (i1 > 0 && !(i2 > 0) && i3 > 0 && !(i5 > 0))
                                     {
                                         String Y_String = tagLine.Substring((tagLine.IndexOf("Y") + 1), (tagLine.IndexOf("I") - tagLine.IndexOf("Y") - 1));
                                         Y_Ato = Double.Parse(Y_String);
@@ -359,9 +359,9 @@ namespace selrenex
                                     }
                                     if (i3 > 0)
                                     {
-                                        String I_String = tagLine.Substring((tagLine.IndexOf("I") + 1), (tagLine.IndexOf("J") - tagLine.IndexOf("I") - 1));
+                                        String I_String = tagLine.Substring((tagLine.IndexOf("I") + 1), ((i4 > 0 ? tagLine.IndexOf("J") : tagLine.Length) - tagLine.IndexOf("I") - 1));
                                         X_Chuushin = Double.Parse(I_String);
-                                        I_String = tagLine.Substring((tagLine.IndexOf("J") + 1));
+                                        I_String = (i4 > 0) ? tagLine.Substring((tagLine.IndexOf("J") + 1)) : "0";
                                         Y_Chuushin = Double.Parse(I_String);
                                     }
 
@@ -432,7 +432,7 @@ namespace selrenex
 
                                                         acLine.UpgradeOpen();
                                                         acLine.ColorIndex = 3;
-                                                        acLine.Linetype = "Continous";
+                                                        acLine.Linetype = "Continuous";
                                                         acLine.DowngradeOpen();
                                                     }
                                                 }
@@ -487,7 +487,7 @@ namespace selrenex
 
                                                 // 適当に6.28318を円周とした計算
                                                 double deg = (6.28318 * dRadius) / 6.28318 * (angleStart - angleEnd);
-                                                if (deg < 0) { deg *= -1; }
+                                                if (deg < 0) { deg += 6.28318 * dRadius; }
 
                                                 totalLength += deg;
 
@@ -499,7 +499,7 @@ namespace selrenex
 
                                                     acArc.UpgradeOpen();
                                                     acArc.ColorIndex = 3;
-                                                    acArc.Linetype = "Continous";
+                                                    acArc.Linetype = "Continuous";
                                                     acArc.DowngradeOpen();
                                                 }
                                                 catch { }
@@ -546,7 +546,7 @@ namespace selrenex
 
                                                 // 適当に6.28318を円周とした計算
                                                 double deg = (6.28318 * dRadius) / 6.28318 * (angleEnd - angleStart);
-                                                if (deg < 0) { deg *= -1; }
+                                                if (deg < 0) { deg += 6.28318 * dRadius; }
 
                                                 totalLength += deg;
 
@@ -558,7 +558,7 @@ namespace selrenex
 
                                                     acArc.UpgradeOpen();
                                                     acArc.ColorIndex = 3;
-                                                    acArc.Linetype = "Continous";
+                                                    acArc.Linetype = "Continuous";
                                                     acArc.DowngradeOpen();
                                                 }
                                                 catch { }
@@ -649,6 +649,7 @@ namespace selrenex
                     {
                         cut6 *= -1;
                     }
+                    if (cut6 <= 0) { acEd.WriteMessage("\n加工ｽﾃｯﾌﾟに0は使えません、中断します"); return; }
 
                     PromptFileNameResult pr2 = acEd.GetFileNameForOpen("元ファイルを選択");
 
@@ -778,7 +779,7 @@ namespace selrenex
                                             // End-of-program lines are dropped from this first
                                             // copy so that the passes appended after it are
                                             // executed instead of stopping the machine.
-                                            if (TagLine == "M09" || TagLine == "%" || TagLine == "M30")
+                                            if (TagLine == "M05" || TagLine == "M09" || TagLine == "%" || TagLine == "M30")
                                             {
                                             }
                                             else
@@ -864,10 +865,10 @@ namespace selrenex
                                             }
                                             else
                                             {
-                                                // Lines starting with M, %, F or S, and lines that
-                                                // are exactly G90, appear only in the first copy. An
-                                                // empty line makes Substring(0, 1) throw.
-                                                if (TagLine.Substring(0, 1) != "M")
+                                                // Lines starting with M, %, F or S, lines that are
+                                                // exactly G90 and empty lines appear only in the
+                                                // first copy.
+                                                if (TagLine.Length > 0 && TagLine.Substring(0, 1) != "M")
                                                 {
                                                     if (TagLine.Substring(0, 1) != "%")
                                                     {

@@ -290,7 +290,7 @@ namespace selrenex
                                             trans.AddNewlyCreatedDBObject(TestLine2, true);
                                             TestLine2.UpgradeOpen();
                                             TestLine2.ColorIndex = 3;
-                                            TestLine2.Linetype = "Continous";
+                                            TestLine2.Linetype = "Continuous";
                                             TestLine2.DowngradeOpen();
 
                                         }
@@ -344,12 +344,12 @@ namespace selrenex
                                         // X Y Z I J with no spaces or other words in between.
                                         X1 = Double.Parse(line.Substring(line.IndexOf("X") + 1, (line.IndexOf("Y") - line.IndexOf("X") - 1)));
                                     }
-                                    if (Rd > 0 && Rd1 <= 0)
+                                    if (Rd > 0 && Rd1 <= 0 && Rd2 <= 0)
                                     {
                                         X1 = Double.Parse(line.Substring(line.IndexOf("X") + 1));
                                     }
-                                    // This runs after the previous rule and overrides it when Z
-                                    // follows X on a line without Y.
+                                    // When Z follows X on a line without Y, X is read up to the
+                                    // Z instead of to the end of the line.
                                     if (Rd > 0 && Rd1 <= 0 && Rd2 > 0)
                                     {
                                         X1 = Double.Parse(line.Substring(line.IndexOf("X") + 1, (line.IndexOf("Z") - line.IndexOf("X") - 1)));
@@ -360,7 +360,7 @@ namespace selrenex
                                     {
                                         Y1 = Double.Parse(line.Substring(line.IndexOf("Y") + 1, (line.IndexOf("Z") - line.IndexOf("Y") - 1)));
                                     }
-                                    if (Rd1 > 0 && Rd3 > 0 && Rd5 <= 0)
+                                    if (Rd1 > 0 && Rd2 <= 0 && Rd3 > 0 && Rd5 <= 0)
                                     {
                                         Y1 = Double.Parse(line.Substring(line.IndexOf("Y") + 1, (line.IndexOf("I") - line.IndexOf("Y") - 1)));
                                     }
@@ -389,8 +389,8 @@ namespace selrenex
                                     //円弧中心Ｉの座標取得
                                     if (Rd3 > 0)
                                     {
-                                        I1 = Double.Parse(line.Substring(line.IndexOf("I") + 1, (line.IndexOf("J") - line.IndexOf("I") - 1)));
-                                        J1 = Double.Parse(line.Substring(line.IndexOf("J") + 1));
+                                        I1 = Double.Parse(line.Substring(line.IndexOf("I") + 1, ((line.IndexOf("J") + 1 > 0 ? line.IndexOf("J") : line.Length) - line.IndexOf("I") - 1)));
+                                        J1 = line.IndexOf("J") + 1 > 0 ? Double.Parse(line.Substring(line.IndexOf("J") + 1)) : 0;
                                     }
 
 
@@ -469,7 +469,7 @@ namespace selrenex
                                                         trans.AddNewlyCreatedDBObject(TestLine2, true);
                                                         TestLine2.UpgradeOpen();
                                                         TestLine2.ColorIndex = 3;
-                                                        TestLine2.Linetype = "Continous";
+                                                        TestLine2.Linetype = "Continuous";
                                                         TestLine2.DowngradeOpen();
 
                                                     }
@@ -535,7 +535,7 @@ namespace selrenex
                                                 // sweep of 1.5708 rad gives 15.708 mm, which is
                                                 // added to the cutting length.
                                                 double D7 = 6.28318 * R2 / 6.28318 * (D3 - D4);
-                                                if (D7 < 0) { D7 = D7 * -1; }
+                                                if (D7 < 0) { D7 = D7 + 6.28318 * R2; }
                                                 F1 = F1 + D7;
 
                                                 try
@@ -545,7 +545,7 @@ namespace selrenex
                                                     trans.AddNewlyCreatedDBObject(TestLine2, true);
                                                     TestLine2.UpgradeOpen();
                                                     TestLine2.ColorIndex = 3;
-                                                    TestLine2.Linetype = "Continous";
+                                                    TestLine2.Linetype = "Continuous";
                                                     TestLine2.DowngradeOpen();
 
                                                 }
@@ -589,7 +589,7 @@ namespace selrenex
                                                 // angle is the end.
                                                 Arc TestLine2 = new Arc(apt3, R2, D3, D4);
                                                 double D7 = 6.28318 * R2 / 6.28318 * (D4 - D3);
-                                                if (D7 < 0) { D7 = D7 * -1; }
+                                                if (D7 < 0) { D7 = D7 + 6.28318 * R2; }
                                                 F1 = F1 + D7;
 
 
@@ -600,7 +600,7 @@ namespace selrenex
                                                     trans.AddNewlyCreatedDBObject(TestLine2, true);
                                                     TestLine2.UpgradeOpen();
                                                     TestLine2.ColorIndex = 3;
-                                                    TestLine2.Linetype = "Continous";
+                                                    TestLine2.Linetype = "Continuous";
                                                     TestLine2.DowngradeOpen();
 
                                                 }
@@ -750,6 +750,7 @@ namespace selrenex
                     double Mstep = Double.Parse(TestForm3.testData3) * -1;
 
                     if (Mstep < 0) { Mstep = Mstep * -1; }
+                    if (Mstep <= 0) { docEd.WriteMessage("\n加工ｽﾃｯﾌﾟに0は使えません、中断します"); return; }
 
 
 
@@ -914,7 +915,7 @@ namespace selrenex
                                             // Zがなければ頭につけなくていい
                                             // 不要な行を除去
 
-                                            if (line5 != "M09" && line5 != "%" && line5 != "M30")
+                                            if (line5 != "M05" && line5 != "M09" && line5 != "%" && line5 != "M30")
                                             {
                                                 // Ｚ座標以外はそのまま書き込む
                                                 sw5.WriteLine(line5);
@@ -1032,7 +1033,7 @@ namespace selrenex
 
                                             {
                                                 // 不要な行を除去
-                                                if (line5.Substring(0, 1) != "M" && line5.Substring(0, 1) != "%" && line5 != "G90" && line5.Substring(0, 1) != "F" && line5.Substring(0, 1) != "S")
+                                                if (line5.Length > 0 && line5.Substring(0, 1) != "M" && line5.Substring(0, 1) != "%" && line5 != "G90" && line5.Substring(0, 1) != "F" && line5.Substring(0, 1) != "S")
                                                 {
 
                                                     // Ｚ座標以外はそのまま書き込む
