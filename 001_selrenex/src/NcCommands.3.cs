@@ -69,6 +69,8 @@ namespace selrenex
                     double ddd6 = Double.Parse(test1.testData6);
                     double ddd7 = Double.Parse(test1.testData7);
                     double ddd8 = Double.Parse(test1.testData8);
+                    test1.Dispose();
+                    if (ddd3 >= 0) { editor.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します"); return; }
                     // Only the codes 1 to 3 are mapped. Any other value leaves C_RR empty, so no
                     // compensation word is written.
                     if (ddd5 == 1) { C_RR = "G40"; }
@@ -91,6 +93,7 @@ namespace selrenex
                     if (File.Exists(promptFileNameResult.StringResult))
                     {
                         DialogResult result = Application.ShowModalDialog(test2);
+                        test2.Dispose();
                         if (result == DialogResult.Cancel)
                         {
                             editor.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
@@ -150,6 +153,7 @@ namespace selrenex
                             }
 
                             trans.Commit();
+                            trans.Dispose();
 
                             //***************** 以下データ表データ出力
                             F_start = 0;
@@ -178,10 +182,12 @@ namespace selrenex
                                     // depth.
                                     Outfile.WriteLine("Z{0:0.000}", ddd1 + 5);
                                     F_start = ddd1;
+                                    double fff2 = 0;
 
                                     // ddd3 is added once per pass, and passes continue while the
                                     // depth is still at or above ddd2. For example, ddd1 = 0, ddd2
-                                    // = -3 and ddd3 = -1 give passes at Z 0, -1, -2 and -3.
+                                    // = -3 and ddd3 = -1 give passes at Z 0, -1, -2 and -3. A step
+                                    // that jumps past ddd2 gets one extra pass at exactly ddd2.
                                     while (F_start >= ddd2)
                                     {
                                         Outfile.WriteLine("G01Z{0:0.000}", F_start);
@@ -197,6 +203,7 @@ namespace selrenex
                                         Outfile.WriteLine("G01X{0:0.000}Y{1:0.000}", double.Parse(buffer.Substring(7, 9)), double.Parse(buffer.Substring(17)));
                                         //***************** 切削部分　以上
                                         F_start = F_start + ddd3;
+                                        if (F_start < ddd2 && F_start - ddd3 > ddd2 && fff2 == 0) { F_start = ddd2; fff2 = 1; }
                                     }
 
                                     // After the last pass of each hole the tool retracts to Z100,
@@ -330,7 +337,7 @@ namespace selrenex
                                     // ddd2. fff1 allows this only once, so the next step ends the
                                     // loop. For example, ddd1 = 0, ddd2 = -3 and ddd3 = -2 give
                                     // passes at 0, -2 and -3.
-                                    if (F_start < ddd2 && fff1 == 0) { F_start = ddd2; fff1 = 1; }
+                                    if (F_start < ddd2 && F_start - ddd3 > ddd2 && fff1 == 0) { F_start = ddd2; fff1 = 1; }
                                 }
                                 Outfile.WriteLine("G00Z100.000");
                                 // The tool returns to the program origin only after the retract,

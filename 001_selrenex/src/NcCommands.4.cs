@@ -132,9 +132,11 @@ namespace selrenex
                     {
                         if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(form6) == DialogResult.Cancel)
                         {
+                            form6.Dispose();
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                             return;
                         }
+                        form6.Dispose();
                     }
                     // The status of the second file prompt is checked only after the overwrite
                     // dialog. A cancelled prompt therefore still reaches the File.Exists test
@@ -158,41 +160,41 @@ namespace selrenex
                             // A line counts as a spindle/feed line only if both "S" and "F" appear
                             // after its first character, because IndexOf > 0 rejects a match at
                             // position 0. These lines are kept in file order, and the nth one is
-                            // used for the nth tool block that is written out.
-                            if (s.IndexOf("S") > 0 && s.IndexOf("F") > 0)
+                            // used for the nth tool block that is written out. A line without a
+                            // "T" word names no tool and is skipped.
+                            if (s.IndexOf("S") > 0 && s.IndexOf("F") > 0 && s.IndexOf("T") >= 0)
                             {
 
                                 SF.Add(s);
                             }
 
-                            // One line can be added to MH more than once. For example, a line with
-                            // both M98 and a "Z" after its first character is added twice and so
-                            // written twice.
+                            // A line is added to MH once, even when it matches more than one of
+                            // these tests.
                             if (s.Contains("M98"))
                             {
                                 MH.Add(s);
                             }
                             // The "Z" test uses > 0, so a line that starts with "Z" is not added.
-                            if (s.IndexOf("Z") > 0)
+                            // Z lines inside a subprogram body are left to that subprogram.
+                            else if (s.IndexOf("Z") > 0 && tulush_flag == 0)
                             {
                                 MH.Add(s);
                             }
-                            if (s.Contains("M99"))
+                            else if (s.Contains("M99"))
                             {
                                 MH.Add(s);
+                                tulush_flag = 0;
                             }
                             // A subprogram header is matched only when the whole line is exactly
                             // "O50nn". A header with a comment or trailing spaces is not
-                            // recognised, and its lines go to whichever subprogram was active
-                            // before.
+                            // recognised, and its lines are not collected.
                             if ("O5001" == s)
                             {
                                 tulush_flag = 1;
                             }
-                            // Once a header is seen, collection continues until another
-                            // O5001–O5052 header appears, with no stop at M99. Only lines that
-                            // contain "X" are kept, so Z-only moves and codes inside a subprogram
-                            // are dropped.
+                            // Once a header is seen, collection continues until the subprogram's
+                            // M99. Only lines that contain "X" are kept, so Z-only moves and codes
+                            // inside a subprogram are dropped.
                             if (tulush_flag == 1)
                             {
                                 if (s.IndexOf("X") >= 0)
@@ -775,9 +777,7 @@ namespace selrenex
                             sw.WriteLine("%");
                             foreach (string s in MH)
                             {
-                                // Any line containing "G" starts or continues a section. This
-                                // includes Z lines taken from the subprograms themselves, because
-                                // MH was filled from the whole file.
+                                // Any line containing "G" starts or continues a section.
                                 if (s.IndexOf("G") >= 0)
                                 {
                                     flag1 = 0;
@@ -838,9 +838,9 @@ namespace selrenex
                                                 }
                                                 // The tool word is the "T" and the next two
                                                 // characters. For "S1200 F300 T05" this gives "T05".
-                                                // It throws if the line has no "T", or has fewer
-                                                // than two characters after it.
-                                                sw.WriteLine(s1.Substring(s1.IndexOf("T"), 3));
+                                                // At the end of the line it takes what is left, so
+                                                // "S1200 F300 T5" gives "T5".
+                                                sw.WriteLine(s1.Substring(s1.IndexOf("T"), Math.Min(3, s1.Length - s1.IndexOf("T"))));
                                                 sw.WriteLine("M06");
                                                 // Everything from the first "S" to the end of the
                                                 // line is added after the X0Y0 move. For "S1200 F300
@@ -850,9 +850,8 @@ namespace selrenex
                                                 sw.WriteLine("M03");
                                                 // The length offset number is the two characters
                                                 // after "T", so "T05" becomes "H05". This relies on
-                                                // the same two-digit tool number that the line above
-                                                // uses.
-                                                sw.WriteLine("G43 Z100. H" + s1.Substring(s1.IndexOf("T") + 1, 2));
+                                                // the same tool number that the line above uses.
+                                                sw.WriteLine("G43 Z100. H" + s1.Substring(s1.IndexOf("T") + 1, Math.Min(2, s1.Length - s1.IndexOf("T") - 1)));
                                                 sw.WriteLine("M08");
                                                 sw.WriteLine("G90");
 

@@ -89,6 +89,8 @@ namespace selrenex
                     Tuika7 = double.Parse(myForm.testData7);
 
                     Tuika8 = double.Parse(myForm.testData8);
+                    myForm.Dispose();
+                    if (Tuika11 >= 0) { ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します"); return; }
 
                     // A compensation choice other than 1 to 3 leaves the prefix empty, and the
                     // G-code line is then written without a G40, G41 or G42.
@@ -111,9 +113,11 @@ namespace selrenex
                     {
                         if (GrxCAD.ApplicationServices.Application.ShowModalDialog(myForm6) == System.Windows.Forms.DialogResult.Cancel)
                         {
+                            myForm6.Dispose();
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                             return;
                         }
+                        myForm6.Dispose();
                     }
 
                     // The file prompt's status is checked only after the existence check. A
@@ -179,6 +183,7 @@ namespace selrenex
 
                             // トランザクションをコミットします
                             tr.Commit();
+                            tr.Dispose();
 
                             using (StreamWriter sr = new StreamWriter(PrPObjToPolResult.StringResult))
                             {
@@ -205,10 +210,12 @@ namespace selrenex
                                     // first feed move down.
                                     sr.WriteLine("Z{0:0.000}", Tuika9 + 5);
                                     Tuika15 = Tuika9;
+                                    int Tuika48 = 0;
                                     // The loop runs while the current Z is at or above the end
                                     // depth, adding the step after each pass. The step must be
-                                    // negative to go deeper, a zero step never ends, and a start
-                                    // shallower than the end writes no passes.
+                                    // negative (checked after the dialog), a step that would pass
+                                    // the end depth is clamped to it once, and a start shallower
+                                    // than the end writes no passes.
                                     while (Tuika15 >= Tuika10)
                                     {
                                         sr.WriteLine("G01Z{0:0.000}", Tuika15);
@@ -220,6 +227,7 @@ namespace selrenex
                                         sr.WriteLine("G01X{0:0.000}Y{1:0.000}", double.Parse(xy.Substring(7, 9)), double.Parse(xy.Substring(17)));
 
                                         Tuika15 = Tuika15 + Tuika11;
+                                        if (Tuika15 < Tuika10 && Tuika15 - Tuika11 > Tuika10 && Tuika48 == 0) { Tuika15 = Tuika10; Tuika48 = 1; }
 
 
 
@@ -375,11 +383,11 @@ namespace selrenex
 
                                     Tuika15 = Tuika15 + Tuika11;
 
-                                    // Only in this mode, a step that would pass the end depth is
+                                    // As in table mode, a step that would pass the end depth is
                                     // clamped to it once, so the last pass lands exactly on the
                                     // end depth. The flag stops this clamp from repeating, and the
                                     // next step then ends the loop.
-                                    if (Tuika15 < Tuika10 && Tuika47 == 0) 
+                                    if (Tuika15 < Tuika10 && Tuika15 - Tuika11 > Tuika10 && Tuika47 == 0) 
                                     {
                                         Tuika15 = Tuika10;
                                         Tuika47 = 1;

@@ -115,6 +115,7 @@ namespace selrenex
                         // The dialog is shown only when the output file already exists. Any result
                         // other than Cancel continues and overwrites the file.
                         DialogResult result = Application.ShowModalDialog(form);
+                        form.Dispose();
                         if (result == DialogResult.Cancel)
                         {
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
@@ -204,42 +205,44 @@ namespace selrenex
                             // IndexOf > 0, not >= 0, so a line that starts with S or F does not
                             // count. Only lines that contain both S and F further in become start
                             // blocks. Their order in the file is the order in which they are
-                            // paired with the machining groups.
-                            if (line.IndexOf("S") > 0 && line.IndexOf("F") > 0)
+                            // paired with the machining groups. A line without a T word names no
+                            // tool and is skipped.
+                            if (line.IndexOf("S") > 0 && line.IndexOf("F") > 0 && line.IndexOf("T") >= 0)
                             {
                                 kaisi.Add(line);
                             }
                             // kisyo1 becomes the main program skeleton. It holds M98 calls, lines
                             // with a Z after the first column, and M99 lines, in file order. A
                             // line that matches several tests, for example one with both Z and
-                            // M98, is added once per match and is written that many times.
+                            // M98, is added once.
                             if (line.Contains("M98"))
                             {
                                 kisyo1.Add(line);
                             }
-                            // Z must not be the first character (> 0). Any Z line is collected,
-                            // including Z lines inside subprograms, so those also reach the
+                            // Z must not be the first character (> 0). Z lines inside a
+                            // subprogram body are left to that subprogram and do not reach the
                             // skeleton.
-                            if (line.IndexOf("Z") > 0)
+                            else if (line.IndexOf("Z") > 0 && temp2 == 0)
                             {
                                 kisyo1.Add(line);
                             }
-                            if (line.Contains("M99"))
+                            else if (line.Contains("M99"))
                             {
                                 kisyo1.Add(line);
+                                temp2 = 0;
                             }
                             //5001の読み込み
                             if ("O5001" == line)
                             {
                                 // Header lines are matched by full-line equality. "O5001 " with a
                                 // trailing space or "O5001(ABC)" does not switch the subprogram,
-                                // and its lines go to whichever list was active before.
+                                // and its lines are not collected.
                                 temp2 = 1;
                             }
-                            // Once a header is seen, temp2 keeps that number until the next listed
-                            // header. Every later line containing X (at any position) goes to the
-                            // same list, including X lines after the subprogram's M99. Lines
-                            // before the first header are not collected here.
+                            // Once a header is seen, temp2 keeps that number until the
+                            // subprogram's M99. Every line containing X (at any position) in
+                            // between goes to the same list. Lines outside a subprogram are not
+                            // collected here.
                             if (temp2 == 1)
                             {
                                 if (line.IndexOf("X") >= 0)
@@ -994,20 +997,19 @@ namespace selrenex
                                                     }
                                                 }
                                                 // Takes "T" and the next two characters. Example:
-                                                // "N10 S1200 F300 T05" gives "T05". A start block
-                                                // without T, or with fewer than two characters after
-                                                // it, throws here.
-                                                sw.WriteLine(line1.Substring(line1.IndexOf("T"), 3));
+                                                // "N10 S1200 F300 T05" gives "T05". At the end of the
+                                                // line it takes what is left, so "... T5" gives "T5".
+                                                sw.WriteLine(line1.Substring(line1.IndexOf("T"), Math.Min(3, line1.Length - line1.IndexOf("T"))));
                                                 sw.WriteLine("M06");
                                                 // Everything from the first S to the end of the line
                                                 // is appended. In the example the line becomes "G90
                                                 // G00 G54 X0Y0 S1200 F300 T05".
                                                 sw.WriteLine("G90 G00 G54 X0Y0 " + line1.Substring(line1.IndexOf("S")));
                                                 sw.WriteLine("M03");
-                                                // The length offset uses the same two digits as the
+                                                // The length offset uses the same digits as the
                                                 // tool. In the example this gives "G43 Z100. H05",
                                                 // so offset number and tool number always match.
-                                                sw.WriteLine("G43 Z100. H" + line1.Substring(line1.IndexOf("T") + 1, 2));
+                                                sw.WriteLine("G43 Z100. H" + line1.Substring(line1.IndexOf("T") + 1, Math.Min(2, line1.Length - line1.IndexOf("T") - 1)));
                                                 sw.WriteLine("M08");
                                                 sw.WriteLine("G90");
                                             }
