@@ -201,7 +201,7 @@ namespace selrenex
                                     // Line-type names are compared exactly, case included; names
                                     // not listed add nothing.
                                     if (ent.Linetype.ToString() == "CENTER") { holeCode = holeCode + 11; }
-                                    if (ent.Linetype.ToString() == "Continous") { holeCode = holeCode + 17; }
+                                    if (ent.Linetype.ToString() == "Continuous") { holeCode = holeCode + 17; }
                                     if (ent.Linetype.ToString() == "HIDDEN") { holeCode = holeCode + 19; }
                                     if (ent.Linetype.ToString() == "PHANTOM") { holeCode = holeCode + 23; }
                                     // The colour index is added as is, so any change of colour
@@ -563,6 +563,14 @@ namespace selrenex
                                 }
                             }
 
+                            // innerIndex is now one above the last group number. Only 52 group
+                            // letters exist, so more groups end the command before the table is
+                            // drawn.
+                            if (innerIndex - 1 > letters.Length)
+                            {
+                                ed.WriteMessage("\n穴の種類が52を超えています、中断します");
+                                return;
+                            }
                             // Final pass: each record is labelled with its group letter and a
                             // running serial, then drawn.
                             foreach (string strs in orderedHoles)
@@ -592,8 +600,8 @@ namespace selrenex
                                 {
                                     tally = double.Parse(strs);
                                     // Group n maps to the n-th character of letters, so up to 52
-                                    // groups (A to Z, then a to z) are labelled. A group number
-                                    // above 52 makes Substring throw.
+                                    // groups (A to Z, then a to z) are labelled. More groups were
+                                    // refused above.
                                     string str125 = letters.Substring((int)tally - 1, 1);
 
                                     // Each group letter keeps its own counter, so labels run A1,
@@ -1150,6 +1158,10 @@ namespace selrenex
                             // An API exception during analysis or drawing aborts the transaction.
                             // Entities already created by command calls are not part of it.
                             objTrans.Abort();
+                        }
+                        finally
+                        {
+                            objTrans.Dispose();
                         }
                     }
                 }

@@ -73,6 +73,11 @@ namespace selrenex
                     }
                     PromptPointOptions ptop = new PromptPointOptions("\n挿入位置を指示: ");
                     PromptPointResult ptdata = ed.GetPoint(ptop);
+                    if (ptdata.Status != PromptStatus.OK)
+                    {
+                        ed.WriteMessage("\nステータス {0}", ptdata.Status);
+                        return;
+                    }
 
                     //工程をどのフォルダーから選択する＿Kniaインポート
                     PromptFileNameResult fipr = ed.GetFileNameForOpen("挿入加工工程を選択");
@@ -195,9 +200,11 @@ namespace selrenex
                     {
                         if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(iii) == DialogResult.Cancel)
                         {
+                            iii.Dispose();
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                             return;
                         }
+                        iii.Dispose();
                     }
 
 
@@ -208,17 +215,22 @@ namespace selrenex
                     {
                         //開始宣言
 
+                        ///////////////////////////PROGA1   メイン工程の登録
+                        PromptSelectionResult pdata = ed.SelectImplied();   //本家
+                        PromptSelectionOptions pp = new PromptSelectionOptions();
+
+                        pp.MessageForAdding = "\n加工工程を選択: ";
+
+
+                        pdata = ed.GetSelection(pp);
+                        if (pdata.Status != PromptStatus.OK)
+                        {
+                            ed.WriteMessage("\nステータス {0}", pdata.Status);
+                            return;
+                        }
                         using (StreamWriter s00 = new StreamWriter(exten.StringResult))
                         {
 
-                            ///////////////////////////PROGA1   メイン工程の登録
-                            PromptSelectionResult pdata = ed.SelectImplied();   //本家
-                            PromptSelectionOptions pp = new PromptSelectionOptions();
-
-                            pp.MessageForAdding = "\n加工工程を選択: ";
-
-
-                            pdata = ed.GetSelection(pp);
                             if (pdata.Status == PromptStatus.OK)
                             {
                                 Transaction tr = ed.Document.TransactionManager.StartTransaction();
@@ -240,6 +252,7 @@ namespace selrenex
                                         //TextAlignment = "S1000I-1234567-8901  M98 P8XXX"とこうなっている
                                     }
                                 }
+                                tr.Dispose();
                                 // The selection order is reversed before writing, so the file
                                 // lines come out in the reverse of the order the objects were
                                 // returned.
@@ -252,7 +265,7 @@ namespace selrenex
                                     // The first character of every text is dropped. A text of
                                     // length 0 or 1 gives an empty file line, and NC-ANA4 puts one
                                     // character back in front when it inserts the list.
-                                    string ss = s.Substring(1);
+                                    string ss = s.Length > 0 ? s.Substring(1) : s;
                                     s00.WriteLine(ss);
 
                                 }
@@ -374,6 +387,10 @@ namespace selrenex
                             tr.Abort();
 
                         }
+                        finally
+                        {
+                            tr.Dispose();
+                        }
 
                     }
                 }
@@ -411,14 +428,14 @@ namespace selrenex
                                     maker2.Add(text.TextString);
                                 }
                             }
-                            list2.Reverse();
+                            maker2.Reverse();
 
                             foreach (string s in maker2)
                             {
                                 // A row counts as a machining step only if it contains Z, T, '.'
-                                // and '/' at an index above 0. A letter in the first position does
-                                // not count toward this test.
-                                if (s.IndexOf("Z") > 0 && s.IndexOf("T") > 0 && s.IndexOf(".") > 0 && s.IndexOf("/") > 0)
+                                // and '/' at an index above 0, with two more characters after the
+                                // T. A letter in the first position does not count toward this test.
+                                if (s.IndexOf("Z") > 0 && s.IndexOf("T") > 0 && s.IndexOf(".") > 0 && s.IndexOf("/") > 0 && s.IndexOf("T") + 2 < s.Length)
                                 {
                                     list2.Add(s);
                                     maker++;
@@ -435,6 +452,10 @@ namespace selrenex
                         {
                             tr.Abort();
 
+                        }
+                        finally
+                        {
+                            tr.Dispose();
                         }
 
                         int ii4 = 0;
@@ -474,9 +495,11 @@ namespace selrenex
                                 // existing NC file untouched.
                                 if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(iii) == DialogResult.Cancel)
                                 {
+                                    iii.Dispose();
                                     ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                                     return;
                                 }
+                                iii.Dispose();
                             }
 
                             if (P11F.Status == PromptStatus.OK)
@@ -501,7 +524,7 @@ namespace selrenex
                                         {
 
                                             ////ラインマック
-                                            if (get1[0] != 'T' && ii4 == 2)
+                                            if (ii4 == 2 && (get1.Length == 0 || get1[0] != 'T'))
                                             {
                                                 ss002.Close();
                                                 s.Close();
@@ -553,7 +576,9 @@ namespace selrenex
                                             }
 
                                             //ｔ工具番号空白/対応
-                                            ss0 = double.Parse(maker06);
+                                            // A T not followed by a number leaves 0, which no tool
+                                            // number matches.
+                                            double.TryParse(maker06, out ss0);
 
 
                                             // maker is reset for each i, so a tool number used by
@@ -844,13 +869,14 @@ namespace selrenex
                                             // even though the step rows allow leading spaces.
                                             string s23 = s22.Substring(0, 1);
                                             //中心X座標
-                                            if (s23 == find)
+                                            if (s23 == find && s22.Length > 20 && double.TryParse(s22.Substring(10, 9), out double xVal) && double.TryParse(s22.Substring(20), out double yVal))
                                             {
                                                 // X is read from the 9 characters at index 10 and Y
                                                 // from index 20 to the end. Both are written with
-                                                // three decimals, for example "X12.500Y-3.000".
+                                                // three decimals, for example "X12.500Y-3.000". A
+                                                // text of the letter without these numbers is skipped.
                                                 s.WriteLine("X{0:0.000}Y{1:0.000}"
-                                                    , double.Parse(s22.Substring(10, 9)), double.Parse(s22.Substring(20)));
+                                                    , xVal, yVal);
                                             }
 
                                         }

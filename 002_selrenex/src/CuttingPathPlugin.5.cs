@@ -234,7 +234,7 @@ namespace selrenex
                                     if (ent1.Layer.ToString() == "SL") ss = ss + 136;
 
                                     if (ent1.Linetype.ToString() == "CENTER") ss = ss + 11;
-                                    if (ent1.Linetype.ToString() == "Continous") ss = ss + 17;
+                                    if (ent1.Linetype.ToString() == "Continuous") ss = ss + 17;
                                     if (ent1.Linetype.ToString() == "HIDDEN") ss = ss + 19;
                                     if (ent1.Linetype.ToString() == "PHANTOM") ss = ss + 23;
 
@@ -478,6 +478,13 @@ namespace selrenex
                                 }
                             }
 
+                            // i1 is now one above the last group number. Only 52 group letters
+                            // exist, so more groups end the command before the table is drawn.
+                            if (i1 - 1 > st2.Length)
+                            {
+                                ed.WriteMessage("\n穴の種類が52を超えています、中断します");
+                                return;
+                            }
                             foreach (string item8 in waku4)
                             {
 
@@ -492,8 +499,7 @@ namespace selrenex
                                     ss4 = double.Parse(item8);
 
                                     // Only valid for group numbers 1 to 52. Substring throws
-                                    // outside that range, and nothing below handles more than 52
-                                    // groups.
+                                    // outside that range; more than 52 groups were refused above.
                                     st2.Substring((int)(ss4 - 1), 1);
                                     // Each group keeps its own running count, so st becomes the
                                     // group letter plus the hole's order within the group, for
@@ -794,6 +800,10 @@ namespace selrenex
                             ed.WriteMessage(acErr.Message);
                             //--トランザクションを取消し
                             acTrans.Abort();
+                        }
+                        finally
+                        {
+                            acTrans.Dispose();
                         }
                     }
                 }

@@ -82,6 +82,11 @@ namespace selrenex
                     // Ask the user to input a point
                     PromptPointOptions pPtOptions = new PromptPointOptions("\n挿入位置を指示: ");
                     PromptPointResult pPtRes = ed.GetPoint(pPtOptions);
+                    if (pPtRes.Status != PromptStatus.OK)
+                    {
+                        ed.WriteMessage("\nステータス {0}", pPtRes.Status);
+                        return;
+                    }
 
                     // Ask the user to input a string
                     PromptFileNameResult pStr2Res = ed.GetFileNameForOpen("挿入加工工程を選択");
@@ -210,20 +215,27 @@ namespace selrenex
                         // StreamWriter below would empty and overwrite it.
                         if (GrxCAD.ApplicationServices.Application.ShowModalDialog(f6) == System.Windows.Forms.DialogResult.Cancel)
                         {
+                            f6.Dispose();
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                             return;
                         }
+                        f6.Dispose();
                     }
                     if (pStrRes.Status == PromptStatus.OK)
                     {
-                        // Opening the writer truncates or creates the file at once. A cancelled or
-                        // failed selection below still leaves it empty.
+                        PromptSelectionResult acSSPrompt_1 = ed.SelectImplied();
+                        PromptSelectionOptions pOptions_1 = new PromptSelectionOptions();
+                        pOptions_1.MessageForAdding = "\n加工工程を選択: ";
+                        acSSPrompt_1 = ed.GetSelection(pOptions_1);
+                        if (acSSPrompt_1.Status != PromptStatus.OK)
+                        {
+                            ed.WriteMessage("\nステータス {0}", acSSPrompt_1.Status);
+                            return;
+                        }
+                        // Opening the writer truncates or creates the file at once, so it is
+                        // opened only after a confirmed selection.
                         using (StreamWriter sw = new StreamWriter(pStrRes.StringResult))
                         {
-                            PromptSelectionResult acSSPrompt_1 = ed.SelectImplied();
-                            PromptSelectionOptions pOptions_1 = new PromptSelectionOptions();
-                            pOptions_1.MessageForAdding = "\n加工工程を選択: ";
-                            acSSPrompt_1 = ed.GetSelection(pOptions_1);
 
                             // Texts are gathered only after a confirmed selection. Any other
                             // status writes nothing.
@@ -260,7 +272,7 @@ namespace selrenex
                                 foreach (string list_item in my_list_wk)
                                 {
                                     // テキストファイルに書き込み
-                                    string keyword1 = list_item.Substring(1);
+                                    string keyword1 = list_item.Length > 0 ? list_item.Substring(1) : list_item;
                                     sw.WriteLine(keyword1);
                                 }
 

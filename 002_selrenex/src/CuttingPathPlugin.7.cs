@@ -114,7 +114,7 @@ namespace selrenex
                         }
                         finally
                         {
-
+                            traTest.Dispose();
                         }
 
                     }
@@ -168,12 +168,12 @@ namespace selrenex
                                 }
                             }
 
-                            List2.Reverse();
+                            List4.Reverse();
 
                             foreach (String str in List4)
                             {
                                 ////Zを含むものが時間設定
-                                if (str.IndexOf("Z") > 0 && str.IndexOf("T") > 0 && str.IndexOf(".") > 0 && str.IndexOf("/") > 0)
+                                if (str.IndexOf("Z") > 0 && str.IndexOf("T") > 0 && str.IndexOf(".") > 0 && str.IndexOf("/") > 0 && str.IndexOf("T") + 2 < str.Length)
                                 {
                                     List2.Add(str);
                                     // i counts the kept step texts. Nothing later in this method
@@ -193,7 +193,7 @@ namespace selrenex
                         }
                         finally
                         {
-
+                            traTest.Dispose();
                         }
 
                         int i1;
@@ -241,11 +241,13 @@ namespace selrenex
                             {
                                 if (Application.ShowModalDialog(j1) == System.Windows.Forms.DialogResult.Cancel)
                                 {
+                                    j1.Dispose();
                     
                                     ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
 
                                     return;
                                 }
+                                j1.Dispose();
 
                             }
 
@@ -344,7 +346,9 @@ namespace selrenex
 
                                             // The number is parsed as a double only to compare it
                                             // with the loop counter, so "05" and "5" both match 5.
-                                            d12 = (double)double.Parse(s12);
+                                            // A T not followed by a number leaves 0, which no tool
+                                            // number matches.
+                                            double.TryParse(s12, out d12);
 
                                  
 
@@ -1178,16 +1182,16 @@ namespace selrenex
                                         foreach (string str in List1)
                                         {
 
-                                            if (str.Substring(0, 1) == s14)
+                                            if (str.Substring(0, 1) == s14 && str.Length > 20 && double.TryParse(str.Substring(10, 9), out double xVal) && double.TryParse(str.Substring(20), out double yVal))
                                             {
 
                                                 // Coordinate texts have a fixed column layout: the
                                                 // first character is the letter, characters 10 to 18
                                                 // hold X and everything from character 20 on holds
                                                 // Y. Both are written with three decimals. A text
-                                                // shorter than 20 characters or with non-numeric
-                                                // columns throws here.
-                                                sw.WriteLine("X{0:0.000}Y{1:0.000}", (double)double.Parse(str.Substring(10, 9)), (double)double.Parse(str.Substring(20)));
+                                                // shorter than 21 characters or with non-numeric
+                                                // columns is skipped.
+                                                sw.WriteLine("X{0:0.000}Y{1:0.000}", xVal, yVal);
 
 
                                             }
