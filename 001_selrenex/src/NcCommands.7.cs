@@ -317,6 +317,11 @@ namespace selrenex
           docCommandLineEditor.WriteMessage("\nステータス {0}", hinRes5.Status);
           return;
         }
+        if (hinRes5.Value != 0 && hinRes5.Value != 1 && hinRes5.Value != 2)
+        {
+          docCommandLineEditor.WriteMessage("\n入力値が範囲外です、中断します");
+          return;
+        }
 
         // Values are read back from Form5 after OK, so edits made in the dialog override what was
         // typed on the command line.
@@ -338,6 +343,16 @@ namespace selrenex
         // ttxx picks the G40, G41 or G42 code; any other value writes no compensation line here
         // and no approach moves in the cut loop.
         int ttxx = int.Parse(f5.testData10);
+        if (xx66 >= 0)
+        {
+          docCommandLineEditor.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
+          return;
+        }
+        if (xx99 <= 0)
+        {
+          docCommandLineEditor.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
+          return;
+        }
 
         // The settings file is a readable summary only; the NC program goes to file2.
         System.IO.StreamWriter file1 = new System.IO.StreamWriter(path1);
@@ -383,6 +398,11 @@ namespace selrenex
         {
 
             classGetEnt getEntityPolyline1 = new classGetEnt("\nポリラインを選択:");
+            if (getEntityPolyline1.GetEnt.Status != PromptStatus.OK)
+            {
+              docCommandLineEditor.WriteMessage("\nステータス {0}", getEntityPolyline1.GetEnt.Status);
+              return;
+            }
 
         docCommandLineEditor.WriteMessage("\n図形は: {0}", getEntityPolyline1.GetEnt.ObjectId.ObjectClass.DxfName);
 
@@ -393,8 +413,8 @@ namespace selrenex
             }
 
         // The outer loop repeats while the user keeps picking lightweight polylines; picking
-        // anything else ends it.
-        while (getEntityPolyline1.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+        // anything else, or Enter/Esc, ends it.
+        while (getEntityPolyline1.GetEnt.Status == PromptStatus.OK && getEntityPolyline1.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
         {
 
                     using (Transaction myOwnTransactionObject21 = docDataBase.TransactionManager.StartTransaction())
@@ -744,6 +764,11 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
           docCommandLineEditor.WriteMessage("\nステータス {0}", hinRes21.Status);
           return;
         }
+        if (hinRes21.Value != 1 && hinRes21.Value != 2)
+        {
+          docCommandLineEditor.WriteMessage("\n入力値が範囲外です、中断します");
+          return;
+        }
 
         PromptPointOptions promptPointOptions3 = new PromptPointOptions("\nスタートポイントは: ");
 
@@ -859,8 +884,8 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
                 {
                     zz2 = xx99;
 
-                   // The loop ends once the next offset distance reaches ss, so a spacing of zero
-                   // or less never ends it.
+                   // The loop ends once the next offset distance reaches ss; the spacing was
+                   // checked to be positive above.
                    while (ss > zz2)
                     {
 
@@ -940,13 +965,13 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
               file2.WriteLine("G90");
               // G92 sets the current position to the coordinate setting relative to the origin at
               // the rapid height.
-              file2.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", pPtRes12.Value.X - ptFirst.X, pPtRes12.Value.Y - ptFirst.Y, hin1);
+              file2.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", xx77, xx88, hin1);
               file2.WriteLine("S{0:0}", xx22);
               file2.WriteLine("M03");
               file2.WriteLine("M08");
               file2.WriteLine("F{0:0}", xx11);
 
-              file2.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", pPtRes12.Value.X - ptFirst.X, pPtRes12.Value.Y - ptFirst.Y, hin1);
+              file2.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", xx77, xx88, hin1);
               data4 = 1;
 
             }
@@ -956,6 +981,11 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
             classGetEnt getEntityPolyline21 = new classGetEnt("\n加工のポリラインを選択:");
             PromptEntityResult rPPPoly213 = getEntityPolyline21.GetEnt;
+            if (rPPPoly213.Status != PromptStatus.OK)
+            {
+              docCommandLineEditor.WriteMessage("\nステータス {0}", rPPPoly213.Status);
+              return;
+            }
 
             docCommandLineEditor.WriteMessage("\n図形は:{0}", rPPPoly213.ObjectId.ObjectClass.DxfName);
 
@@ -967,7 +997,7 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
             vertexFlag = 0;
 
-            while (rPPPoly213.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+            while (rPPPoly213.Status == PromptStatus.OK && rPPPoly213.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
             {
 
               data2 = 0;
@@ -1767,8 +1797,8 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                depth1 = depth1 + xx66;
 
                // A step past the end height is clamped once to the end height, so the last pass
-               // cuts exactly there.
-               if (xx55 > depth1 && depthFlag == 0)
+               // cuts exactly there, unless the last pass was already there.
+               if (xx55 > depth1 && depthFlag == 0 && depth1 - xx66 > xx55)
                {
                    depth1 = xx55;
                    depthFlag = 1;
@@ -1781,14 +1811,15 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
         }
 
-                  // Picking another polyline continues with a new cut; picking something else ends
-                  // the inner loop.
+                  // Picking another polyline continues with a new cut; picking something else, or
+                  // Enter/Esc, ends the inner loop.
                   getEntityPolyline21 = new classGetEnt("\n加工のポリラインを選択:");
                   rPPPoly213 = getEntityPolyline21.GetEnt;
 
                   ba06.Clear();
 
                 }
+                myOwnTransactionObject.Commit();
 
                                 }
                     }

@@ -321,6 +321,11 @@ public partial class NcCommands : Form1
                         ed.WriteMessage("\nステータス {0}", pdd.Status);
                         return;
                     }
+                    if (pdd.Value != 0 && pdd.Value != 1 && pdd.Value != 2)
+                    {
+                        ed.WriteMessage("\n入力値が範囲外です、中断します");
+                        return;
+                    }
                     if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(frm) == System.Windows.Forms.DialogResult.OK)
                     {
                         // These parse the strings the form returned, with the current culture. The
@@ -338,6 +343,16 @@ public partial class NcCommands : Form1
                         // HH reads the same field as AA, the rapid height.
                         double HH = Double.Parse(frm.testData3);
                         int DDD = int.Parse(frm.testData10);
+                        if (DD >= 0)
+                        {
+                            ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
+                            return;
+                        }
+                        if (FF <= 0)
+                        {
+                            ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
+                            return;
+                        }
                         // Parameter summary file, written and closed before any G-code is
                         // produced.
                         StreamWriter LISP = new StreamWriter(LISP_FILE);
@@ -370,6 +385,11 @@ public partial class NcCommands : Form1
                         LISP.Close();
                         PromptEntityOptions peo = new PromptEntityOptions("\nポリラインを選択:");
                         per = ed.GetEntity(peo);
+                        if (per.Status != PromptStatus.OK)
+                        {
+                            ed.WriteMessage("\nステータス {0}", per.Status);
+                            return;
+                        }
                         ed.WriteMessage("\n図形は: {0}", per.ObjectId.ObjectClass.DxfName);
                         // Only lightweight polylines are processed. Any other pick ends the
                         // command before the G-code file is created.
@@ -383,8 +403,8 @@ public partial class NcCommands : Form1
                         using (StreamWriter lisp_writer = new StreamWriter(pfr.StringResult))
                         {
                             // The outer loop runs once per picked loop. It ends when the pick at
-                            // the bottom of the loop is not a LWPOLYLINE.
-                            while (per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                            // the bottom of the loop is not a LWPOLYLINE or is ended by Enter/Esc.
+                            while (per.Status == PromptStatus.OK && per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                             {
                                 Vector2d vec1;
                                 Vector2d vec2;
@@ -728,6 +748,11 @@ public partial class NcCommands : Form1
                                         ed.WriteMessage("\nステータス {0}", pdrd.Status);
                                         return;
                                     }
+                                    if (pdrd.Value != 1 && pdrd.Value != 2)
+                                    {
+                                        ed.WriteMessage("\n入力値が範囲外です、中断します");
+                                        return;
+                                    }
 
                                     PromptPointOptions pprStart = new PromptPointOptions("\nスタートポイントは: ");
                                     PromptPointResult ppoStart = ed.GetPoint(pprStart);
@@ -855,8 +880,8 @@ public partial class NcCommands : Form1
                                         // The first offset is 0.01 inside the distance to the
                                         // nearest measured point. The next steps continue from st2
                                         // itself in FF decrements. For example, with st2 = 10 and
-                                        // FF = 3 the offsets are 9.99, 7, 4 and 1. FF must be
-                                        // positive for this loop to end.
+                                        // FF = 3 the offsets are 9.99, 7, 4 and 1. FF was checked
+                                        // to be positive above, so this loop ends.
                                         kk = st2 - 0.01;
                                         while (kk > 0)
                                         {
@@ -899,6 +924,11 @@ public partial class NcCommands : Form1
                                     m_strToolpath.Clear();
                                     NcCommands.classGetEnt ect = new NcCommands.classGetEnt("\n加工のポリラインを選択:");
                                     PromptEntityResult pe = ect.GetEnt;
+                                    if (pe.Status != PromptStatus.OK)
+                                    {
+                                        ed.WriteMessage("\nステータス {0}", pe.Status);
+                                        return;
+                                    }
                                     ed.WriteMessage("\n図形は: {0}", pe.ObjectId.ObjectClass.DxfName);
                                     if (pe.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
                                     {
@@ -906,7 +936,7 @@ public partial class NcCommands : Form1
                                         return;
                                     }
                                     oo1 = 0;
-                                    while (pe.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                                    while (pe.Status == PromptStatus.OK && pe.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                                     {
                                         ss1 = 0;
                                         acPoly3 = (Polyline)trz.GetObject(pe.ObjectId, OpenMode.ForRead);
@@ -1500,9 +1530,10 @@ public partial class NcCommands : Form1
                                         }
                                         qq += DD;
                                         // The first step that goes below the end height is clamped
-                                        // to it once, so the bottom pass is cut exactly at CC. The
-                                        // next step then ends the loop.
-                                        if (CC > qq && lastPass == 0)
+                                        // to it once, unless the last pass was already at CC, so the
+                                        // bottom pass is cut exactly once at CC. The next step then
+                                        // ends the loop.
+                                        if (CC > qq && lastPass == 0 && qq - DD > CC)
                                         {
                                             qq = CC;
                                             lastPass = 1;
@@ -1514,11 +1545,12 @@ public partial class NcCommands : Form1
                                         lisp_writer.WriteLine("G00Z{0, 0:F3}", AA);
                                     }
                                     // A LWPOLYLINE pick here starts another loop in the same file.
-                                    // Any other pick ends the outer loop and the footer is
-                                    // written.
+                                    // Any other pick, or Enter/Esc, ends the outer loop and the
+                                    // footer is written.
                                     peo = new PromptEntityOptions("\nポリラインを選択:");
                                     per = ed.GetEntity(peo);
                                     m_strToolpath2.Clear();
+                                    trz.Commit();
                                 }
                             }
                             // Program footer: spindle stop, coolant off, program end, and the

@@ -302,6 +302,11 @@ namespace selrenex
                     ed.WriteMessage("\nステータス {0}", pir8.Status);
                     return;
                 }
+                if (pir8.Value != 0 && pir8.Value != 1 && pir8.Value != 2)
+                {
+                    ed.WriteMessage("\n入力値が範囲外です、中断します");
+                    return;
+                }
 
                 // Values are read back from the dialog's strings, not from the prompts, so edits
                 // made in the dialog take effect. Nothing is written unless the dialog returns OK.
@@ -326,6 +331,16 @@ namespace selrenex
                     // is turned into text and read back with int.Parse. Only 0, 1 and 2 produce a
                     // compensation line.
                     ssss10 = int.Parse(ff5.testData10);
+                    if (ssss777 >= 0)
+                    {
+                        ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
+                        return;
+                    }
+                    if (ssss999 <= 0)
+                    {
+                        ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
+                        return;
+                    }
 
                     System.IO.StreamWriter sw1 = new System.IO.StreamWriter(ssx1);
 
@@ -364,6 +379,11 @@ namespace selrenex
 
                     PromptEntityOptions peo2 = new PromptEntityOptions("\nポリラインを選択:");
                     per2 = ed.GetEntity(peo2);
+                    if (per2.Status != PromptStatus.OK)
+                    {
+                        ed.WriteMessage("\nステータス {0}", per2.Status);
+                        return;
+                    }
                     ed.WriteMessage("\n図形は: {0}", per2.ObjectId.ObjectClass.DxfName);
 
                     if (per2.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
@@ -380,7 +400,7 @@ namespace selrenex
                         // Each pass of this loop handles one approach outline followed by its
                         // machining outlines. It repeats while the user keeps picking lightweight
                         // polylines.
-                        while (per2.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                        while (per2.Status == PromptStatus.OK && per2.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                         {
 
                             // Transactionを開始します
@@ -689,9 +709,8 @@ namespace selrenex
 
                                 if (pir11.Status == PromptStatus.OK)
                                 {
-                                    // 1 means A to B, and 2 means B to A. Any other value makes
-                                    // both the record layout and the decoding fall through to the
-                                    // direction-2 branches.
+                                    // 1 means A to B, and 2 means B to A. Any other value ends
+                                    // the command below.
                                     kka = (int)(pir11.Value);
                                     ed.WriteMessage("\n加工方向は {0} です", pir11.Value);
                                     using (ResultBuffer rb = new ResultBuffer())
@@ -706,6 +725,11 @@ namespace selrenex
                                 {
 
                                     ed.WriteMessage("\nステータス {0}", pir11.Status);
+                                    return;
+                                }
+                                if (pir11.Value != 1 && pir11.Value != 2)
+                                {
+                                    ed.WriteMessage("\n入力値が範囲外です、中断します");
                                     return;
                                 }
 
@@ -900,6 +924,11 @@ namespace selrenex
 
                                 var gete = new classGetEnt("\n加工のポリラインを選択:");
                                 per = gete.GetEnt;
+                                if (per.Status != PromptStatus.OK)
+                                {
+                                    ed.WriteMessage("\nステータス {0}", per.Status);
+                                    return;
+                                }
 
 
                                 ed.WriteMessage("\n図形は: {0}", per.ObjectId.ObjectClass.DxfName);
@@ -910,7 +939,7 @@ namespace selrenex
                                     return;
                                 }
 
-                                while (per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                                while (per.Status == PromptStatus.OK && per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                                 {
                                     // xx82 restarts for every machining outline, so each outline
                                     // measures its first arc from its own vertex.
@@ -1682,8 +1711,9 @@ namespace selrenex
                                     kjjj = kjjj + ssss777;
                                     // If a step overshoots the final depth, the depth is clamped
                                     // to the final depth once, so the last pass lands exactly on
-                                    // it. llm stops the clamp from repeating forever.
-                                    if ((ssss7 > kjjj) && (llm == 0))
+                                    // it, unless the last pass was already there. llm stops the
+                                    // clamp from repeating forever.
+                                    if ((ssss7 > kjjj) && (llm == 0) && (kjjj - ssss777 > ssss7))
                                     {
                                         kjjj = ssss7;
                                         llm = 1;
@@ -1699,10 +1729,12 @@ namespace selrenex
                                 }
 
                                 // The next approach outline is picked here. If the pick is not a
-                                // lightweight polyline, the outer loop ends.
+                                // lightweight polyline, or is ended by Enter/Esc, the outer loop
+                                // ends.
                                 peo2 = new PromptEntityOptions("\nポリラインを選択:");
                                 per2 = ed.GetEntity(peo2);
                                 prtest1.Clear();
+                                t_5.Commit();
 
                             }
 

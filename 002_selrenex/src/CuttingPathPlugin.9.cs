@@ -298,6 +298,11 @@ namespace selrenex
 
                     return;
                 }
+                if (ofterResult.Value != 0 && ofterResult.Value != 1 && ofterResult.Value != 2)
+                {
+                    ed.WriteMessage("\n入力値が範囲外です、中断します");
+                    return;
+                }
                 //Primary work　一次加工ﾃﾞｰﾀ作成
                 if (GrxCAD.ApplicationServices.Application.ShowModalDialog(Job) == System.Windows.Forms.DialogResult.OK)//form5の画面表示
                 {
@@ -317,6 +322,16 @@ namespace selrenex
                     // such as "0", "1" or "2" parse. Text like "1.5" makes int.Parse throw a
                     // FormatException.
                     int testData10 = int.Parse(Job.testData10);
+                    if (testData6 >= 0)
+                    {
+                        ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
+                        return;
+                    }
+                    if (testData9 <= 0)
+                    {
+                        ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
+                        return;
+                    }
 
                     // The summary is a separate text file named after the NC file with ".txt"
                     // added, and it is closed before the NC file is opened.
@@ -361,6 +376,11 @@ namespace selrenex
                         // The first pick must be an LWPOLYLINE. If it is not, the command returns
                         // before any footer is written.
                         classGetEnt g = new classGetEnt("\nポリラインを選択:");
+                        if (g.GetEnt.Status != PromptStatus.OK)
+                        {
+                            ed.WriteMessage("\nステータス {0}", g.GetEnt.Status);
+                            return;
+                        }
                         ed.WriteMessage("\n図形は: {0}", g.GetEnt.ObjectId.ObjectClass.DxfName);
                         if (g.GetEnt.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
                         {
@@ -369,8 +389,9 @@ namespace selrenex
                         }
 
                         // The outer loop reads one outline per pick and ends when the pick is not
-                        // an LWPOLYLINE. The footer is written only after that exit.
-                        while (g.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                        // an LWPOLYLINE or is ended by Enter/Esc. The footer is written only after
+                        // that exit.
+                        while (g.GetEnt.Status == PromptStatus.OK && g.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                         {
                             using (Transaction tr = dbSource.TransactionManager.StartTransaction())
                             {
@@ -611,9 +632,8 @@ namespace selrenex
 
                                 using (Transaction trPath = dbdst.TransactionManager.StartTransaction())
                                 {
-                                    // 1 starts at A, 2 starts at the opposite end. Any other whole
-                                    // value follows the direction-2 branches wherever the code
-                                    // only tests for 1.
+                                    // 1 starts at A, 2 starts at the opposite end. Any other value
+                                    // ends the command below.
                                     PromptDoubleOptions rado = new PromptDoubleOptions("\n加工方向は < A点ｽﾀｰﾄ--1 or Aの逆端点ｽﾀｰﾄ--2 >:");
                                     PromptDoubleResult rado1 = ed.GetDouble(rado);
 
@@ -637,6 +657,11 @@ namespace selrenex
                                     {
                                         ed.WriteMessage("\nステータス {0}", rado1.Status);
 
+                                        return;
+                                    }
+                                    if (rado1.Value != 1 && rado1.Value != 2)
+                                    {
+                                        ed.WriteMessage("\n入力値が範囲外です、中断します");
                                         return;
                                     }
                                     PromptPointOptions cop = new PromptPointOptions("\nスタートポイントは: ");
@@ -743,8 +768,8 @@ namespace selrenex
                                         // Offsets are made at one spacing, two spacings and so on
                                         // while still below longLength, on the side of the picked
                                         // start point. Example: spacing 5 and longLength 12 give
-                                        // offsets at 5 and 10. A spacing of zero or less never
-                                        // reaches longLength, so the loop does not end.
+                                        // offsets at 5 and 10. The spacing was checked to be
+                                        // positive above, so the loop ends.
                                         while (longLength > offsetcal)
                                         {
                                             using (ResultBuffer rb = new ResultBuffer())
@@ -807,19 +832,24 @@ namespace selrenex
                                         // G92 sets the current position as the work coordinate
                                         // point. That point is the chosen coordinate-system point
                                         // taken relative to the origin point, at rapid height.
-                                        file.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", result.Value.X - cpx, result.Value.Y - cpy, testData3);
+                                        file.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", testData7, testData8, testData3);
                                         // S and F are written without decimals, so the "0.000"
                                         // form kept for the summary is dropped here.
                                         file.WriteLine("S{0:0}", testData2);
                                         file.WriteLine("M03");
                                         file.WriteLine("M08");
                                         file.WriteLine("F{0:0}", testData1);
-                                        file.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", result.Value.X - cpx, result.Value.Y - cpy, testData3);
+                                        file.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", testData7, testData8, testData3);
                                         flg = 1;
                                     }
                                     NC.Clear();
 
                                     PromptEntityResult per = new classGetEnt("\n加工のポリラインを選択:").GetEnt;
+                                    if (per.Status != PromptStatus.OK)
+                                    {
+                                        ed.WriteMessage("\nステータス {0}", per.Status);
+                                        return;
+                                    }
                                     ed.WriteMessage("\n図形は:{0}", per.ObjectId.ObjectClass.DxfName);
                                     if (per.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
                                     {
@@ -831,7 +861,7 @@ namespace selrenex
                                     // Polylines keep being processed until the pick is not an
                                     // LWPOLYLINE. Each one gets its full set of depth passes
                                     // before the next pick.
-                                    while (per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                                    while (per.Status == PromptStatus.OK && per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                                     {
                                         // index is reset here so that vertex 0 of each machining
                                         // polyline measures from its own point.
@@ -1074,11 +1104,10 @@ namespace selrenex
                                         int lastDepthFlg = 0;
                                         // Each pass cuts at Depth, then Depth grows by the step,
                                         // and passes repeat while Depth stays at or above the end
-                                        // height. The step must therefore be negative when the end
-                                        // height is below the start height, or Depth never falls
-                                        // under the end height and the loop keeps writing passes.
+                                        // height. The step was therefore checked to be negative
+                                        // above, so Depth falls under the end height.
                                         // Example: start 0, end -3, step -1 gives passes at 0, -1,
-                                        // -2 and -3. A step of zero never moves Depth.
+                                        // -2 and -3.
                                         while (Depth >= testData5)
                                         {
 
@@ -1453,13 +1482,13 @@ namespace selrenex
                                             // Depth moves by the step after each full pass over
                                             // the records.
                                             Depth = Depth + testData6;
-                                            // If a step jumps past the end height, Depth is
-                                            // clamped to the end height so the floor is cut
-                                            // exactly once. The flag keeps the clamp from firing
+                                            // If a step jumps past the end height from a pass above
+                                            // it, Depth is clamped to the end height so the floor is
+                                            // cut exactly once. The flag keeps the clamp from firing
                                             // again. Example: start 0, end -2.5, step -1 gives
                                             // passes at 0, -1, -2 and -2.5; the next value, -3.5,
                                             // ends the loop.
-                                            if (testData5 > Depth && lastDepthFlg == 0)
+                                            if (testData5 > Depth && lastDepthFlg == 0 && Depth - testData6 > testData5)
                                             {
                                                 Depth = testData5;
                                                 lastDepthFlg = 1;
@@ -1478,6 +1507,7 @@ namespace selrenex
                                         per = new classGetEnt("\n加工のポリラインを選択:").GetEnt;
                                         p.Clear();
                                     }
+                                    trNc.Commit();
                                 }
                             }
                             // After the machining loop ends, a new source outline is requested.
