@@ -338,7 +338,7 @@ namespace selrenex
                     }
 
                     // The reply is read as a double but parsed later with int.Parse from its
-                    // ToString text. A non-integer reply therefore fails at that parse.
+                    // ToString text. A reply other than 0, 1 or 2 ends the command below.
                     PromptDoubleOptions PromptDoubleOptions45 = new PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
                     PromptDoubleResult PromptDoubleResult46 = ed.GetDouble(PromptDoubleOptions45);
 
@@ -353,6 +353,11 @@ namespace selrenex
                     else
                     {
                         ed.WriteMessage("\nステータス {0}", PromptDoubleResult46.Status);
+                        return;
+                    }
+                    if (PromptDoubleResult46.Value != 0 && PromptDoubleResult46.Value != 1 && PromptDoubleResult46.Value != 2)
+                    {
+                        ed.WriteMessage("\n入力値が範囲外です、中断します");
                         return;
                     }
 
@@ -377,9 +382,19 @@ namespace selrenex
 
                         //加工ｽﾃｯﾌﾟ
                         double zz16 = double.Parse(form555.testData6);
+                        if (zz16 >= 0)
+                        {
+                            ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
+                            return;
+                        }
 
                         //ｵﾌｾｯﾄ間隔
                         double zz18 = double.Parse(form555.testData9);
+                        if (zz18 <= 0)
+                        {
+                            ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
+                            return;
+                        }
                         //座標系設定
                         double zz13t = double.Parse(form555.testData7);
                         double zz13t1 = double.Parse(form555.testData8);
@@ -426,6 +441,11 @@ namespace selrenex
 
                         PromptEntityOptions peo = new PromptEntityOptions("\nポリラインを選択:");
                         per = ed.GetEntity(peo);
+                        if (per.Status != PromptStatus.OK)
+                        {
+                            ed.WriteMessage("\nステータス {0}", per.Status);
+                            return;
+                        }
                         ed.WriteMessage("\n図形は: {0}", per.ObjectId.ObjectClass.DxfName);
 
                         // Only lightweight polylines are accepted. Each offset read later is also
@@ -442,8 +462,9 @@ namespace selrenex
                         using (StreamWriter swsa = new StreamWriter(pr8.StringResult))
                         {
                             // The loop repeats for each further polyline the user picks. Picking
-                            // something that is not an LWPOLYLINE ends it and writes the trailer.
-                            while (per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                            // something that is not an LWPOLYLINE, or ending the pick, ends it and
+                            // writes the trailer.
+                            while (per.Status == PromptStatus.OK && per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                             {
                                 PromptPointResult PointX;
 
@@ -696,8 +717,7 @@ namespace selrenex
                                 using (Transaction Trans3 = acCurDb.TransactionManager.StartTransaction())
                                 {
                                     // The reply is truncated to an int. 1 cuts from A to B. 2
-                                    // reverses the segment list. Any other value goes through the
-                                    // direction-2 parsing but is not reversed.
+                                    // reverses the segment list. Any other value ends the command.
                                     PromptDoubleOptions PromptDoubleOptions7 = new PromptDoubleOptions("\nアプローチはA点, 加工方向は < (A→B)--1 or (B→A)--2 >:");
                                     PromptDoubleResult PromptDoubleResult8 = ed.GetDouble(PromptDoubleOptions7);
 
@@ -718,6 +738,11 @@ namespace selrenex
                                     else
                                     {
                                         ed.WriteMessage("\nステータス {0}", PromptDoubleResult8.Status);
+                                        return;
+                                    }
+                                    if (direction != 1 && direction != 2)
+                                    {
+                                        ed.WriteMessage("\n入力値が範囲外です、中断します");
                                         return;
                                     }
 
@@ -931,6 +956,11 @@ namespace selrenex
 
                                         //=================================　捜した
                                         temp = Trans4.GetObject(res2.Value[0].ObjectId, OpenMode.ForRead, false) as Polyline;
+                                        if (temp == null)
+                                        {
+                                            ed.WriteMessage("\nﾎﾟﾘﾗｲﾝ図形ではありません、中断します");
+                                            return;
+                                        }
                                         temp.UpgradeOpen();
                                         // Offset rings are colored 3 so they can be told apart
                                         // from the outline.
@@ -1606,9 +1636,9 @@ namespace selrenex
                                     }
 
                                     z88 = z88 + zz16;
-                                    // The depth is clamped to the end height once, so the final
-                                    // pass cuts at exactly zz15.
-                                    if (zz15 > z88 && mage3 == 0)
+                                    // The depth is clamped to the end height once, when the last
+                                    // pass was still above it, so the final pass cuts at exactly zz15.
+                                    if (zz15 > z88 && mage3 == 0 && z88 - zz16 > zz15)
                                     {
                                         z88 = zz15;
                                         mage3 = 1;

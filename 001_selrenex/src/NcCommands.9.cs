@@ -319,8 +319,8 @@ namespace selrenex
                     }
 
                     // The mode is read as a double. It is then stored with ToString and parsed
-                    // with int.Parse, so a non-integer entry such as 1.5 makes int.Parse throw
-                    // after Form5 closes.
+                    // with int.Parse after Form5 closes. A reply other than 0, 1 or 2, such as
+                    // 1.5, ends the command below.
                     PromptDoubleOptions pDblOpts12 = new PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
                     PromptDoubleResult pDblRes12 = acEd.GetDouble(pDblOpts12);
 
@@ -334,6 +334,11 @@ namespace selrenex
                     else
                     {
                         acEd.WriteMessage(("\nステータス {0}"), new object[] { pDblRes12.Status });
+                        return;
+                    }
+                    if (pDblRes12.Value != 0 && pDblRes12.Value != 1 && pDblRes12.Value != 2)
+                    {
+                        acEd.WriteMessage("\n入力値が範囲外です、中断します");
                         return;
                     }
 
@@ -353,7 +358,17 @@ namespace selrenex
                         double frm5zohigh = double.Parse(frm5.testData4);
                         double frm5zbase = double.Parse(frm5.testData5);
                         double frm5rate = double.Parse(frm5.testData6);
+                        if (frm5rate >= 0)
+                        {
+                            acEd.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
+                            return;
+                        }
                         double offsetPitch = double.Parse(frm5.testData9);
+                        if (offsetPitch <= 0)
+                        {
+                            acEd.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
+                            return;
+                        }
                         double frm5xbase2 = double.Parse(frm5.testData7);
                         double frm5ybase2 = double.Parse(frm5.testData8);
 
@@ -404,6 +419,11 @@ namespace selrenex
                             // classGetEnt prompts for one entity. The loop below repeats for as
                             // long as each new pick is an LWPOLYLINE.
                             classGetEnt getline = new classGetEnt("\nポリラインを選択:");
+                            if (getline.GetEnt.Status != PromptStatus.OK)
+                            {
+                                acEd.WriteMessage("\nステータス {0}", getline.GetEnt.Status);
+                                return;
+                            }
 
                             acEd.WriteMessage("\n図形は: {0}", getline.GetEnt.ObjectId.ObjectClass.DxfName);
 
@@ -416,8 +436,9 @@ namespace selrenex
                             }
 
                             // The loop condition re-reads the DXF name of each new pick. Picking a
-                            // non-polyline ends the loop and the program footer is written.
-                            for (; getline.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE"; getline = new classGetEnt("\nポリラインを選択:"))
+                            // non-polyline, or ending the pick, ends the loop and the program footer
+                            // is written.
+                            for (; getline.GetEnt.Status == PromptStatus.OK && getline.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE"; getline = new classGetEnt("\nポリラインを選択:"))
                             {
                                 // Start a transaction
                                 using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
@@ -733,8 +754,7 @@ namespace selrenex
                                         {
                                             // 1 starts at A and 2 starts at the opposite end. The
                                             // double is truncated, so 1.9 becomes 1. Any value
-                                            // other than 1 is handled like 2 when the records are
-                                            // built and parsed.
+                                            // other than 1 or 2 ends the command below.
                                             rate = (int)pDblDir.Value;
 
                                             acEd.WriteMessage("\n加工方向は {0} です", pDblDir.Value);
@@ -753,6 +773,11 @@ namespace selrenex
                                         {
 
                                             acEd.WriteMessage(("\nステータス {0}"), new object[] { pDblDir.Status });
+                                            return;
+                                        }
+                                        if (rate != 1 && rate != 2)
+                                        {
+                                            acEd.WriteMessage("\n入力値が範囲外です、中断します");
                                             return;
                                         }
 
@@ -776,7 +801,11 @@ namespace selrenex
                                         // This places an "S" label at the start point and then
                                         // runs MEASURE with a spacing of 1 on the polyline. The
                                         // point entities it creates are used only to find the
-                                        // nearest point to S.
+                                        // nearest point to S. The POINT entities already in the
+                                        // drawing are the user's and are kept out of the search
+                                        // and the erase below.
+                                        PromptSelectionResult userPointsRes = acEd.SelectAll(new SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Start, "POINT") }));
+                                        List<ObjectId> userPoints = new List<ObjectId>(userPointsRes.Status == PromptStatus.OK ? userPointsRes.Value.GetObjectIds() : new ObjectId[0]);
                                         using (ResultBuffer rb43 = new ResultBuffer())
                                         {
                                             rb43.Add(new TypedValue((int)5005, "text"));        //LISP command
@@ -794,9 +823,9 @@ namespace selrenex
                                         // 描画ポイントの削除
                                         TypedValue[] acTypValAr = new TypedValue[] { new TypedValue((int)DxfCode.Start, "POINT") };
                                         SelectionFilter acSelFtr = new SelectionFilter(acTypValAr);
-                                        // All POINT entities in the drawing are gathered, not only
-                                        // those from MEASURE. Each one is erased after its stretch
-                                        // points are checked.
+                                        // All POINT entities in the drawing are gathered. The
+                                        // user's own are skipped, and each MEASURE point is erased
+                                        // after its stretch points are checked.
                                         PromptSelectionResult acSSPromptres = acEd.SelectAll(acSelFtr);
 
                                         arcCount = 0;
@@ -814,6 +843,8 @@ namespace selrenex
                                                 minDist = 10000;
                                                 foreach (ObjectId acObjId in acObjIdColl)
                                                 {
+                                                    if (userPoints.Contains(acObjId))
+                                                        continue;
                                                     pointCount += 1;
                                                     using (var ent = tr.GetObject(acObjId, OpenMode.ForWrite) as Entity)
                                                     {
@@ -848,6 +879,8 @@ namespace selrenex
                                             {
                                                 foreach (ObjectId acObjId in acObjIdColl)
                                                 {
+                                                    if (userPoints.Contains(acObjId))
+                                                        continue;
                                                     using (var ent = tr.GetObject(acObjId, OpenMode.ForWrite) as Entity)
                                                     {
                                                         var gripPoints = new Point3dCollection();
@@ -910,7 +943,7 @@ namespace selrenex
                                                 sw.WriteLine("%");
                                                 sw.WriteLine("G90");
 
-                                                sw.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", (pPtRes4.Value.X - pt_s.X), (pPtRes4.Value.Y - pt_s.Y), frm5fp);
+                                                sw.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", frm5xbase2, frm5ybase2, frm5fp);
 
                                                 sw.WriteLine("S{0:0}", frm5rpm);
                                                 sw.WriteLine("M03");
@@ -918,7 +951,7 @@ namespace selrenex
 
                                                 sw.WriteLine("F{0:0}", frm5feed);
 
-                                                sw.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", (pPtRes4.Value.X - pt_s.X), (pPtRes4.Value.Y - pt_s.Y), frm5fp);
+                                                sw.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", frm5xbase2, frm5ybase2, frm5fp);
 
                                                 headerDone = 1;
                                             }
@@ -1620,13 +1653,14 @@ namespace selrenex
                                                         }
                                                     }
                                                 }
-                                                // If a step would pass the end height, Z is clamped
-                                                // to the end height once, so the final pass cuts
-                                                // exactly at that height. clampDone stops this from
-                                                // repeating, so the next step leaves the loop.
+                                                // If a step would pass the end height while the last
+                                                // pass was still above it, Z is clamped to the end
+                                                // height once, so the final pass cuts exactly at that
+                                                // height. clampDone stops this from repeating, so the
+                                                // next step leaves the loop.
                                                 zohigh = zohigh + frm5rate;
 
-                                                if ((frm5zbase > zohigh) && (clampDone == 0))
+                                                if ((frm5zbase > zohigh) && (clampDone == 0) && (zohigh - frm5rate > frm5zbase))
                                                 {
                                                     zohigh = frm5zbase;
                                                     clampDone = 1;

@@ -286,13 +286,18 @@ namespace selrenex
                                 {
                                     ed.WriteMessage("\n工具径補正は{0}", resdH.Value);
                                     // This value is written with no fixed format, so it reaches
-                                    // Int32.Parse in the form it was typed. It must be a whole
-                                    // number, 0, 1 or 2, or Int32.Parse throws after the dialog.
+                                    // Int32.Parse in the form it was typed. It must be 0, 1 or 2;
+                                    // any other reply ends the command below.
                                     f5.testData10 = resdH.Value.ToString();
                                 }
                                 else
                                 {
                                     ed.WriteMessage("\nステータス {0}", resdH.Status);
+                                    return;
+                                }
+                                if (resdH.Value != 0 && resdH.Value != 1 && resdH.Value != 2)
+                                {
+                                    ed.WriteMessage("\n入力値が範囲外です、中断します");
                                     return;
                                 }
 
@@ -309,7 +314,17 @@ namespace selrenex
                                     double d4 = Double.Parse(f5.testData4);
                                     double d5 = Double.Parse(f5.testData5);
                                     double d6 = Double.Parse(f5.testData6);
+                                    if (d6 >= 0)
+                                    {
+                                        ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
+                                        return;
+                                    }
                                     double d9 = Double.Parse(f5.testData9);
+                                    if (d9 <= 0)
+                                    {
+                                        ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
+                                        return;
+                                    }
                                     Double.Parse(f5.testData7);
                                     Double.Parse(f5.testData8);
                                     Double.Parse(f5.testData3);
@@ -352,6 +367,11 @@ namespace selrenex
 
                                     PromptEntityOptions o1 = new PromptEntityOptions("\nポリラインを選択:");
                                     PromptEntityResult o3 = ed.GetEntity(o1);
+                                    if (o3.Status != PromptStatus.OK)
+                                    {
+                                        ed.WriteMessage("\nステータス {0}", o3.Status);
+                                        return;
+                                    }
                                     ed.WriteMessage("\n図形は: {0}", o3.ObjectId.ObjectClass.DxfName);
                                     // Only lightweight polylines are accepted. Older 2D/3D
                                     // polylines and other entities end the command at this point.
@@ -369,9 +389,9 @@ namespace selrenex
 
                                         // One NC file is written for as many polylines as the user
                                         // picks in turn. Picking anything that is not an
-                                        // LWPOLYLINE ends the loop, and the closing M05/M09/M30
-                                        // are written once at the end.
-                                        while (o3.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                                        // LWPOLYLINE, or ending the pick, ends the loop, and the
+                                        // closing M05/M09/M30 are written once at the end.
+                                        while (o3.Status == PromptStatus.OK && o3.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                                         {
 
                                             // The next block opens the polyline at the approach
@@ -701,8 +721,8 @@ namespace selrenex
                                                 {
 
                                                     // The direction is typed as a double and truncated,
-                                                    // so 1.9 gives 1. Any value other than 1 is handled
-                                                    // as direction 2 by the list writers and the reader.
+                                                    // so 1.9 gives 1. Any value other than 1 or 2 ends
+                                                    // the command below.
                                                     t2 = (int)resj.Value;
                                                     ed.WriteMessage("\n加工方向は {0} です", resj.Value);
                                                     using (ResultBuffer rb = new ResultBuffer())
@@ -714,6 +734,11 @@ namespace selrenex
                                                 else
                                                 {
                                                     ed.WriteMessage("\nステータス {0}", resj.Status);
+                                                    return;
+                                                }
+                                                if (t2 != 1 && t2 != 2)
+                                                {
+                                                    ed.WriteMessage("\n入力値が範囲外です、中断します");
                                                     return;
                                                 }
 
@@ -894,6 +919,11 @@ namespace selrenex
                                                         // nothing, the previously created entity is read
                                                         // instead. If it returns no entity, Value[0] fails.
                                                         pl1 = acTr.GetObject(res1.Value[0].ObjectId, OpenMode.ForRead) as Polyline;
+                                                        if (pl1 == null)
+                                                        {
+                                                            ed.WriteMessage("\nﾎﾟﾘﾗｲﾝ図形ではありません、中断します");
+                                                            return;
+                                                        }
                                                         pl1.UpgradeOpen();
                                                         pl1.ColorIndex = 3;
                                                         pl1.DowngradeOpen();
@@ -1155,7 +1185,7 @@ namespace selrenex
                                                 // itself. s4 stops this clamp from repeating, so the
                                                 // loop then ends. For example, with y3 = 5.3 and d9
                                                 // = 2 the offsets are 5.29, 3.3, 1.3 and 0.0001. A
-                                                // d9 of zero or less never lets the loop end.
+                                                // d9 of zero or less is refused after the dialog.
                                                 Z2 = Z2 - d9;
                                                 if (Z2 < 0 && s4 == 0)
                                                 {
@@ -1226,8 +1256,8 @@ namespace selrenex
 
                                                     // Depth passes run from the start height d4 down to
                                                     // the end height d5, adding d6 each time, so d6 has
-                                                    // to be negative. A zero or positive d6 with d4 ≥ d5
-                                                    // never ends the loop. Every pass replays the full
+                                                    // to be negative; a zero or positive d6 is refused
+                                                    // after the dialog. Every pass replays the full
                                                     // L2 path at height Z3.
                                                     while (Z3 >= d5)
                                                     {
@@ -1740,12 +1770,12 @@ namespace selrenex
                                                             }
 
                                                         }
-                                                        // The first step past d5 is set to d5 once, so the
-                                                        // floor is always cut exactly. For example, d4 = 0,
-                                                        // d5 = −5 and d6 = −2 give passes at 0, −2, −4 and
-                                                        // −5.
+                                                        // The first step past d5 is set to d5 once, when the
+                                                        // last pass was still above d5, so the floor is cut
+                                                        // exactly once. For example, d4 = 0, d5 = −5 and
+                                                        // d6 = −2 give passes at 0, −2, −4 and −5.
                                                         Z3 = Z3 + d6;
-                                                        if (d5 > Z3 && st4 == 0)
+                                                        if (d5 > Z3 && st4 == 0 && Z3 - d6 > d5)
                                                         {
                                                             Z3 = d5;
                                                             st4 = 1;

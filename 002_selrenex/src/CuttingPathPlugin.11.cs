@@ -248,6 +248,11 @@ namespace selrenex
                         ed.WriteMessage("\n" + "ステータス {0}", PDRes.Status);
                         return;
                     }
+                    if (PDRes.Value != 0 && PDRes.Value != 1 && PDRes.Value != 2)
+                    {
+                        ed.WriteMessage("\n入力値が範囲外です、中断します");
+                        return;
+                    }
                     if (Application.ShowModalDialog(testForm1) == DialogResult.OK)
                     {
                         // The form returns strings. Parsing them uses the current culture, as the
@@ -259,7 +264,9 @@ namespace selrenex
                         double testD4 = Double.Parse(testForm1.testData4);
                         double testD5 = Double.Parse(testForm1.testData5);
                         double testD6 = Double.Parse(testForm1.testData6);
+                        if (testD6 >= 0) { ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します"); return; }
                         double testD9 = Double.Parse(testForm1.testData9);
+                        if (testD9 <= 0) { ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します"); return; }
                         double testD7 = Double.Parse(testForm1.testData7);
                         double testD8 = Double.Parse(testForm1.testData8);
                         // testD10 reads the rapid height field again (testData3), not the
@@ -298,6 +305,11 @@ namespace selrenex
                             // non-polyline ends the command here, after both files have been
                             // created, with the G-code file left empty.
                             classGetEnt pip1 = new classGetEnt("\nポリラインを選択:");
+                            if (pip1.GetEnt.Status != PromptStatus.OK)
+                            {
+                                ed.WriteMessage("\n" + "ステータス {0}", pip1.GetEnt.Status);
+                                return;
+                            }
                             ed.WriteMessage("\n" + "図形は: {0}", pip1.GetEnt.ObjectId.ObjectClass.DxfName);
                             if (pip1.GetEnt.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
                             {
@@ -305,8 +317,9 @@ namespace selrenex
                                 return;
                             }
                             // One pass of this loop handles one picked polyline, covering all its
-                            // offset rings and depths. Picking anything other than an LWPOLYLINE
-                            // ends the loop, and the program trailer is then written.
+                            // offset rings and depths. Picking anything other than an LWPOLYLINE,
+                            // or ending the pick, ends the loop, and the program trailer is then
+                            // written.
                             do
                             {
                                 Transaction tr1 = db.TransactionManager.StartTransaction();
@@ -625,9 +638,8 @@ namespace selrenex
                                         if (PDRes1.Status == PromptStatus.OK)
                                         {
                                             // The direction is truncated to an int. Only 1 and 2
-                                            // have meaning. Any other value follows the Rd-not-1
-                                            // paths when the lead-in is built, but no reverse is
-                                            // applied.
+                                            // have meaning. Any other value ends the command
+                                            // below.
                                             Rd = (int)PDRes1.Value;
                                             ed.WriteMessage("\n" + "加工方向は {0} です", PDRes1.Value);
                                             // This undoes the "A" label placed at the first vertex
@@ -641,6 +653,11 @@ namespace selrenex
                                         else
                                         {
                                             ed.WriteMessage("\n" + "ステータス {0}", PDRes1.Status);
+                                            return;
+                                        }
+                                        if (Rd != 1 && Rd != 2)
+                                        {
+                                            ed.WriteMessage("\n入力値が範囲外です、中断します");
                                             return;
                                         }
                                         PromptPointOptions PPtOpt2 = new PromptPointOptions("\nスタートポイントは: ");
@@ -661,7 +678,10 @@ namespace selrenex
                                         // then runs _measure on the picked polyline with a spacing
                                         // of 1, which places POINT entities along it every drawing
                                         // unit. Those points give the distance search below its
-                                        // samples.
+                                        // samples. The POINT entities already in the drawing are
+                                        // the user's and are kept out of the search and the erase.
+                                        PromptSelectionResult userPointsRes = ed.SelectAll(new SelectionFilter(new TypedValue[] { new TypedValue(0, "POINT") }));
+                                        List<ObjectId> userPoints = new List<ObjectId>(userPointsRes.Status == PromptStatus.OK ? userPointsRes.Value.GetObjectIds() : new ObjectId[0]);
                                         using (ResultBuffer rb = new ResultBuffer(new TypedValue(5005, "text"),
                                                                                   new TypedValue(5002, new Point2d(PPtRes2.Value.X, PPtRes2.Value.Y)),
                                                                                   new TypedValue(5001, 5), new TypedValue(5001, 0), new TypedValue(5005, "S"),
@@ -679,12 +699,12 @@ namespace selrenex
                                             {
                                                 // Start the transaction
                                                 lx = 10000;
-                                                // Every POINT entity in the drawing is considered,
-                                                // not only those created by _measure. A point closer
-                                                // to the picked start point from elsewhere would set
-                                                // lx.
+                                                // Only the POINT entities created by _measure are
+                                                // considered; the user's own are skipped.
                                                 foreach (ObjectId oid in selectionObjectIdCollection)
                                                 {
+                                                    if (userPoints.Contains(oid))
+                                                        continue;
                                                     // errGH is used here only as a counter. The trial
                                                     // gate that uses it has already passed.
                                                     errGH = errGH + 1;
@@ -712,10 +732,9 @@ namespace selrenex
                                         }
                                         //erase start point
                                         SelectionFilter filter1 = new SelectionFilter(new TypedValue[] { new TypedValue(0, "POINT") });
-                                        // This second pass removes every POINT entity in the
-                                        // drawing, and it runs after the distance search. Any user
-                                        // points in the drawing are erased along with the measure
-                                        // points.
+                                        // This second pass removes the measure points, and it
+                                        // runs after the distance search. The user's own points
+                                        // are kept.
                                         pSR = ed.SelectAll(filter1);
                                         if (pSR.Status == PromptStatus.OK)
                                         {
@@ -724,6 +743,8 @@ namespace selrenex
                                             { // Start the transaction
                                                 foreach (ObjectId oid in selectionObjectIdCollection)
                                                 {
+                                                    if (userPoints.Contains(oid))
+                                                        continue;
                                                     using (Entity et = ptTran.GetObject(oid, OpenMode.ForWrite) as Entity)
                                                     {
                                                         Point3dCollection p3dc = new Point3dCollection();
@@ -764,15 +785,16 @@ namespace selrenex
                                                 sw1.WriteLine("%");
                                                 sw1.WriteLine("G90");
                                                 // G92 sets the work coordinate to the setting point
-                                                // minus the origin, at the rapid height. For
-                                                // example, with an origin at 100,50 and a setting
-                                                // point at 120,50, the output is X20.000Y0.000.
-                                                sw1.WriteLine("G92X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", PPtRes1.Value.X - st_Pos.X, PPtRes1.Value.Y - st_Pos.Y, testD3);
+                                                // minus the origin, as the dialog holds it, at the
+                                                // rapid height. For example, with an origin at 100,50
+                                                // and a setting point at 120,50, the output is
+                                                // X20.000Y0.000.
+                                                sw1.WriteLine("G92X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", testD7, testD8, testD3);
                                                 sw1.WriteLine(("S" + "{0:0}"), testD2);
                                                 sw1.WriteLine(("M03"));
                                                 sw1.WriteLine(("M08"));
                                                 sw1.WriteLine(("F" + "{0:0}"), testD1);
-                                                sw1.WriteLine("G00X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", PPtRes1.Value.X - st_Pos.X, PPtRes1.Value.Y - st_Pos.Y, testD3);
+                                                sw1.WriteLine("G00X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", testD7, testD8, testD3);
                                                 SortCount = 1;
                                             }
                                             // dim1 is emptied on every ring. Its content from the
@@ -1527,7 +1549,7 @@ namespace selrenex
                                                 // once. Without it, the clamped value would be
                                                 // clamped again on every pass and the loop would
                                                 // never end.
-                                                if (testD5 > Rt && cct == 0) { Rt = testD5; cct = 1; }
+                                                if (testD5 > Rt && cct == 0 && Rt - testD6 > testD5) { Rt = testD5; cct = 1; }
                                                 // Every depth pass ends with compensation cancelled
                                                 // and a rapid retract to the rapid height. The next
                                                 // pass begins again with the lead-in.
@@ -1543,7 +1565,7 @@ namespace selrenex
                                         offsetDist = offsetDist - testD9;
                                         // kakDosuuA allows the 0.0001 substitution only once per
                                         // polyline, which keeps the loop finite. The offset
-                                        // spacing must be positive, or offsetDist never drops.
+                                        // spacing is refused unless positive, so offsetDist drops.
                                         if (offsetDist <= 0 && kakDosuuA == 0) { offsetDist = 0.0001; kakDosuuA = 1; }
                                     }
                                 }
@@ -1555,7 +1577,7 @@ namespace selrenex
                                 kakDosuuA = 0;
                                 pip1 = new classGetEnt("\nポリラインを選択:");
                             }
-                            while (pip1.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE");
+                            while (pip1.GetEnt.Status == PromptStatus.OK && pip1.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE");
                             // The trailer stops the spindle and the coolant, ends the program, and
                             // closes the tape with %. It is written once, after the last polyline.
                             sw1.WriteLine("M05");
