@@ -156,9 +156,13 @@ namespace selrenex
                         {
                             ed.WriteMessage("\n工具径補正は{0}", pptsse0.Value);
                             // The cast truncates, so 1.7 becomes 1. Only 0, 1 and 2 produce a G40,
-                            // G41 or G42 prefix later; any other value gives the first cutting
-                            // move no compensation code at all.
+                            // G41 or G42 prefix later; any other value ends the command.
                             bb = (int)pptsse0.Value;
+                            if (bb < 0 || bb > 2)
+                            {
+                                ed.WriteMessage("\n入力値が範囲外です、中断します");
+                                return;
+                            }
 
                         }
                         else
@@ -174,15 +178,22 @@ namespace selrenex
                         if (acTrans != null) acTrans.Dispose();
                     }
 
+                    Itjp.Ijcad.EditorInput.PromptEntityOptions peo0 = new Itjp.Ijcad.EditorInput.PromptEntityOptions("\nポリラインを選択:");
+                    peo0.SetRejectMessage("\nポリラインではありません");
+                    peo0.AddAllowedClass(typeof(Itjp.Ijcad.DatabaseServices.Polyline), true);
+
+                    Itjp.Ijcad.EditorInput.PromptEntityResult per = ed.GetEntity(peo0);
+                    if (per.Status != Itjp.Ijcad.EditorInput.PromptStatus.OK)
+                    {
+                        ed.WriteMessage("\nステータス {0}", per.Status);
+                        return;
+                    }
+
                     // One program file collects every polyline picked in the loop below. The
-                    // header is written once, and M02 with % is written only when a non-polyline
-                    // pick ends the loop.
+                    // header is written once, and M02 with % is written when a cancelled or
+                    // non-polyline pick ends the loop.
                     using (StreamWriter sw = new StreamWriter(pfn.StringResult))
                     {
-                        Itjp.Ijcad.EditorInput.PromptEntityOptions peo0 = new Itjp.Ijcad.EditorInput.PromptEntityOptions("\nポリラインを選択:");
-                        peo0.AddAllowedClass(typeof(Itjp.Ijcad.DatabaseServices.Polyline), true);
-
-                        Itjp.Ijcad.EditorInput.PromptEntityResult per = ed.GetEntity(peo0);
                         ed.WriteMessage("\n図形は: {0}", per.ObjectId.ObjectClass.DxfName);
                         // The allowed-class filter alone does not reject every non-lightweight
                         // polyline, so the DXF name is checked as well.
@@ -193,8 +204,9 @@ namespace selrenex
                         }
 
                         // The loop repeats while each new pick at the end of an iteration is still
-                        // an LWPOLYLINE. per is reassigned near the bottom of the loop.
-                        while (per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                        // an LWPOLYLINE. per is reassigned near the bottom of the loop; a cancelled
+                        // pick ends the loop.
+                        while (per.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK && per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                         {
                             Itjp.Ijcad.DatabaseServices.Transaction tr = acDBActive.TransactionManager.StartTransaction();
                             try
@@ -267,15 +279,14 @@ namespace selrenex
                                         if (k == 0)
                                         {
                                             // x3, y3, z3 take vertex 0, where label "A" goes. x1,
-                                            // y1 take vertex 2, where label "B" goes. Reading b +
-                                            // 2 means the polyline must have at least three
-                                            // vertices, or GetPoint3dAt throws.
+                                            // y1 take vertex 2, where label "B" goes, or the last
+                                            // vertex when the polyline has only two.
                                             x3 = pline.GetPoint3dAt(b).X;
                                             y3 = pline.GetPoint3dAt(b).Y;
                                             z3 = pline.GetPoint3dAt(b).Z;
 
-                                            x1 = pline.GetPoint3dAt(b + 2).X;
-                                            y1 = pline.GetPoint3dAt(b + 2).Y;
+                                            x1 = pline.GetPoint3dAt(Math.Min(b + 2, pline.NumberOfVertices - 1)).X;
+                                            y1 = pline.GetPoint3dAt(Math.Min(b + 2, pline.NumberOfVertices - 1)).Y;
                                             k = 1;
                                         }
                                         var segType = pline.GetSegmentType(b);
@@ -561,11 +572,14 @@ namespace selrenex
                                     if (pds0.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
                                     {
                                         // t5 is truncated like bb. 1 means A→B and 2 means B→A.
-                                        // Any other value follows the t5 == 1 branches when
-                                        // records are built but the t5 == 2 mapping when they are
-                                        // parsed.
+                                        // Any other value ends the command.
                                         t5 = (int)pds0.Value;
                                         ed.WriteMessage("\n加工方向は {0} です", pds0.Value);
+                                        if (t5 != 1 && t5 != 2)
+                                        {
+                                            ed.WriteMessage("\n入力値が範囲外です、中断します");
+                                            return;
+                                        }
                                         using (Itjp.Ijcad.DatabaseServices.ResultBuffer rbU = new Itjp.Ijcad.DatabaseServices.ResultBuffer())
                                         {
                                             rbU.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "U"));
@@ -763,9 +777,9 @@ namespace selrenex
 
                                                     asm2.Add(arc.Center.X.ToString("0.000"));
                                                     asm2.Add(arc.Center.Y.ToString("0.000"));
-                                                    asm2.Add(anga.ToString("0.000"));
+                                                    asm2.Add(anga.ToString("0.000000"));
                                                     asm2.Add(arc.Radius.ToString("0.000"));
-                                                    asm2.Add(arc.EndAngle.ToString("0.000"));
+                                                    asm2.Add(arc.EndAngle.ToString("0.000000"));
                                                 }
 
                                             }
@@ -854,9 +868,9 @@ namespace selrenex
 
                                                     asm2.Add(arc1.Center.X.ToString("0.000"));
                                                     asm2.Add(arc1.Center.Y.ToString("0.000"));
-                                                    asm2.Add(anga.ToString("0.000"));
+                                                    asm2.Add(anga.ToString("0.000000"));
                                                     asm2.Add(arc1.Radius.ToString("0.000"));
-                                                    asm2.Add(arc1.EndAngle.ToString("0.000"));
+                                                    asm2.Add(arc1.EndAngle.ToString("0.000000"));
                                                 }
                                                 x16 = acPoly.GetPoint3dAt(i).X;
                                                 x17 = acPoly.GetPoint3dAt(i).Y;
@@ -1174,9 +1188,9 @@ namespace selrenex
                                                                                 {
                                                                                     if (t5 == 1)
                                                                                     {
-                                                                                        // When A→B, a closing line whose target is exactly
-                                                                                        // 0,0 writes nothing.
-                                                                                        if (x15 == 0 && x14 == 0)
+                                                                                        // When A→B, the closing line is written whenever t
+                                                                                        // is 1, also when its target is 0,0.
+                                                                                        if (t != 1)
                                                                                         {
 
                                                                                         }
@@ -1406,13 +1420,12 @@ namespace selrenex
 
 
                                     Itjp.Ijcad.EditorInput.PromptEntityOptions peo = new Itjp.Ijcad.EditorInput.PromptEntityOptions("\nポリラインを選択:");
+                                    peo.SetRejectMessage("\nポリラインではありません");
                                     peo.AddAllowedClass(typeof(Itjp.Ijcad.DatabaseServices.Polyline), true);
 
                                     // This pick decides whether the outer loop runs again.
-                                    // Anything other than an LWPOLYLINE ends the program file. A
-                                    // cancelled pick whose class still reads LWPOLYLINE is caught
-                                    // by the status check at the top of the next iteration, which
-                                    // returns before M02 is written.
+                                    // Anything other than an LWPOLYLINE, or a cancelled pick,
+                                    // ends the program file.
                                     per = ed.GetEntity(peo);
 
                                     // The commit keeps the colour change that marks this outline

@@ -141,6 +141,11 @@ namespace selrenex
                             ed.WriteMessage("\n工具径補正は{0}", toolRadio.Value);
                             // For example, an entry of 1.9 becomes 1 and selects G41.
                             toolRadio1 = (int)toolRadio.Value;
+                            if (toolRadio1 < 0 || toolRadio1 > 2)
+                            {
+                                ed.WriteMessage("\n入力値が範囲外です、中断します");
+                                return;
+                            }
                         }
                         else
                         {
@@ -152,13 +157,20 @@ namespace selrenex
                         PromptDoubleOptions wireRemovOp = new PromptDoubleOptions("\nﾜｲﾔ結線< なし--0, あり--1>:");
                     }
 
+                    PromptEntityOptions opt2 = new PromptEntityOptions("\nポリラインを選択:");
+                    opt2.SetRejectMessage("\nポリラインではありません");
+                    opt2.AddAllowedClass(typeof(Polyline), true);
+                    PromptEntityResult res2 = ed.GetEntity(opt2);
+                    if (res2.Status != PromptStatus.OK)
+                    {
+                        ed.WriteMessage("\nステータス {0}", res2.Status);
+                        return;
+                    }
+
                     // One StreamWriter stays open for every outline processed in the while loop,
                     // so all outlines go into a single program file.
                     using (StreamWriter file = new System.IO.StreamWriter(opt.StringResult))
                     {
-                        PromptEntityOptions opt2 = new PromptEntityOptions("\nポリラインを選択:");
-                        opt2.AddAllowedClass(typeof(Polyline), true);
-                        PromptEntityResult res2 = ed.GetEntity(opt2);
                         ed.WriteMessage("\n図形は: {0}", res2.ObjectId.ObjectClass.DxfName);
 
                         // Only lightweight polylines are accepted. Their DXF name is LWPOLYLINE,
@@ -168,15 +180,15 @@ namespace selrenex
                         else
                         {
                             // The loop repeats while the user keeps picking lightweight polylines.
-                            // Picking anything else ends the loop, and the trailer M02 and % is
-                            // written.
-                            while (res2.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                            // Picking anything else, or cancelling the pick, ends the loop, and the
+                            // trailer M02 and % is written.
+                            while (res2.Status == PromptStatus.OK && res2.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                             {
                                 using (Transaction tr = db.TransactionManager.StartTransaction())
                                 {
-                                    // The status is checked inside the loop because res2 is
-                                    // replaced by a new selection at the end of each pass. An
-                                    // empty or cancelled pick returns from the command.
+                                    // res2 is replaced by a new selection at the end of each
+                                    // pass; an empty or cancelled pick has already ended the
+                                    // loop in the while test.
                                     if (res2.Status != PromptStatus.OK)
                                     {
                                         return;
@@ -245,11 +257,10 @@ namespace selrenex
                                                 startX = pl.GetPoint3dAt(i).X;
                                                 startY = pl.GetPoint3dAt(i).Y;
                                                 g2 = pl.GetPoint3dAt(i).Z;
-                                                // Point B is vertex 2, so the outline needs at least
-                                                // three vertices. With only two, GetPoint3dAt(2) is
-                                                // out of range.
-                                                testData11 = pl.GetPoint3dAt(i + 2).X;
-                                                testData12 = pl.GetPoint3dAt(i + 2).Y;
+                                                // Point B is vertex 2, or the last vertex when the
+                                                // outline has only two.
+                                                testData11 = pl.GetPoint3dAt(System.Math.Min(i + 2, pl.NumberOfVertices - 1)).X;
+                                                testData12 = pl.GetPoint3dAt(System.Math.Min(i + 2, pl.NumberOfVertices - 1)).Y;
                                                 i3 = 1;
                                             }
 
@@ -451,15 +462,19 @@ namespace selrenex
                                     {
 
                                         // Direction 1 walks A to B in vertex order. Direction 2
-                                        // writes the same records reversed. Any other number takes
-                                        // the direction-2 paths in the list building but the K !=
-                                        // 1 paths in parsing.
+                                        // writes the same records reversed. Any other number ends
+                                        // the command.
                                         PromptDoubleOptions CutDadapMoveOp = new PromptDoubleOptions("\nｽﾀｰﾄはP点, 加工方向は < (A→B)--1 or (B→A)--2 >:");
                                         PromptDoubleResult  NC_cutMove     = ed.GetDouble(CutDadapMoveOp);
                                         if (NC_cutMove.Status == PromptStatus.OK)
                                         {
                                             K = (int)NC_cutMove.Value;
                                             ed.WriteMessage("\n加工方向は {0} です", NC_cutMove.Value);
+                                            if (K != 1 && K != 2)
+                                            {
+                                                ed.WriteMessage("\n入力値が範囲外です、中断します");
+                                                return;
+                                            }
                                             using (ResultBuffer rb = new ResultBuffer())//P点を選ぶ
                                             {
                                                 // U is sent once after the direction is read, so the
@@ -648,9 +663,9 @@ namespace selrenex
                                                     lst2.Add(pl.GetPoint3dAt(i1).Y.ToString("0.000"));
                                                     lst2.Add(arc.Center.X.ToString("0.000"));
                                                     lst2.Add(arc.Center.Y.ToString("0.000"));
-                                                    lst2.Add(AX.ToString("0.000"));
+                                                    lst2.Add(AX.ToString("0.000000"));
                                                     lst2.Add(arc.Radius.ToString("0.000"));
-                                                    lst2.Add(arc.EndAngle.ToString("0.000"));
+                                                    lst2.Add(arc.EndAngle.ToString("0.000000"));
                                                 }
 
                                                 if (approach)
@@ -951,16 +966,13 @@ namespace selrenex
                                                     if (testData5 == 9999.999 && testData6 == 9999.999)
                                                     {
                                                         // The 0.001 triple marks the outline's closing line.
-                                                        // For direction 1 it is written only if its end is
-                                                        // not at drawing 0,0.
                                                         if (testData7 == 0.001 && testData8 == 0.001 && testDataC == 0.001)
                                                         {
                                                             if (K == 1.0)
                                                             {
-                                                                // Closing lines ending at exactly 0,0 are skipped
-                                                                // for direction 1. This is the same pattern that the
-                                                                // direction-2 branch below writes.
-                                                                if (((testData1 != 0) || (testData2 != 0)) && yesno == 1)
+                                                                // For direction 1 the closing line is written
+                                                                // wherever it ends, also at drawing 0,0.
+                                                                if (yesno == 1)
                                                                 {
                                                                     if (Wire_Y == 1)
                                                                     {
@@ -968,9 +980,8 @@ namespace selrenex
                                                                     }
                                                                     else
                                                                     {
-                                                                        // A tool-offset value other than 0, 1 or 2 matches
-                                                                        // none of these tests, so no line is written for
-                                                                        // that move and Wire_Y still becomes 1.
+                                                                        // The tool-offset value is 0, 1 or 2 here, so one of
+                                                                        // these tests writes the move.
                                                                         if (toolRadio1 == 0)
                                                                         {
                                                                             file.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (testData1 - OP.X), (testData2 - OP.Y));
@@ -1172,9 +1183,10 @@ namespace selrenex
                                             #endregion
                                         }
                                         // The next outline is picked before tr2 commits. The while
-                                        // test on its DXF name decides whether another outline is
-                                        // processed or the trailer is written.
+                                        // test on its status and DXF name decides whether another
+                                        // outline is processed or the trailer is written.
                                         opt2 = new PromptEntityOptions("\nポリラインを選択:");
+                                        opt2.SetRejectMessage("\nポリラインではありません");
                                         opt2.AddAllowedClass(typeof(Polyline), true);
                                         res2 = ed.GetEntity(opt2);
 

@@ -129,6 +129,10 @@ namespace GrxCAD.EditorInput
         public PromptEntityOptions(string message) : base(message) { }
 
         public void AddAllowedClass(Type type, bool exactMatch) => AllowedClasses.Add(type);
+
+        internal string RejectMessage;
+
+        public void SetRejectMessage(string message) => RejectMessage = message;
     }
 
     public class PromptSelectionOptions
@@ -279,7 +283,7 @@ namespace GrxCAD.EditorInput
                     return new PromptEntityResult(PromptStatus.Error, id);
                 if (options.AllowedClasses.Count == 0 || options.AllowedClasses.Any(t => t.IsInstanceOfType(id.Object)))
                     return new PromptEntityResult(PromptStatus.OK, id);
-                Console.WriteLine("\n" + id.ObjectClass.DxfName + " is not allowed.");
+                Console.WriteLine(options.RejectMessage ?? "\n" + id.ObjectClass.DxfName + " is not allowed.");
             }
         }
 
