@@ -54,8 +54,8 @@ namespace selrenex
             // previous segment's end held in mx2, my2. It is reset before the second pass.
             int soeji = 0;
 
-            // Cutting direction entered by the user. 1 starts at point A; any other value follows
-            // the branch for the opposite end. This value changes the field order both when
+            // Cutting direction entered by the user. 1 starts at point A; 2 follows the branch
+            // for the opposite end. This value changes the field order both when
             // records are built and when they are read back.
             int tyokusen = 0;
 
@@ -76,8 +76,8 @@ namespace selrenex
             // n marks whether the first vertex of the outline has been captured in x1, y1, z1. It
             // is reset per outline.
             int n = 0;
-            // Running count of output strings. It is never reset, so with several outlines it
-            // keeps growing. The M01 check below compares it against k, which is also never reset.
+            // Count of the current outline's output strings. It is reset per outline. The M01
+            // check below compares it against k, which is reset with it.
             int m = 0;
 
             Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -172,8 +172,10 @@ namespace selrenex
                     if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(form6) == DialogResult.Cancel)
                     {
                         ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
+                        form6.Dispose();
                         return;
                     }
+                    form6.Dispose();
                 }
 
 
@@ -191,7 +193,7 @@ namespace selrenex
                     {
                         ed.WriteMessage("\n工具径補正は{0}", pkresult.Value);
                         // The value is truncated to int. Only 0, 1 and 2 select G40, G41 or G42
-                        // below. Any other value writes no compensated lead-in line at all.
+                        // below; any other value ends the command.
                         z = (int)pkresult.Value;
                     }
                     else
@@ -199,11 +201,21 @@ namespace selrenex
                         ed.WriteMessage("\nステータス {0}", pkresult.Status);
                         return;
                     }
+                    if (z < 0 || z > 2)
+                    {
+                        ed.WriteMessage("\n入力値が範囲外です、中断します");
+                        return;
+                    }
 
 
                     //==========================個人版==========================
                     PromptEntityOptions res = new PromptEntityOptions("\nポリラインを選択:");
                     PromptEntityResult result = ed.GetEntity(res);
+                    if (result.Status != PromptStatus.OK)
+                    {
+                        ed.WriteMessage("\nステータス {0}", result.Status);
+                        return;
+                    }
                     ed.WriteMessage("\n図形は: {0}", result.ObjectId.ObjectClass.DxfName);
                     // Only lightweight polylines are accepted, because the vertex and arc-segment
                     // calls below belong to Polyline. The same test is the condition that ends the
@@ -222,7 +234,7 @@ namespace selrenex
                     {
                         // Repeats until the user picks something that is not an LWPOLYLINE. That
                         // new pick is made at the bottom of the loop.
-                        while (result.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                        while (result.Status == PromptStatus.OK && result.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                         {
                             // トランザクションを開始する
                             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -517,8 +529,8 @@ namespace selrenex
                                 //==========================ポイント集め==========================
                                 using (Transaction tr1 = dbPlb.TransactionManager.StartTransaction())
                                 {
-                                    // 1 cuts from A. Any other value is handled as the opposite
-                                    // end, but only 2 also reverses the segment records below.
+                                    // 1 cuts from A, 2 from the opposite end. Any other value,
+                                    // like a cancel, ends the outline loop and the program.
                                     PromptDoubleOptions pko2 = new PromptDoubleOptions("\n加工方向は < A点ｽﾀｰﾄ--1 or Aの逆端点からｽﾀｰﾄ--2 >:");
                                     PromptDoubleResult pkr2 = ed.GetDouble(pko2);
 
@@ -538,7 +550,12 @@ namespace selrenex
                                     else
                                     {
                                         ed.WriteMessage("\nステータス {0}", pkr2.Status);
-                                        return;
+                                        break;
+                                    }
+                                    if (tyokusen != 1 && tyokusen != 2)
+                                    {
+                                        ed.WriteMessage("\n入力値が範囲外です、中断します");
+                                        break;
                                     }
 
 
@@ -555,7 +572,7 @@ namespace selrenex
                                     else
                                     {
                                         ed.WriteMessage("\nステータス {0}", resFrom.Status);
-                                        return;
+                                        break;
                                     }
 
                                     using (ResultBuffer cmdObj = new ResultBuffer())
@@ -582,8 +599,8 @@ namespace selrenex
                                     soeji = 0;
 
                                     // Re-opens the same object id in this transaction. polyline
-                                    // from the earlier transaction is still used below for vertex
-                                    // counts and a few point reads.
+                                    // from the earlier transaction was closed by its commit, so
+                                    // only pline is read below.
                                     pline = tr2.GetObject(pid, OpenMode.ForRead) as Polyline;
                                     ed.WriteMessage("\n図形は: {0}", pline.ObjectId.ObjectClass.DxfName);
                                     if (pline.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
@@ -648,18 +665,15 @@ namespace selrenex
                                             //==========================Arc図形処理==========================
                                             if (soeji != 0)
                                             {
-                                                // The end points here are read from polyline, the
-                                                // object from the first transaction. The count it is
-                                                // compared to is that object's count, not pline's.
-                                                if (j1 == polyline.NumberOfVertices - 1)//ポリライン点数LAST
+                                                if (j1 == pline.NumberOfVertices - 1)//ポリライン点数LAST
                                                 {
-                                                    x2 = polyline.GetPoint3dAt(j1).X;
-                                                    y2 = polyline.GetPoint3dAt(j1).Y;
+                                                    x2 = pline.GetPoint3dAt(j1).X;
+                                                    y2 = pline.GetPoint3dAt(j1).Y;
                                                 }
                                                 else
                                                 {
-                                                    x2 = polyline.GetPoint3dAt(j1 + 1).X;
-                                                    y2 = polyline.GetPoint3dAt(j1 + 1).Y;
+                                                    x2 = pline.GetPoint3dAt(j1 + 1).X;
+                                                    y2 = pline.GetPoint3dAt(j1 + 1).Y;
                                                 }
                                                 //==============================Arc図形処理=
                                                 CircularArc3d arc3d = pline.GetArcSegmentAt(j1);
@@ -845,7 +859,7 @@ namespace selrenex
                                                 soeji++;
                                             }
 
-                                            if (j1 == polyline.NumberOfVertices - 1)
+                                            if (j1 == pline.NumberOfVertices - 1)
                                             {
                                                 mx2 = pline.GetPoint3dAt(j1).X;
                                                 my2 = pline.GetPoint3dAt(j1).Y;
@@ -887,8 +901,9 @@ namespace selrenex
                                     // that the G-code loop walks.
                                     outputb.Clear();
                                     outputb.AddRange(output);
-                                    // Adds the number of strings to m. For example, a lead-in plus
-                                    // four segments adds 45.
+                                    // Counts the strings into m. For example, a lead-in plus
+                                    // four segments gives 45.
+                                    m = 0;
                                     foreach (string b in outputb)
                                     {
                                         m++;
@@ -961,8 +976,9 @@ namespace selrenex
 
                                     }
 
-                                    // ni is 0 until the first move of this outline has been
-                                    // written with the compensation code. After that, moves are
+                                    // ni is 0 (2 once the direction 2 lead record is skipped)
+                                    // until the first move of this outline has been written with
+                                    // the compensation code. After that it is 1, and moves are
                                     // written as plain G01.
                                     ni = 0;
 
@@ -973,8 +989,9 @@ namespace selrenex
                                         m -= 9;
                                     }
 
-                                    // k counts strings read and is never reset, so it lines up
-                                    // with m only through the adjustments above.
+                                    // k counts this outline's strings read, so it lines up with
+                                    // m only through the adjustment above.
+                                    k = 0;
                                     foreach (string b in outputb)
                                     {
                                         k++;
@@ -1096,11 +1113,11 @@ namespace selrenex
 
 
                                             // In direction 2 the first complete record is skipped
-                                            // and writes no move. The flag is then set to 1, so
-                                            // later straight moves are written as plain G01.
+                                            // and writes no move. The flag is then set to 2, so
+                                            // the next move still carries the compensation code.
                                             if (ni == 0 && (tyokusen == 2))                            //最初の移動だけ
                                             {
-                                                ni = 1;
+                                                ni = 2;
                                             }
                                             else
                                             {

@@ -127,9 +127,11 @@ namespace selrenex{
                 if (File.Exists(ncFileResult.StringResult) && Application.ShowModalDialog(form6) == System.Windows.Forms.DialogResult.Cancel)
                 {
                     editor.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
+                    form6.Dispose();
                 }
                 else
                 {
+                    form6.Dispose();
                     // A cancelled file dialog ends here silently. Only a status of OK continues
                     // into compensation and polyline selection.
                     if (ncFileResult.Status == PromptStatus.OK)
@@ -137,8 +139,7 @@ namespace selrenex{
                         editor.WriteMessage("\n結果は {0} です", (object)ncFileResult.StringResult);
                         // Tool radius compensation is entered as a number and truncated to int.
                         // Only 0, 1 and 2 produce G40/G41/G42 prefixes later. Any other value
-                        // emits no first cutting move, because none of the three compensation
-                        // branches match.
+                        // ends the command.
                         PromptDoubleOptions compensationOptions = new PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
                         PromptDoubleResult compensationResult = editor.GetDouble(compensationOptions);
                         if (compensationResult.Status == PromptStatus.OK)
@@ -151,11 +152,21 @@ namespace selrenex{
                             editor.WriteMessage("\nステータス {0}", (object)compensationResult.Status);
                             return;
                         }
+                        if (compensation < 0 || compensation > 2)
+                        {
+                            editor.WriteMessage("\n入力値が範囲外です、中断します");
+                            return;
+                        }
                         // The first polyline is picked outside the write loop. Later picks happen
                         // at the bottom of the loop, and picking anything other than a lightweight
                         // polyline ends the loop.
                         PromptEntityOptions entityOptions = new PromptEntityOptions("\nポリラインを選択:");
                         PromptEntityResult entityResult = editor.GetEntity(entityOptions);
+                        if (entityResult.Status != PromptStatus.OK)
+                        {
+                            editor.WriteMessage("\nステータス {0}", (object)entityResult.Status);
+                            return;
+                        }
 
                         editor.WriteMessage("\n図形は: {0}", (object)entityResult.ObjectId.ObjectClass.DxfName);
 
@@ -174,7 +185,7 @@ namespace selrenex{
                             // Loop condition is re-evaluated after each new pick at the bottom.
                             // Selecting a non-polyline, or pressing Escape so that ObjectId is
                             // null, ends the loop and closes the program.
-                            while (entityResult.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
+                            while (entityResult.Status == PromptStatus.OK && entityResult.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                             {
                                 // First pass over the polyline. It colours it, fills allRecords
                                 // with a preliminary segment list, records the first vertex, and
@@ -477,8 +488,8 @@ namespace selrenex{
                                     using (Transaction directionTransaction = commandDatabase.TransactionManager.StartTransaction())
                                     {
                                         // Direction is entered as a number and truncated. 1 means
-                                        // cut starting at A, and any other value takes the
-                                        // reverse-order branches below, which are written for 2.
+                                        // cut starting at A and 2 the reverse-order branches below.
+                                        // Any other value, like a cancel, ends the polyline loop.
                                         PromptDoubleOptions directionOptions = new PromptDoubleOptions("\n加工方向は < A点ｽﾀｰﾄ--1 or Aの逆端点からｽﾀｰﾄ--2 >:");
                                         PromptDoubleResult directionResult = editor.GetDouble(directionOptions);
                                         if (directionResult.Status == PromptStatus.OK)
@@ -497,7 +508,12 @@ namespace selrenex{
                                         else
                                         {
                                             editor.WriteMessage("\nステータス {0}", (object)directionResult.Status);
-                                            return;
+                                            break;
+                                        }
+                                        if (direction != 1 && direction != 2)
+                                        {
+                                            editor.WriteMessage("\n入力値が範囲外です、中断します");
+                                            break;
                                         }
                                         PromptPointOptions startOptions = new PromptPointOptions("\nスタートポイントは: ");
                                         PromptPointResult startResult = editor.GetPoint(startOptions);
@@ -513,7 +529,7 @@ namespace selrenex{
                                         else
                                         {
                                             editor.WriteMessage("\nステータス {0}", (object)startResult.Status);
-                                            return;
+                                            break;
                                         }
                                         using (ResultBuffer resultBuffer = new ResultBuffer())
                                         {
@@ -607,19 +623,15 @@ namespace selrenex{
                                                 // be reversed for direction 2.
                                                 if (arcCount != 0)
                                                 {
-                                                    // Index bounds here are taken from polyline, the
-                                                    // object opened in the first transaction. Both
-                                                    // variables refer to the same entity, so the vertex
-                                                    // count is the same.
-                                                    if (index == polyline.NumberOfVertices - 1)
+                                                    if (index == selectedPolyline.NumberOfVertices - 1)
                                                     {
-                                                        nextX = polyline.GetPoint3dAt(index).X;
-                                                        nextY = polyline.GetPoint3dAt(index).Y;
+                                                        nextX = selectedPolyline.GetPoint3dAt(index).X;
+                                                        nextY = selectedPolyline.GetPoint3dAt(index).Y;
                                                     }
                                                     else
                                                     {
-                                                        nextX = polyline.GetPoint3dAt(index + 1).X;
-                                                        nextY = polyline.GetPoint3dAt(index + 1).Y;
+                                                        nextX = selectedPolyline.GetPoint3dAt(index + 1).X;
+                                                        nextY = selectedPolyline.GetPoint3dAt(index + 1).Y;
                                                     }
                                                     CircularArc3d arc = selectedPolyline.GetArcSegmentAt(index);
                                                     Point2d center = new Point2d(arc.Center.X, arc.Center.Y);
@@ -782,7 +794,7 @@ namespace selrenex{
                                                 // Same end-point bookkeeping as in the first pass.
                                                 // lastX/lastY feed the start angle of the next
                                                 // segment.
-                                                if (index == polyline.NumberOfVertices - 1)
+                                                if (index == selectedPolyline.NumberOfVertices - 1)
                                                 {
                                                     lastX = selectedPolyline.GetPoint3dAt(index).X;
                                                     lastY = selectedPolyline.GetPoint3dAt(index).Y;
@@ -819,10 +831,10 @@ namespace selrenex{
                                         // segment records, and it is the list the writer iterates.
                                         segmentRecords.AddRange(allRecords);
 
-                                        // recordCount counts fields, not records, and accumulates
-                                        // across polylines because it is never reset. recordIndex
-                                        // below accumulates the same way, so the M01 test at 778
-                                        // compares two running totals.
+                                        // recordCount counts fields, not records, of this
+                                        // polyline. recordIndex below is reset the same way, so the
+                                        // M01 test compares counts within one polyline.
+                                        recordCount = 0;
                                         foreach (string record in segmentRecords)
                                             ++recordCount;
 
@@ -878,7 +890,7 @@ namespace selrenex{
                                             leadState = 2;
                                         leadDone = 0;
                                         // For direction 1 the 9 fields of the lead record are
-                                        // taken off the running count used by the M01 test.
+                                        // taken off the count used by the M01 test.
                                         if (direction == 1)
                                             recordCount -= 9;
                                         // Field parser. It consumes the flat list nine strings at
@@ -887,6 +899,7 @@ namespace selrenex{
                                         // length is not a multiple of nine leaves the last fields
                                         // unused and shifts the next polyline's parsing, because
                                         // fieldIndex carries across polylines.
+                                        recordIndex = 0;
                                         foreach (string record in segmentRecords)
                                         {
                                             ++recordIndex;
@@ -965,11 +978,11 @@ namespace selrenex{
                                                 fieldIndex = 0;
                                                 // In reverse mode the first complete record is the
                                                 // pre-reversed lead record. It is consumed without
-                                                // output, and leadDone = 1 means no G40/G41/G42
-                                                // prefix is emitted for the first move.
+                                                // output, and leadDone = 2 keeps the G40/G41/G42
+                                                // prefix for the first move.
                                                 if (leadDone == 0 && direction == 2)
                                                 {
-                                                    leadDone = 1;
+                                                    leadDone = 2;
                                                 }
                                                 else
                                                 {
