@@ -603,7 +603,7 @@ namespace selrenex
         // NC-ARA
 
         [CommandMethod("NC-ARA")]
-        public void ncara()
+        public void ConvertRoughingNcData()
         {
             // 进度条窗体
             Form2 form2 = new Form2();

@@ -22,7 +22,7 @@ namespace selrenex
         /// centres from a selected coordinate table or from picked points.
         /// </summary>
         [CommandMethod("NC-ANA3")]
-        public void calberia5()
+        public void GenerateHoleMilling()
         {
             Form4 test1 = new Form4();
             Form6 test2 = new Form6();

@@ -14,7 +14,7 @@ namespace selrenex
     {
 
         [CommandMethod("NC-ANA", CommandFlags.UsePickSet | CommandFlags.Redraw)]
-        public static void PickFirstTest()
+        public static void CreateHoleTable()
         {
             double holeCode;
             double radius = 0.0, otherRadius = 0.0, maxRadius = 0.0, posX = 0.0, posY = 0.0, otherX = 0.0, otherY = 0.0;

@@ -13,7 +13,7 @@ namespace selrenex
     public partial class NcCommands : Form1
     {
         [CommandMethod("NC-POK")]
-        public void GenerateNcData2()
+        public void GenerateLoopPocket()
         {
             Form5 form555 = new Form5();
             Form6 form7 = new Form6();

@@ -12,7 +12,7 @@ namespace selrenex
     {
 
         [CommandMethod("NC-WED")]
-        public void GenerateWireCutProgram()
+        public void GenerateLoopWireCut()
         {
             Itjp.Ijcad.ApplicationServices.Document acDocActive = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Itjp.Ijcad.DatabaseServices.Database acDBActive = acDocActive.Database;

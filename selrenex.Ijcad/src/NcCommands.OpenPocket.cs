@@ -16,7 +16,7 @@ namespace selrenex
         //体験版
 
         [CommandMethod("NC-POK1")]
-        public void GenerateNcData3()
+        public void GenerateOpenPocket()
         {
 
             // Form5 shows every value typed at the prompts. They are stored as "0.000" strings and

@@ -15,7 +15,7 @@ namespace selrenex
     {
 
         [CommandMethod("NC-WED1")]
-        public void RunWireCut()
+        public void GenerateOpenWireCut()
         {
             // Both dialogs are created before any prompt. Only form6 is used below, to confirm
             // overwriting an existing output file.

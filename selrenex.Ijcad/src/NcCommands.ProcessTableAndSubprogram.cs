@@ -32,7 +32,7 @@ namespace selrenex
         /// </summary>
         [Itjp.Ijcad.Runtime.CommandMethod("NC-ANA4", CommandFlags.UsePickSet | CommandFlags.Redraw)] //体験版24.08.19
 
-        public static void PickFirstTest11()
+        public static void InsertProcessTable()
         {
             string sdata;
             Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -160,7 +160,7 @@ namespace selrenex
         /// </summary>
         [Itjp.Ijcad.Runtime.CommandMethod("NC-ANA5", CommandFlags.UsePickSet | CommandFlags.Redraw)]
 
-        public static void PickFirstTest22()
+        public static void RegisterProcessTable()
         {
 
             List<string> maker2 = new List<string>();
@@ -306,7 +306,7 @@ namespace selrenex
 
         [Itjp.Ijcad.Runtime.CommandMethod("NC-ANA1", CommandFlags.UsePickSet | CommandFlags.Redraw)]
 
-        public static void PickFirstTest1()
+        public static void CreateSubprograms()
         {
 
             // Command that builds one NC file: a main program that calls each tool, one subprogram

@@ -13,7 +13,7 @@ namespace selrenex;
 public partial class NcCommands : Form1
 {
     [Itjp.Ijcad.Runtime.CommandMethod("NC-POK2")]
-    public void GenerateNcFromPolylines()
+    public void GenerateSelectedLoopPocket()
     {
         Form5 frm = new Form5();
         Form6 frm6 = new Form6();

@@ -19,7 +19,7 @@ namespace selrenex
   {
 
         [CommandMethod("NC-POK3")]
-        public void GenerateNcData()
+        public void GenerateSelectedOpenPocket()
     {
 
       // Form5 collects every entered value as text for confirmation, and Form6 is shown only when

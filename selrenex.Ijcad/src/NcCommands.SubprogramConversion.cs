@@ -18,7 +18,7 @@ namespace selrenex
          Form1
     {
         [CommandMethod("NC-ana2")]
-        public void calberia2()
+        public void ConvertSubprograms()
         {
             // form6 receives the output path before it is shown, so the dialog can name the file
             // that would be overwritten.

@@ -37,7 +37,7 @@ namespace selrenex
         }
 
 	    [Itjp.Ijcad.Runtime.CommandMethodAttribute("NC-EDIT")]
-        public void edit5()
+        public void EditNcFile()
 		{
 			// The dialog is built before the trial check, so it is also created when the trial has
 			// expired, though it is never shown then.
