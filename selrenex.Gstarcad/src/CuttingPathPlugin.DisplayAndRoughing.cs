@@ -18,7 +18,7 @@ namespace selrenex
     {
         [CommandMethod("NC-CH")]
 
-        public void DrawNcData()
+        public void DrawNcFile()
 
         {
 
@@ -693,7 +693,7 @@ namespace selrenex
 
         [CommandMethod("NC-ARA")]
 
-        public void ncara()
+        public void ConvertRoughingNcData()
 
         {
 

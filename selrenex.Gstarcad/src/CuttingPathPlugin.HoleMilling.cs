@@ -16,7 +16,7 @@ namespace selrenex
     {
         // NC-ANA3
         [CommandMethod("NC-ANA3")]
-        public void calberia5()
+        public void GenerateHoleMilling()
         {
             Form4 myForm = new Form4();
 

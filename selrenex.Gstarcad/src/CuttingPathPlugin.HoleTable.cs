@@ -17,7 +17,7 @@ namespace selrenex
     public partial class CuttingPathPlugin:Form1
     {
         [GrxCAD.Runtime.CommandMethod("NC-ANA", CommandFlags.UsePickSet | CommandFlags.Redraw)]
-        public static void PickFirstTest() //NC-ANA コマンドを作成
+        public static void CreateHoleTable() //NC-ANA コマンドを作成
         {
 
 

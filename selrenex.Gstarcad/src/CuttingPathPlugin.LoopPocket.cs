@@ -18,7 +18,7 @@ namespace selrenex
         
         
         [CommandMethod("NC-POK")]
-        public void GenerateNcData()
+        public void GenerateLoopPocket()
         {
 
             Form5 f5 = new Form5();

@@ -20,7 +20,7 @@ namespace selrenex
         /// </summary>
         [AcRx.CommandMethod("NC-WED")]
 
-        public void RunWireCut()
+        public void GenerateLoopWireCut()
         {
             Form5 form = new Form5();
             Form6 form6 = new Form6();

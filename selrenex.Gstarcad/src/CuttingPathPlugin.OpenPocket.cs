@@ -15,7 +15,7 @@ namespace selrenex
     public partial class CuttingPathPlugin : Form1
     {                                              
         [CommandMethod("NC-POK1")]
-        public void GenerateNcData2()
+        public void GenerateOpenPocket()
         {
             Form5 testForm1 = new Form5();
             Form6 testForm2 = new Form6();

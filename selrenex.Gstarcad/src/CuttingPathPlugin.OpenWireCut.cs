@@ -13,7 +13,7 @@ namespace selrenex{
         /// file containing a program for each open polyline the user picks in turn.
         /// </summary>
         [CommandMethod("NC-WED1")]
-        public void GenerateWireCutNc()
+        public void GenerateOpenWireCut()
         {
             new Form5();
             Form6 form6 = new Form6();

@@ -21,7 +21,7 @@ namespace selrenex
     public partial class CuttingPathPlugin:Form1
     {
         [CommandMethod("NC-ANA4", CommandFlags.UsePickSet | CommandFlags.Redraw)]
-        public static void PickFirstTest11()
+        public static void InsertProcessTable()
         {
             int no = 0;
             string l_num = "";
@@ -164,7 +164,7 @@ namespace selrenex
 
 
         [CommandMethod("NC-ANA5", CommandFlags.UsePickSet | CommandFlags.Redraw)]
-        public static void PickFirstTest22()
+        public static void RegisterProcessTable()
         {
             List<string> my_list_wk = new List<string>();
             Form6 f6 = new Form6();

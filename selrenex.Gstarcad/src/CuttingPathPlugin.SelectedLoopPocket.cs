@@ -15,7 +15,7 @@ namespace selrenex
     public partial class CuttingPathPlugin : Form1
     {
         [CommandMethod("NC-POK2")]
-        public void GenerateNcProgram()
+        public void GenerateSelectedLoopPocket()
         {
 
             Form5 ff5 = new Form5();

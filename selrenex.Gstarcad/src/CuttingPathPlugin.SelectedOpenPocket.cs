@@ -13,7 +13,7 @@ namespace selrenex
     public partial class CuttingPathPlugin : Form1
     {
         [CommandMethod("NC-POK3")]
-        public void RunPocketMachining()
+        public void GenerateSelectedOpenPocket()
         {
             Form5 Job = new Form5();
             Form6 Job1 = new Form6();

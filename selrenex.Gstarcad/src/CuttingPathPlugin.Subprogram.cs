@@ -13,7 +13,7 @@ namespace selrenex
     public partial class CuttingPathPlugin : selrenex.Form1
     {
         [CommandMethod("NC-ANA1", CommandFlags.UsePickSet | CommandFlags.Redraw)]//ストレッチポイント副プロ版
-        public static void PickFirstTest1()
+        public static void CreateSubprograms()
         {
             Form6 j1 = new Form6();
             int i = 0;
@@ -1246,11 +1246,10 @@ namespace selrenex
 
      //回転の関数を作成してつたう
    //---------------　中心から距離rで角度_THがSの位置の座標を求める　-----------------
-        static Point2d Polar2Points(Point2d pPt, double d度, double dDist)
+        static Point2d Polar2Points(Point2d pPt, double dAng, double dDist)
         {
             // The angle is used directly by Math.Cos and Math.Sin, so it is in radians. For
             // example, a point at (0,0) with angle π/2 and distance 10 gives about (0,10).
-            double dAng = d度;
             //                    'ポイントのX座標＝元点のX座標＋距離＊COS（角度）
             //                    '　　　　　　Ｙ座標＝元点のＹ座標＋距離＊SIN（角度）
             return new Point2d(pPt.X + dDist * Math.Cos(dAng),
@@ -1259,9 +1258,8 @@ namespace selrenex
 
         //回転の関数を作成してつたう
    //---------------　中心から距離rで角度_THがSの位置の座標を求める　-----------------
-        static Point3d Polar3Points(Point3d pPt, double d度, double dDist)
+        static Point3d Polar3Points(Point3d pPt, double dAng, double dDist)
         {
-            double dAng = d度;
            
             // Same as Polar2Points, but the Z of the base point is kept unchanged, so the result
             // stays in the base point's plane.

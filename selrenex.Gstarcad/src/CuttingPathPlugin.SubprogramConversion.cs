@@ -14,7 +14,7 @@ namespace selrenex
 {
     /// <summary>
     /// Command class for the NC-ana2 command. It inherits Form1, and all of its work happens in
-    /// calberia2 below.
+    /// ConvertSubprograms below.
     /// </summary>
     public partial class CuttingPathPlugin: Form1
     {
@@ -25,7 +25,7 @@ namespace selrenex
         /// lines, with a tool-change and spindle block before each machining group.
         /// </summary>
         [CommandMethod("NC-ana2")]
-        public void calberia2()
+        public void ConvertSubprograms()
         {
             //-------------------------------------------------------------------------------
             //パラメータ

@@ -32,7 +32,7 @@ public partial class CuttingPathPlugin : Form1
 
 		//【エディタプログラム】
 		[CommandMethod("NC-EDIT")]
-        public void edit5()
+        public void EditNcFile()
         {
             Form7 form1 = new Form7();
 
