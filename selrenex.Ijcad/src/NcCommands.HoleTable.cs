@@ -93,13 +93,13 @@ namespace selrenex
                         using (ResultBuffer arg = new ResultBuffer())
                         {
                             // Osnap stays off after the command ends; nothing here restores it.
-                            arg.Add(new TypedValue(5005, "osnap"));
-                            arg.Add(new TypedValue(5005, "none"));
-                            arg.Add(new TypedValue(5005, "text"));
-                            arg.Add(new TypedValue(5002, new Point2d(ptRes.Value.X, ptRes.Value.Y)));
-                            arg.Add(new TypedValue(5001, 5));
-                            arg.Add(new TypedValue(5001, 0));
-                            arg.Add(new TypedValue(5005, "O"));
+                            arg.Add(new TypedValue((int)LispDataType.Text, "osnap"));
+                            arg.Add(new TypedValue((int)LispDataType.Text, "none"));
+                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                            arg.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(ptRes.Value.X, ptRes.Value.Y)));
+                            arg.Add(new TypedValue((int)LispDataType.Double, 5));
+                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                            arg.Add(new TypedValue((int)LispDataType.Text, "O"));
                             acedCmd(arg.ResbufObject);
                         }
                     }
@@ -964,31 +964,31 @@ namespace selrenex
                                                 // 5001 a real. Each group of values is fed to the
                                                 // command line in order, exactly as a typed command
                                                 // would be.
-                                                arg.Add(new TypedValue(5005, "text"));
-                                                arg.Add(new TypedValue(5005, "j"));
-                                                arg.Add(new TypedValue(5005, "R"));
-                                                arg.Add(new TypedValue(5002, ptRow));
-                                                arg.Add(new TypedValue(5001, 4));
-                                                arg.Add(new TypedValue(5001, 0));
-                                                arg.Add(new TypedValue(5005, depth.ToString("0.000")));
+                                                arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                                arg.Add(new TypedValue((int)LispDataType.Text, "j"));
+                                                arg.Add(new TypedValue((int)LispDataType.Text, "R"));
+                                                arg.Add(new TypedValue((int)LispDataType.Point2d, ptRow));
+                                                arg.Add(new TypedValue((int)LispDataType.Double, 4));
+                                                arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                                arg.Add(new TypedValue((int)LispDataType.Text, depth.ToString("0.000")));
                                             }
-                                            arg.Add(new TypedValue(5005, "text"));
-                                            arg.Add(new TypedValue(5002, ptRow));
-                                            arg.Add(new TypedValue(5001, 4));
-                                            arg.Add(new TypedValue(5001, 0));
-                                            arg.Add(new TypedValue(5005, "     X"));
-                                            arg.Add(new TypedValue(5005, "text"));
-                                            arg.Add(new TypedValue(5002, ptYHeader));
-                                            arg.Add(new TypedValue(5001, 4));
-                                            arg.Add(new TypedValue(5001, 0));
-                                            arg.Add(new TypedValue(5005, "     Y"));
-                                            arg.Add(new TypedValue(5005, "line"));
-                                            arg.Add(new TypedValue(5002, ptRightBottom));
-                                            arg.Add(new TypedValue(5002, ptLeftTop));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptRow));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 4));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "     X"));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptYHeader));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 4));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "     Y"));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "line"));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptRightBottom));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptLeftTop));
                                             // The empty string ends the LINE command; without it,
                                             // the following input would be taken as more line
                                             // points.
-                                            arg.Add(new TypedValue(5005, ""));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, ""));
                                             acedCmd(arg.ResbufObject);
                                         }
 
@@ -1014,13 +1014,13 @@ namespace selrenex
 
                                                         using (ResultBuffer arg = new ResultBuffer())
                                                         {
-                                                            arg.Add(new TypedValue(5005, "text"));
-                                                            arg.Add(new TypedValue(5002, ptRowBottom));
-                                                            arg.Add(new TypedValue(5001, 5));
-                                                            arg.Add(new TypedValue(5001, 0));
+                                                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptRowBottom));
+                                                            arg.Add(new TypedValue((int)LispDataType.Double, 5));
+                                                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
                                                             // Each note line is prefixed with the group letter
                                                             // only, not the serial.
-                                                            arg.Add(new TypedValue(5005, (label[0] + strWk)));
+                                                            arg.Add(new TypedValue((int)LispDataType.Text, (label[0] + strWk)));
                                                             acedCmd(arg.ResbufObject);
                                                         }
                                                         count = count + 10;
@@ -1034,26 +1034,26 @@ namespace selrenex
                                                 // lines are drawn at the heights set above.
                                                 using (ResultBuffer arg = new ResultBuffer())
                                                 {
-                                                    arg.Add(new TypedValue(5005, "text"));
-                                                    arg.Add(new TypedValue(5002, ptRowBottom));
-                                                    arg.Add(new TypedValue(5001, 5));
-                                                    arg.Add(new TypedValue(5001, 0));
-                                                    arg.Add(new TypedValue(5005, (label[0] + "/T1/Z-8.")));
-                                                    arg.Add(new TypedValue(5005, "text"));
-                                                    arg.Add(new TypedValue(5002, ptMidTop));
-                                                    arg.Add(new TypedValue(5001, 5));
-                                                    arg.Add(new TypedValue(5001, 0));
-                                                    arg.Add(new TypedValue(5005, (label[0] + "/T10/Z-10.")));
-                                                    arg.Add(new TypedValue(5005, "text"));
-                                                    arg.Add(new TypedValue(5002, ptMidBottom));
-                                                    arg.Add(new TypedValue(5001, 5));
-                                                    arg.Add(new TypedValue(5001, 0));
-                                                    arg.Add(new TypedValue(5005, (label[0] + "/T20/Z-20.")));
-                                                    arg.Add(new TypedValue(5005, "text"));
-                                                    arg.Add(new TypedValue(5002, ptRightTop));
-                                                    arg.Add(new TypedValue(5001, 5));
-                                                    arg.Add(new TypedValue(5001, 0));
-                                                    arg.Add(new TypedValue(5005, (label[0] + "/T30/Z-30.")));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                                    arg.Add(new TypedValue((int)LispDataType.Point2d, ptRowBottom));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 5));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, (label[0] + "/T1/Z-8.")));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                                    arg.Add(new TypedValue((int)LispDataType.Point2d, ptMidTop));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 5));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, (label[0] + "/T10/Z-10.")));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                                    arg.Add(new TypedValue((int)LispDataType.Point2d, ptMidBottom));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 5));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, (label[0] + "/T20/Z-20.")));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                                    arg.Add(new TypedValue((int)LispDataType.Point2d, ptRightTop));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 5));
+                                                    arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                                    arg.Add(new TypedValue((int)LispDataType.Text, (label[0] + "/T30/Z-30.")));
                                                     acedCmd(arg.ResbufObject);
                                                 }
                                             }
@@ -1090,59 +1090,59 @@ namespace selrenex
 
                                     using (ResultBuffer arg = new ResultBuffer())
                                     {
-                                        arg.Add(new TypedValue(5005, "line"));
-                                        arg.Add(new TypedValue(5002, ptLeftTop));
-                                        arg.Add(new TypedValue(5002, ptLeftBottom));
-                                        arg.Add(new TypedValue(5002, ptRightBottom));
-                                        arg.Add(new TypedValue(5002, ptRightTop));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, "line"));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptLeftTop));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptLeftBottom));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptRightBottom));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptRightTop));
                                         // Each LINE command here is closed with an empty string so
                                         // the next command starts cleanly.
-                                        arg.Add(new TypedValue(5005, ""));
-                                        arg.Add(new TypedValue(5005, "line"));
-                                        arg.Add(new TypedValue(5002, ptRowBottom));
-                                        arg.Add(new TypedValue(5002, ptRow));
-                                        arg.Add(new TypedValue(5005, ""));
-                                        arg.Add(new TypedValue(5005, "line"));
-                                        arg.Add(new TypedValue(5002, ptMidBottom));
-                                        arg.Add(new TypedValue(5002, ptMidTop));
-                                        arg.Add(new TypedValue(5005, ""));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, ""));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, "line"));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptRowBottom));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptRow));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, ""));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, "line"));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptMidBottom));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptMidTop));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, ""));
                                         // Modes 1 and 2 write label, X and Y as one padded string.
                                         // Mode 3 writes them as three aligned texts.
                                         if (ptDblRes.Value < 3)
                                         {
-                                            arg.Add(new TypedValue(5005, "text"));
-                                            arg.Add(new TypedValue(5002, ptText));
-                                            arg.Add(new TypedValue(5001, 3));
-                                            arg.Add(new TypedValue(5001, 0));
-                                            arg.Add(new TypedValue(5005, (label + "        " + posX.ToString("0.000") + "       " + posY.ToString("0.000"))));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptText));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 3));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, (label + "        " + posX.ToString("0.000") + "       " + posY.ToString("0.000"))));
                                         }
                                         else
                                         {
-                                            arg.Add(new TypedValue(5005, "text"));
-                                            arg.Add(new TypedValue(5002, ptText));
-                                            arg.Add(new TypedValue(5001, 3));
-                                            arg.Add(new TypedValue(5001, 0));
-                                            arg.Add(new TypedValue(5005, (label)));
-                                            arg.Add(new TypedValue(5005, "text"));
-                                            arg.Add(new TypedValue(5005, "R"));
-                                            arg.Add(new TypedValue(5002, ptXText));
-                                            arg.Add(new TypedValue(5001, 3));
-                                            arg.Add(new TypedValue(5001, 0));
-                                            arg.Add(new TypedValue(5005, (posX.ToString("0.000"))));
-                                            arg.Add(new TypedValue(5005, "text"));
-                                            arg.Add(new TypedValue(5005, "R"));
-                                            arg.Add(new TypedValue(5002, ptYText));
-                                            arg.Add(new TypedValue(5001, 3));
-                                            arg.Add(new TypedValue(5001, 0));
-                                            arg.Add(new TypedValue(5005, (posY.ToString("0.000"))));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptText));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 3));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, (label)));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "R"));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptXText));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 3));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, (posX.ToString("0.000"))));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, "R"));
+                                            arg.Add(new TypedValue((int)LispDataType.Point2d, ptYText));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 3));
+                                            arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            arg.Add(new TypedValue((int)LispDataType.Text, (posY.ToString("0.000"))));
                                         }
-                                        arg.Add(new TypedValue(5005, "text"));
-                                        arg.Add(new TypedValue(5002, ptHoleLabel));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                        arg.Add(new TypedValue((int)LispDataType.Point2d, ptHoleLabel));
                                         // The hole label on the drawing uses smaller text (2.5)
                                         // than the table rows (3).
-                                        arg.Add(new TypedValue(5001, 2.5));
-                                        arg.Add(new TypedValue(5001, 0));
-                                        arg.Add(new TypedValue(5005, (label)));
+                                        arg.Add(new TypedValue((int)LispDataType.Double, 2.5));
+                                        arg.Add(new TypedValue((int)LispDataType.Double, 0));
+                                        arg.Add(new TypedValue((int)LispDataType.Text, (label)));
                                         acedCmd(arg.ResbufObject);
                                     }
                                     // Resets the record field counter after the six-field record

@@ -141,7 +141,7 @@ namespace selrenex
 
                 // point型で全部選択
                 TypedValue[] tv = new TypedValue[1] {
-          new TypedValue(0, "POINT")
+          new TypedValue((int)DxfCode.Start, "POINT")
           };
                 SelectionFilter sf = new SelectionFilter(tv);
                 // This erases every POINT entity in the drawing. Later steps find the points made
@@ -791,7 +791,7 @@ namespace selrenex
                                     }
 
                                     tv = new TypedValue[1] {
-                  new TypedValue(0, "POINT")
+                  new TypedValue((int)DxfCode.Start, "POINT")
                   };
                                     sf = new SelectionFilter(tv);
                                     res2 = ed.SelectAll(sf);
@@ -844,7 +844,7 @@ namespace selrenex
                                     } // 点見つかった終了
 
                                     tv = new TypedValue[1] {
-                  new TypedValue(0, "POINT")
+                  new TypedValue((int)DxfCode.Start, "POINT")
                   };
                                     sf = new SelectionFilter(tv);
                                     res2 = ed.SelectAll(sf);

@@ -132,16 +132,16 @@ namespace selrenex
                         // and then places the text "O" at the picked origin as a visible marker.
                         using (ResultBuffer rbOSNAP = new ResultBuffer())
                         {
-                            rbOSNAP.Add(new TypedValue((int)5005, "osnap"));     //LISP command
-                            rbOSNAP.Add(new TypedValue((int)5005, "none"));      //osnap option
+                            rbOSNAP.Add(new TypedValue((int)LispDataType.Text, "osnap"));     //LISP command
+                            rbOSNAP.Add(new TypedValue((int)LispDataType.Text, "none"));      //osnap option
 
-                            rbOSNAP.Add(new TypedValue((int)5005, "text"));           //draw a text
+                            rbOSNAP.Add(new TypedValue((int)LispDataType.Text, "text"));           //draw a text
 
-                            rbOSNAP.Add(new TypedValue((int)5002, new Point2d(pPtRes.Value.X, pPtRes.Value.Y))); //insertion point
-                            rbOSNAP.Add(new TypedValue((int)5001, (object)5));       //font height
-                            rbOSNAP.Add(new TypedValue((int)5001, (object)0));       //angle of rotation
+                            rbOSNAP.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(pPtRes.Value.X, pPtRes.Value.Y))); //insertion point
+                            rbOSNAP.Add(new TypedValue((int)LispDataType.Double, 5));       //font height
+                            rbOSNAP.Add(new TypedValue((int)LispDataType.Double, 0));       //angle of rotation
 
-                            rbOSNAP.Add(new TypedValue((int)5005, "O"));             //text string
+                            rbOSNAP.Add(new TypedValue((int)LispDataType.Text, "O"));             //text string
 
                             acedCmd(rbOSNAP.ResbufObject);
                         }
@@ -730,15 +730,15 @@ namespace selrenex
                                         // to it.
                                         using (ResultBuffer rb = new ResultBuffer())
                                         {
-                                            rb.Add(new TypedValue((int)5005, "_view"));
-                                            rb.Add(new TypedValue((int)5005, "_top"));
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "_view"));
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "_top"));
 
-                                            rb.Add(new TypedValue((int)5005, "text"));        //LISP command
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "text"));        //LISP command
 
-                                            rb.Add(new TypedValue((int)5009, new Point3d(xc, yc, zbase))); //insertion point
-                                            rb.Add(new TypedValue((int)5001, 5));       //font height
-                                            rb.Add(new TypedValue((int)5001, (object)0)); //angle of rotation
-                                            rb.Add(new TypedValue((int)5005, "A"));
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xc, yc, zbase))); //insertion point
+                                            rb.Add(new TypedValue((int)LispDataType.Double, 5));       //font height
+                                            rb.Add(new TypedValue((int)LispDataType.Double, 0)); //angle of rotation
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "A"));
 
                                             acedCmd(rb.ResbufObject);
                                         }
@@ -763,7 +763,7 @@ namespace selrenex
                                             // label once the direction is known.
                                             using (ResultBuffer rb22 = new ResultBuffer())
                                             {
-                                                rb22.Add(new TypedValue((int)5005, "U"));
+                                                rb22.Add(new TypedValue((int)LispDataType.Text, "U"));
 
                                                 acedCmd(rb22.ResbufObject);
                                             }
@@ -808,15 +808,15 @@ namespace selrenex
                                         List<ObjectId> userPoints = new List<ObjectId>(userPointsRes.Status == PromptStatus.OK ? userPointsRes.Value.GetObjectIds() : new ObjectId[0]);
                                         using (ResultBuffer rb43 = new ResultBuffer())
                                         {
-                                            rb43.Add(new TypedValue((int)5005, "text"));        //LISP command
+                                            rb43.Add(new TypedValue((int)LispDataType.Text, "text"));        //LISP command
 
-                                            rb43.Add(new TypedValue((int)5002, new Point2d(pPtResStart.Value.X, pPtResStart.Value.Y))); //insertion point
-                                            rb43.Add(new TypedValue((int)5001, 5));       //font height
-                                            rb43.Add(new TypedValue((int)5001, (object)0)); //angle of rotation
-                                            rb43.Add(new TypedValue((int)5005, "S"));
-                                            rb43.Add(new TypedValue((int)5005, "_measure"));
-                                            rb43.Add(new TypedValue((int)5006, (object)acSSPrompt_1.ObjectId));
-                                            rb43.Add(new TypedValue((int)5001, 1));
+                                            rb43.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(pPtResStart.Value.X, pPtResStart.Value.Y))); //insertion point
+                                            rb43.Add(new TypedValue((int)LispDataType.Double, 5));       //font height
+                                            rb43.Add(new TypedValue((int)LispDataType.Double, 0)); //angle of rotation
+                                            rb43.Add(new TypedValue((int)LispDataType.Text, "S"));
+                                            rb43.Add(new TypedValue((int)LispDataType.Text, "_measure"));
+                                            rb43.Add(new TypedValue((int)LispDataType.ObjectId, acSSPrompt_1.ObjectId));
+                                            rb43.Add(new TypedValue((int)LispDataType.Double, 1));
                                             acedCmd(rb43.ResbufObject);
                                         }
 
@@ -913,18 +913,18 @@ namespace selrenex
                                     {
                                         using (ResultBuffer rbOFS = new ResultBuffer())
                                         {
-                                            rbOFS.Add(new TypedValue((int)5005, "_offset"));     //LISP command
-                                            rbOFS.Add(new TypedValue((int)5001, d));      //offset distance
+                                            rbOFS.Add(new TypedValue((int)LispDataType.Text, "_offset"));     //LISP command
+                                            rbOFS.Add(new TypedValue((int)LispDataType.Double, d));      //offset distance
 
-                                            rbOFS.Add(new TypedValue((int)5006, (object)acSSPrompt_1.ObjectId));   //object ID
+                                            rbOFS.Add(new TypedValue((int)LispDataType.ObjectId, acSSPrompt_1.ObjectId));   //object ID
 
                                             // The side point is the start point S, so every offset
                                             // is made toward S.
-                                            rbOFS.Add(new TypedValue((int)5009, ptStart));           //side point
+                                            rbOFS.Add(new TypedValue((int)LispDataType.Point3d, ptStart));           //side point
 
                                             // The empty string ends the OFFSET command after a
                                             // single copy.
-                                            rbOFS.Add(new TypedValue((int)5005, ""));
+                                            rbOFS.Add(new TypedValue((int)LispDataType.Text, ""));
 
                                             acedCmd(rbOFS.ResbufObject);
                                         }
@@ -1715,7 +1715,7 @@ namespace selrenex
                 // This final "U" undoes the most recent command when the command finishes.
                 using (ResultBuffer rb50 = new ResultBuffer())
                 {
-                    rb50.Add(new TypedValue((int)5005, "U"));
+                    rb50.Add(new TypedValue((int)LispDataType.Text, "U"));
 
                     acedCmd(rb50.ResbufObject);
                 }

@@ -104,15 +104,15 @@ namespace selrenex
                                         // This result buffer is a command call handed to the host
                                         // through acedCmd, which creates one text entity per file
                                         // line.
-                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue(5005, "text"));
-                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue(5002, pnt));
-                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue(5001, 5));
-                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue(5001, 0));
+                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)LispDataType.Text, "text"));
+                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)LispDataType.Point2d, pnt));
+                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)LispDataType.Double, 5));
+                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)LispDataType.Double, 0));
                                         // One character from the entered symbol is put in front of
                                         // each stored line. NC-ANA5 strips the first character
                                         // when it saves a list, so a list saved there and inserted
                                         // here gets a leading character back.
-                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue(5005, sdata[4] + get1));
+                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)LispDataType.Text, sdata[4] + get1));
 
                                         acedCmd(rb.ResbufObject);
                                     }

@@ -132,7 +132,7 @@ public partial class NcCommands : Form1
                 // Every POINT entity in the drawing is erased here. A later SelectAll for POINTs
                 // must return only the points that _measure creates, and any point left over would
                 // distort the nearest-point search.
-                TypedValue[] flt = { new TypedValue(0, "POINT") };
+                TypedValue[] flt = { new TypedValue((int)DxfCode.Start, "POINT") };
                 SelectionFilter Point_sf = new SelectionFilter(flt);
                 PromptSelectionResult psr = ed.SelectAll(Point_sf);
                 PromptSelectionResult psr2;
@@ -788,7 +788,7 @@ public partial class NcCommands : Form1
                                         // Send the values to the editor.
                                         acedCmd(rb.ResbufObject);
                                     }
-                                    TypedValue[] flt1 = { new TypedValue(0, "POINT") };
+                                    TypedValue[] flt1 = { new TypedValue((int)DxfCode.Start, "POINT") };
 
                                     SelectionFilter Point_sf1 = new SelectionFilter(flt1);
                                     // After the earlier erase, the POINT entities found here come
