@@ -119,13 +119,13 @@ namespace selrenex
                             // The buffer holds a command name, the picked point, two integers and
                             // the string "O". Together these put an "O" marker at the drawing
                             // origin before the path is drawn.
-                            rb.Add(new TypedValue(5005, "text"));
+                            rb.Add(new TypedValue((int)LispDataType.Text, "text"));
 
-                            rb.Add(new TypedValue(5002, new Point2d(str.Value.X, str.Value.Y)));
-                            rb.Add(new TypedValue(5001, 5));
-                            rb.Add(new TypedValue(5001, 0));
+                            rb.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(str.Value.X, str.Value.Y)));
+                            rb.Add(new TypedValue((int)LispDataType.Double, 5));
+                            rb.Add(new TypedValue((int)LispDataType.Double, 0));
 
-                            rb.Add(new TypedValue(5005, "O"));
+                            rb.Add(new TypedValue((int)LispDataType.Text, "O"));
 
                             acedCmd(rb.ResbufObject);
 

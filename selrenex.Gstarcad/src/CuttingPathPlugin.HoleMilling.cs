@@ -265,18 +265,18 @@ namespace selrenex
 
                                 using (ResultBuffer rb = new ResultBuffer())
                                 {
-                                    rb.Add(new TypedValue(5005, "text"));
+                                    rb.Add(new TypedValue((int)LispDataType.Text, "text"));
 
                                     // 座標を表示
-                                    rb.Add(new TypedValue(5002,
+                                    rb.Add(new TypedValue((int)LispDataType.Point2d,
                                           new Point2d(PrPObjToPolResult1.Value.X, PrPObjToPolResult1.Value.Y)));
 
                                     // キーボードから文字を入力するための操作
-                                    rb.Add(new TypedValue(5001, 5));
-                                    rb.Add(new TypedValue(5001, 0));
+                                    rb.Add(new TypedValue((int)LispDataType.Double, 5));
+                                    rb.Add(new TypedValue((int)LispDataType.Double, 0));
 
                                     // 大文字「O」を表示する
-                                    rb.Add(new TypedValue(5005, "O"));
+                                    rb.Add(new TypedValue((int)LispDataType.Text, "O"));
                                     // This runs the editor's TEXT command at the picked origin
                                     // with height 5 and rotation 0, marking the origin with "O".
                                     acedCmd(rb.ResbufObject);

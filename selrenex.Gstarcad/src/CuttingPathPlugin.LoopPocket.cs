@@ -1433,7 +1433,7 @@ namespace selrenex
                                                                         // origin point p3 chosen first, so the program's
                                                                         // zero is that point and not the drawing's zero.
                                                                         o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X2 - p3.X), (Y2 - p3.Y));
-                                                                        o2.WriteLine("Z{0:0.000}", (d4 + (double)5));
+                                                                        o2.WriteLine("Z{0:0.000}", (d4 + 5));
                                                                         o2.WriteLine("G01Z{0:0.000}", Z3);
 
                                                                     }
@@ -1445,7 +1445,7 @@ namespace selrenex
                                                                             {
 
                                                                                 o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                                o2.WriteLine("Z{0:0.000}", (d4 + (double)5));
+                                                                                o2.WriteLine("Z{0:0.000}", (d4 + 5));
 
 
 
@@ -1454,7 +1454,7 @@ namespace selrenex
                                                                         else
                                                                         {
                                                                             o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                            o2.WriteLine("Z{0:0.000}", (d4 + (double)5));
+                                                                            o2.WriteLine("Z{0:0.000}", (d4 + 5));
 
 
                                                                         }
@@ -1482,7 +1482,7 @@ namespace selrenex
                                                                         {
 
                                                                             o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                            o2.WriteLine("Z{0:0.000}", (d4 + (double)5));
+                                                                            o2.WriteLine("Z{0:0.000}", (d4 + 5));
 
 
                                                                         }
@@ -1490,7 +1490,7 @@ namespace selrenex
                                                                         else
                                                                         {
                                                                             o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                            o2.WriteLine("Z{0:0.000}", (d4 + (double)5));
+                                                                            o2.WriteLine("Z{0:0.000}", (d4 + 5));
 
                                                                         }
 

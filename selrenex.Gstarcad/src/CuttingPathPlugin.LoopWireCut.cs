@@ -78,15 +78,15 @@ namespace selrenex
                         {
                             // Object snap is turned off before the text command, so the label
                             // lands exactly on the picked point and not on a nearby snap target.
-                            rb.Add(new TypedValue(5005, "osnap"));
-                            rb.Add(new TypedValue(5005, "none"));
-                            rb.Add(new TypedValue(5005, "text"));
+                            rb.Add(new TypedValue((int)LispDataType.Text, "osnap"));
+                            rb.Add(new TypedValue((int)LispDataType.Text, "none"));
+                            rb.Add(new TypedValue((int)LispDataType.Text, "text"));
                             // The origin label "O" is drawn at height 5 with rotation 0 at the
                             // picked point.
-                            rb.Add(new TypedValue(5002, new Point2d(ppr1.Value.X, ppr1.Value.Y)));
-                            rb.Add(new TypedValue(5001, 5));
-                            rb.Add(new TypedValue(5001, 0));
-                            rb.Add(new TypedValue(5005, "O"));
+                            rb.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(ppr1.Value.X, ppr1.Value.Y)));
+                            rb.Add(new TypedValue((int)LispDataType.Double, 5));
+                            rb.Add(new TypedValue((int)LispDataType.Double, 0));
+                            rb.Add(new TypedValue((int)LispDataType.Text, "O"));
 
                             acedCmd(rb.ResbufObject);
                         }
@@ -209,30 +209,30 @@ namespace selrenex
                                     // point is visible before the direction prompt.
                                     using (ResultBuffer rb = new ResultBuffer())
                                     {
-                                        rb.Add(new TypedValue(5005, "_view"));
-                                        rb.Add(new TypedValue(5005, "_top"));
-                                        rb.Add(new TypedValue(5005, "circle"));
-                                        rb.Add(new TypedValue(5009, new Point3d(approchP.Value.X, approchP.Value.Y, approchP.Value.Z)));
-                                        rb.Add(new TypedValue(5001, 0.04));//半径
-                                        rb.Add(new TypedValue(5005, "zoom"));
-                                        rb.Add(new TypedValue(5005, "O"));
-                                        rb.Add(new TypedValue(5005, "L"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "_view"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "_top"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "circle"));
+                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(approchP.Value.X, approchP.Value.Y, approchP.Value.Z)));
+                                        rb.Add(new TypedValue((int)LispDataType.Double, 0.04));//半径
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "zoom"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "O"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "L"));
                                         // The empty string acts as Enter to end object selection
                                         // for the zoom command.
-                                        rb.Add(new TypedValue(5005, ""));
-                                        rb.Add(new TypedValue(5005, "trim"));
-                                        rb.Add(new TypedValue(5005, "L"));
-                                        rb.Add(new TypedValue(5005, ""));
-                                        rb.Add(new TypedValue(5009, new Point3d(approchP.Value.X, approchP.Value.Y, approchP.Value.Z)));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, ""));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "trim"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "L"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, ""));
+                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(approchP.Value.X, approchP.Value.Y, approchP.Value.Z)));
                                         // This empty string ends the trim pick sequence.
-                                        rb.Add(new TypedValue(5005, ""));
-                                        rb.Add(new TypedValue(5005, "zoom"));
-                                        rb.Add(new TypedValue(5005, "P"));
-                                        rb.Add(new TypedValue(5005, "text"));
-                                        rb.Add(new TypedValue(5009, new Point3d(approchP.Value.X, approchP.Value.Y, approchP.Value.Z)));
-                                        rb.Add(new TypedValue(5001, 5));
-                                        rb.Add(new TypedValue(5001, 0));
-                                        rb.Add(new TypedValue(5005, "P"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, ""));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "zoom"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "P"));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(approchP.Value.X, approchP.Value.Y, approchP.Value.Z)));
+                                        rb.Add(new TypedValue((int)LispDataType.Double, 5));
+                                        rb.Add(new TypedValue((int)LispDataType.Double, 0));
+                                        rb.Add(new TypedValue((int)LispDataType.Text, "P"));
                                         acedCmd(rb.ResbufObject);
                                     }
                                     #endregion
@@ -440,17 +440,17 @@ namespace selrenex
                                             // This writes label A at vertex 0 and label B at
                                             // vertex 2, both at height 5 with rotation 0. These
                                             // are the two ends named in the direction prompt.
-                                            rb.Add(new TypedValue(5005, "text"));
-                                            rb.Add(new TypedValue(5009, new Point3d(startX, startY, g2)));
-                                            rb.Add(new TypedValue(5001, 5)); //高さ
-                                            rb.Add(new TypedValue(5001, 0)); //回転角度
-                                            rb.Add(new TypedValue(5005, "A"));
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(startX, startY, g2)));
+                                            rb.Add(new TypedValue((int)LispDataType.Double, 5)); //高さ
+                                            rb.Add(new TypedValue((int)LispDataType.Double, 0)); //回転角度
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "A"));
 
-                                            rb.Add(new TypedValue(5005, "text"));
-                                            rb.Add(new TypedValue(5009, new Point3d(testData11, testData12, g2)));
-                                            rb.Add(new TypedValue(5001, (5))); //高さ
-                                            rb.Add(new TypedValue(5001, 0)); //回転角度
-                                            rb.Add(new TypedValue(5005, "B"));
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(testData11, testData12, g2)));
+                                            rb.Add(new TypedValue((int)LispDataType.Double, (5))); //高さ
+                                            rb.Add(new TypedValue((int)LispDataType.Double, 0)); //回転角度
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "B"));
                                             acedCmd(rb.ResbufObject);
                                         }
                                         tr.Commit();
@@ -480,7 +480,7 @@ namespace selrenex
                                                 // U is sent once after the direction is read, so the
                                                 // last drawn command is undone before the start
                                                 // point is picked.
-                                                rb.Add(new TypedValue(5005, "U"));
+                                                rb.Add(new TypedValue((int)LispDataType.Text, "U"));
                                                 acedCmd(rb.ResbufObject);
                                             }
                                         }
@@ -507,11 +507,11 @@ namespace selrenex
 
                                         using (ResultBuffer rb = new ResultBuffer())//スタートポイントから始める
                                         {
-                                            rb.Add(new TypedValue(5005, "text"));
-                                            rb.Add(new TypedValue(5009, new Point3d(ppr.Value.X, ppr.Value.Y, g2)));
-                                            rb.Add(new TypedValue(5001, 5));
-                                            rb.Add(new TypedValue(5001, 0)); //回転角度
-                                            rb.Add(new TypedValue(5005, "S"));
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(ppr.Value.X, ppr.Value.Y, g2)));
+                                            rb.Add(new TypedValue((int)LispDataType.Double, 5));
+                                            rb.Add(new TypedValue((int)LispDataType.Double, 0)); //回転角度
+                                            rb.Add(new TypedValue((int)LispDataType.Text, "S"));
 
                                             acedCmd(rb.ResbufObject);
                                         }

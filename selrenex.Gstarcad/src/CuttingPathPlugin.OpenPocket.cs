@@ -93,9 +93,9 @@ namespace selrenex
                         // This writes an "O" text at the picked origin, with object snap turned
                         // off first so the text lands exactly on the point. The undo at the end of
                         // the command removes only the last operation.
-                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(5005, "osnap"), new TypedValue(5005, "none"),
-                                                                  new TypedValue(5005, "text"), new TypedValue(5002, new Point2d(PPtRes.Value.X, PPtRes.Value.Y)),
-                                                                  new TypedValue(5001, 5), new TypedValue(5001, 0), new TypedValue(5005, "O")))
+                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)LispDataType.Text, "osnap"), new TypedValue((int)LispDataType.Text, "none"),
+                                                                  new TypedValue((int)LispDataType.Text, "text"), new TypedValue((int)LispDataType.Point2d, new Point2d(PPtRes.Value.X, PPtRes.Value.Y)),
+                                                                  new TypedValue((int)LispDataType.Double, 5), new TypedValue((int)LispDataType.Double, 0), new TypedValue((int)LispDataType.Text, "O")))
                         {
                             acedCmd(rb.ResbufObject);
                         }
@@ -623,9 +623,9 @@ namespace selrenex
                                         // vertex 0 of the polyline. It marks the end that
                                         // direction 1 starts from, so the user can choose the
                                         // direction at the next prompt.
-                                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(5005, "_view"), new TypedValue(5005, "_top"),
-                                                                                  new TypedValue(5005, "text"), new TypedValue(5009, new Point3d(sx, sy, Rt)),
-                                                                                  new TypedValue(5001, 5), new TypedValue(5001, 0), new TypedValue(5005, "A")))
+                                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)LispDataType.Text, "_view"), new TypedValue((int)LispDataType.Text, "_top"),
+                                                                                  new TypedValue((int)LispDataType.Text, "text"), new TypedValue((int)LispDataType.Point3d, new Point3d(sx, sy, Rt)),
+                                                                                  new TypedValue((int)LispDataType.Double, 5), new TypedValue((int)LispDataType.Double, 0), new TypedValue((int)LispDataType.Text, "A")))
                                         {
                                             acedCmd(rb.ResbufObject);
                                         }
@@ -645,7 +645,7 @@ namespace selrenex
                                             // This undoes the "A" label placed at the first vertex
                                             // after the direction has been read, so the label
                                             // exists only while the user chooses 1 or 2.
-                                            using (ResultBuffer rb = new ResultBuffer(new TypedValue(5005, "U")))
+                                            using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)LispDataType.Text, "U")))
                                             {
                                                 acedCmd(rb.ResbufObject);
                                             }
@@ -680,16 +680,16 @@ namespace selrenex
                                         // unit. Those points give the distance search below its
                                         // samples. The POINT entities already in the drawing are
                                         // the user's and are kept out of the search and the erase.
-                                        PromptSelectionResult userPointsRes = ed.SelectAll(new SelectionFilter(new TypedValue[] { new TypedValue(0, "POINT") }));
+                                        PromptSelectionResult userPointsRes = ed.SelectAll(new SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Start, "POINT") }));
                                         List<ObjectId> userPoints = new List<ObjectId>(userPointsRes.Status == PromptStatus.OK ? userPointsRes.Value.GetObjectIds() : new ObjectId[0]);
-                                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(5005, "text"),
-                                                                                  new TypedValue(5002, new Point2d(PPtRes2.Value.X, PPtRes2.Value.Y)),
-                                                                                  new TypedValue(5001, 5), new TypedValue(5001, 0), new TypedValue(5005, "S"),
-                                                                                  new TypedValue(5005, "_measure"), new TypedValue(5006, er.ObjectId), new TypedValue(5001, 1)))
+                                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)LispDataType.Text, "text"),
+                                                                                  new TypedValue((int)LispDataType.Point2d, new Point2d(PPtRes2.Value.X, PPtRes2.Value.Y)),
+                                                                                  new TypedValue((int)LispDataType.Double, 5), new TypedValue((int)LispDataType.Double, 0), new TypedValue((int)LispDataType.Text, "S"),
+                                                                                  new TypedValue((int)LispDataType.Text, "_measure"), new TypedValue((int)LispDataType.ObjectId, er.ObjectId), new TypedValue((int)LispDataType.Double, 1)))
                                         {
                                             acedCmd(rb.ResbufObject);
                                         }
-                                        SelectionFilter filter = new SelectionFilter(new TypedValue[] { new TypedValue(0, "POINT") });
+                                        SelectionFilter filter = new SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Start, "POINT") });
                                         PromptSelectionResult pSR = ed.SelectAll(filter);
                                         Ra = 0;
                                         if (pSR.Status == PromptStatus.OK)
@@ -731,7 +731,7 @@ namespace selrenex
                                             }
                                         }
                                         //erase start point
-                                        SelectionFilter filter1 = new SelectionFilter(new TypedValue[] { new TypedValue(0, "POINT") });
+                                        SelectionFilter filter1 = new SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Start, "POINT") });
                                         // This second pass removes the measure points, and it
                                         // runs after the distance search. The user's own points
                                         // are kept.
@@ -767,8 +767,8 @@ namespace selrenex
                                         // previous ring. Each pass therefore starts fresh from the
                                         // original curve, and the side is chosen by pick_Pos, the
                                         // start point the user picked.
-                                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(5005, "_offset"), new TypedValue(5001, offsetDist),
-                                                                                  new TypedValue(5006, er.ObjectId), new TypedValue(5009, pick_Pos), new TypedValue(5005, "")))
+                                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)LispDataType.Text, "_offset"), new TypedValue((int)LispDataType.Double, offsetDist),
+                                                                                  new TypedValue((int)LispDataType.ObjectId, er.ObjectId), new TypedValue((int)LispDataType.Point3d, pick_Pos), new TypedValue((int)LispDataType.Text, "")))
                                         {
                                             acedCmd(rb.ResbufObject);
                                         }                           
@@ -1590,7 +1590,7 @@ namespace selrenex
                 }
                 // This undoes the last command, which removes the most recent label text placed
                 // during the run.
-                using (ResultBuffer rb = new ResultBuffer(new TypedValue(5005, "U")))
+                using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)LispDataType.Text, "U")))
                 {
                     acedCmd(rb.ResbufObject);
                 }

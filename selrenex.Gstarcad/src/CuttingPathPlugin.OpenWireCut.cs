@@ -81,20 +81,20 @@ namespace selrenex{
                     {
                         // Echoes the picked origin in the WCS. Every X/Y written to the NC file
                         // later is this origin subtracted from drawing coordinates.
-                        editor.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", (object)originResult.Value.X, (object)originResult.Value.Y, (object)originResult.Value.Z);
+                        editor.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", originResult.Value.X, originResult.Value.Y, originResult.Value.Z);
                         using (ResultBuffer resultBuffer = new ResultBuffer())
                         {
                             // Builds a command sequence for acedCmd. It turns object snap off and
                             // then places a text "O" at the origin, so the operator sees where
                             // program zero is. The numeric type codes tag each value as a string,
                             // point or number for the host command parser.
-                            resultBuffer.Add(new TypedValue(5005, (object)"osnap"));
-                            resultBuffer.Add(new TypedValue(5005, (object)"none"));
-                            resultBuffer.Add(new TypedValue(5005, (object)"text"));
-                            resultBuffer.Add(new TypedValue(5002, (object)new Point2d(originResult.Value.X, originResult.Value.Y)));
-                            resultBuffer.Add(new TypedValue(5001, (object)5));
-                            resultBuffer.Add(new TypedValue(5001, (object)0));
-                            resultBuffer.Add(new TypedValue(5005, (object)"O"));
+                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "osnap"));
+                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "none"));
+                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "text"));
+                            resultBuffer.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(originResult.Value.X, originResult.Value.Y)));
+                            resultBuffer.Add(new TypedValue((int)LispDataType.Double, 5));
+                            resultBuffer.Add(new TypedValue((int)LispDataType.Double, 0));
+                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "O"));
 
                             // acedCmd runs synchronously on the host's command line, so the label
                             // exists before the next prompt appears.
@@ -107,7 +107,7 @@ namespace selrenex{
                     }
                     else
                     {
-                        editor.WriteMessage("\nステータス {0}", (object)originResult.Status);
+                        editor.WriteMessage("\nステータス {0}", originResult.Status);
                         return;
                     }
 
@@ -118,7 +118,7 @@ namespace selrenex{
                 // The file is picked with an "open" dialog but later opened for writing with a
                 // StreamWriter, which truncates or creates it.
                 PromptFileNameResult ncFileResult = editor.GetFileNameForOpen("NCデータ作成ファイルを記入");
-                editor.WriteMessage("\nﾌｧｲﾙ名： {0}", (object)ncFileResult.StringResult);
+                editor.WriteMessage("\nﾌｧｲﾙ名： {0}", ncFileResult.StringResult);
                 // Hands the chosen path to Form6 so the dialog can show which existing file is
                 // about to be overwritten.
                 form6.testData111 = ncFileResult.StringResult;
@@ -136,7 +136,7 @@ namespace selrenex{
                     // into compensation and polyline selection.
                     if (ncFileResult.Status == PromptStatus.OK)
                     {
-                        editor.WriteMessage("\n結果は {0} です", (object)ncFileResult.StringResult);
+                        editor.WriteMessage("\n結果は {0} です", ncFileResult.StringResult);
                         // Tool radius compensation is entered as a number and truncated to int.
                         // Only 0, 1 and 2 produce G40/G41/G42 prefixes later. Any other value
                         // ends the command.
@@ -144,12 +144,12 @@ namespace selrenex{
                         PromptDoubleResult compensationResult = editor.GetDouble(compensationOptions);
                         if (compensationResult.Status == PromptStatus.OK)
                         {
-                            editor.WriteMessage("\n工具径補正は{0}", (object)compensationResult.Value);
+                            editor.WriteMessage("\n工具径補正は{0}", compensationResult.Value);
                             compensation = (int)compensationResult.Value;
                         }
                         else
                         {
-                            editor.WriteMessage("\nステータス {0}", (object)compensationResult.Status);
+                            editor.WriteMessage("\nステータス {0}", compensationResult.Status);
                             return;
                         }
                         if (compensation < 0 || compensation > 2)
@@ -164,11 +164,11 @@ namespace selrenex{
                         PromptEntityResult entityResult = editor.GetEntity(entityOptions);
                         if (entityResult.Status != PromptStatus.OK)
                         {
-                            editor.WriteMessage("\nステータス {0}", (object)entityResult.Status);
+                            editor.WriteMessage("\nステータス {0}", entityResult.Status);
                             return;
                         }
 
-                        editor.WriteMessage("\n図形は: {0}", (object)entityResult.ObjectId.ObjectClass.DxfName);
+                        editor.WriteMessage("\n図形は: {0}", entityResult.ObjectId.ObjectClass.DxfName);
 
                         // Only LWPOLYLINE entities are processed. A miss on the first pick aborts
                         // before the output file is created.
@@ -470,13 +470,13 @@ namespace selrenex{
                                         leadState = 0;
                                         using (ResultBuffer resultBuffer = new ResultBuffer())
                                         {
-                                            resultBuffer.Add(new TypedValue(5005, (object)"_view"));
-                                            resultBuffer.Add(new TypedValue(5005, (object)"_top"));
-                                            resultBuffer.Add(new TypedValue(5005, (object)"text"));
-                                            resultBuffer.Add(new TypedValue(5009, (object)new Point3d(firstX, firstY, polylineZ)));
-                                            resultBuffer.Add(new TypedValue(5001, (object)5));
-                                            resultBuffer.Add(new TypedValue(5001, (object)0));
-                                            resultBuffer.Add(new TypedValue(5005, (object)"A"));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "_view"));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "_top"));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(firstX, firstY, polylineZ)));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Double, 5));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "A"));
 
                                             acedCmd(resultBuffer.ResbufObject);
                                         }
@@ -495,19 +495,19 @@ namespace selrenex{
                                         if (directionResult.Status == PromptStatus.OK)
                                         {
                                             direction = (int)directionResult.Value;
-                                            editor.WriteMessage("\n加工方向は {0} です", (object)directionResult.Value);
+                                            editor.WriteMessage("\n加工方向は {0} です", directionResult.Value);
                                             using (ResultBuffer resultBuffer = new ResultBuffer())
                                             {
                                                 // Sends "U" to the command line to undo the previous
                                                 // command, so the "A" label is removed once the
                                                 // direction has been chosen.
-                                                resultBuffer.Add(new TypedValue(5005, (object)"U"));
+                                                resultBuffer.Add(new TypedValue((int)LispDataType.Text, "U"));
                                                 acedCmd(resultBuffer.ResbufObject);
                                             }
                                         }
                                         else
                                         {
-                                            editor.WriteMessage("\nステータス {0}", (object)directionResult.Status);
+                                            editor.WriteMessage("\nステータス {0}", directionResult.Status);
                                             break;
                                         }
                                         if (direction != 1 && direction != 2)
@@ -522,25 +522,25 @@ namespace selrenex{
                                         // start-condition file is inserted.
                                         if (startResult.Status == PromptStatus.OK)
                                         {
-                                            editor.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}", (object)startResult.Value.X, (object)startResult.Value.Y);
+                                            editor.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}", startResult.Value.X, startResult.Value.Y);
                                             startX = startResult.Value.X;
                                             startY = startResult.Value.Y;
                                         }
                                         else
                                         {
-                                            editor.WriteMessage("\nステータス {0}", (object)startResult.Status);
+                                            editor.WriteMessage("\nステータス {0}", startResult.Status);
                                             break;
                                         }
                                         using (ResultBuffer resultBuffer = new ResultBuffer())
                                         {
-                                            resultBuffer.Add(new TypedValue(5005, (object)"text"));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "text"));
                                             // Labels the start point "S" at the polyline's
                                             // elevation, so it sits in the same plane as the "A"
                                             // mark.
-                                            resultBuffer.Add(new TypedValue(5009, (object)new Point3d(startResult.Value.X, startResult.Value.Y, polylineZ)));
-                                            resultBuffer.Add(new TypedValue(5001, (object)5));
-                                            resultBuffer.Add(new TypedValue(5001, (object)0));
-                                            resultBuffer.Add(new TypedValue(5005, (object)"S"));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(startResult.Value.X, startResult.Value.Y, polylineZ)));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Double, 5));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Double, 0));
+                                            resultBuffer.Add(new TypedValue((int)LispDataType.Text, "S"));
 
                                             acedCmd(resultBuffer.ResbufObject);
                                         }
@@ -561,7 +561,7 @@ namespace selrenex{
                                         arcCount = 0;
 
                                         Polyline selectedPolyline = writeTransaction.GetObject(currentEntity.ObjectId, OpenMode.ForRead) as Polyline;
-                                        editor.WriteMessage("\n図形は: {0}", (object)selectedPolyline.ObjectId.ObjectClass.DxfName);
+                                        editor.WriteMessage("\n図形は: {0}", selectedPolyline.ObjectId.ObjectClass.DxfName);
                                         if (selectedPolyline.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
                                         {
                                             editor.WriteMessage("\nﾎﾟﾘﾗｲﾝ図形ではありません、中断します");
@@ -852,7 +852,7 @@ namespace selrenex{
                                         // Rapid to the chosen start point, relative to the picked
                                         // origin. Example: start (25.5, 10) with origin (5, 5)
                                         // gives G00X20.500Y5.000.
-                                        writer.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", (object)(startX - origin.X), (object)(startY - origin.Y));
+                                        writer.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", startX - origin.X, startY - origin.Y);
                                         editor.WriteMessage("\nﾜｲﾔｶｯﾄ先頭条件を選択");
                                         // Start-condition file, copied verbatim after the rapid
                                         // move. Cancelling just logs the status and the program
@@ -872,7 +872,7 @@ namespace selrenex{
                                             }
                                         }
                                         else
-                                            editor.WriteMessage("\nステータス {0}", (object)headFileResult.Status);
+                                            editor.WriteMessage("\nステータス {0}", headFileResult.Status);
                                         // leadMode is fixed at 2, so only the leadMode == 2 paths
                                         // below are reachable in the line-writing logic, and
                                         // leadState stays 0.
@@ -1029,7 +1029,7 @@ namespace selrenex{
                                                                 if ((toX != 0.0 || toY != 0.0) && leadMode == 1)
                                                                 {
                                                                     if (leadDone == 1)
-                                                                        writer.WriteLine("G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                        writer.WriteLine("G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                     else
                                                                     {
                                                                         // The first cutting move of a program carries the
@@ -1037,11 +1037,11 @@ namespace selrenex{
                                                                         // are plain G01, and leadDone tracks which case
                                                                         // applies.
                                                                         if (compensation == 0)
-                                                                            writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                            writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                         if (compensation == 1)
-                                                                            writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                            writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                         if (compensation == 2)
-                                                                            writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                            writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                         leadDone = 1;
                                                                     }
                                                                 }
@@ -1049,30 +1049,30 @@ namespace selrenex{
                                                             else if (toX == 0.0 && toY == 0.0)
                                                             {
                                                                 if (leadDone == 1)
-                                                                    writer.WriteLine("G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                    writer.WriteLine("G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                 else
                                                                 {
                                                                     if (compensation == 0)
-                                                                        writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                        writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                     if (compensation == 1)
-                                                                        writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                        writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                     if (compensation == 2)
-                                                                        writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                        writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                     leadDone = 1;
                                                                 }
                                                             }
                                                             else if (leadMode == 2)
                                                             {
                                                                 if (leadDone == 1)
-                                                                    writer.WriteLine("G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                    writer.WriteLine("G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                 else
                                                                 {
                                                                     if (compensation == 0)
-                                                                        writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                        writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                     if (compensation == 1)
-                                                                        writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                        writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                     if (compensation == 2)
-                                                                        writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                        writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                                     leadDone = 1;
                                                                 }
                                                             }
@@ -1083,30 +1083,30 @@ namespace selrenex{
                                                                 // as a modal X/Y move, so both ends of the last
                                                                 // segment appear.
                                                                 if (leadDone != 0)
-                                                                    writer.WriteLine("G01X{0:0.000}Y{1:0.000}", (object)(fromX - origin.X), (object)(fromY - origin.Y));
+                                                                    writer.WriteLine("G01X{0:0.000}Y{1:0.000}", fromX - origin.X, fromY - origin.Y);
                                                                 else
                                                                 {
                                                                     if (compensation == 0)
-                                                                        writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (object)(fromX - origin.X), (object)(fromY - origin.Y));
+                                                                        writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", fromX - origin.X, fromY - origin.Y);
                                                                     if (compensation == 1)
-                                                                        writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (object)(fromX - origin.X), (object)(fromY - origin.Y));
+                                                                        writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", fromX - origin.X, fromY - origin.Y);
                                                                     if (compensation == 2)
-                                                                        writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (object)(fromX - origin.X), (object)(fromY - origin.Y));
+                                                                        writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", fromX - origin.X, fromY - origin.Y);
                                                                     leadDone = 1;
                                                                 }
-                                                                writer.WriteLine("X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                writer.WriteLine("X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                             }
                                                         }
                                                         else if (leadDone == 1)
-                                                            writer.WriteLine("G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                            writer.WriteLine("G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                         else
                                                         {
                                                             if (compensation == 0)
-                                                                writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                writer.WriteLine("G40G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                             if (compensation == 1)
-                                                                writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                writer.WriteLine("G41G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                             if (compensation == 2)
-                                                                writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (object)(toX - origin.X), (object)(toY - origin.Y));
+                                                                writer.WriteLine("G42G01X{0:0.000}Y{1:0.000}", toX - origin.X, toY - origin.Y);
                                                             leadDone = 1;
                                                         }
                                                         lastX = toX;
@@ -1130,18 +1130,18 @@ namespace selrenex{
                                                             if (toX > forwardEnd.X - 0.1 && toX < forwardEnd.X + 0.1 && toY > forwardEnd.Y - 0.1 && toY < forwardEnd.Y + 0.1)
                                                                 writer.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", new object[4]
                                                                 {
-                                                                    (object) (toX - origin.X),
-                                                                    (object) (toY - origin.Y),
-                                                                    (object) (centerX - fromX),
-                                                                    (object) (centerY - fromY)
+                                                                    toX - origin.X,
+                                                                    toY - origin.Y,
+                                                                    centerX - fromX,
+                                                                    centerY - fromY
                                                                 });
                                                             else
                                                                 writer.WriteLine("G02X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", new object[4]
                                                                 {
-                                                                    (object) (toX - origin.X),
-                                                                    (object) (toY - origin.Y),
-                                                                    (object) (centerX - fromX),
-                                                                    (object) (centerY - fromY)
+                                                                    toX - origin.X,
+                                                                    toY - origin.Y,
+                                                                    centerX - fromX,
+                                                                    centerY - fromY
                                                                 });
                                                             lastX = toX;
                                                             lastY = toY;
@@ -1155,18 +1155,18 @@ namespace selrenex{
                                                             if (fromX > reverseEnd.X - 0.1 && fromX < reverseEnd.X + 0.1 && fromY > reverseEnd.Y - 0.1 && fromY < reverseEnd.Y + 0.1)
                                                                 writer.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", new object[4]
                                                                 {
-                                                                    (object) (toX - origin.X),
-                                                                    (object) (toY - origin.Y),
-                                                                    (object) (centerX - fromX),
-                                                                    (object) (centerY - fromY)
+                                                                    toX - origin.X,
+                                                                    toY - origin.Y,
+                                                                    centerX - fromX,
+                                                                    centerY - fromY
                                                                 });
                                                             else
                                                                 writer.WriteLine("G02X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", new object[4]
                                                                 {
-                                                                    (object) (toX - origin.X),
-                                                                    (object) (toY - origin.Y),
-                                                                    (object) (centerX - fromX),
-                                                                    (object) (centerY - fromY)
+                                                                    toX - origin.X,
+                                                                    toY - origin.Y,
+                                                                    centerX - fromX,
+                                                                    centerY - fromY
                                                                 });
                                                             lastX = toX;
                                                             lastY = toY;
@@ -1195,7 +1195,7 @@ namespace selrenex{
                                             }
                                         }
                                         else
-                                            editor.WriteMessage("\nステータス {0}", (object)tailFileResult.Status);
+                                            editor.WriteMessage("\nステータス {0}", tailFileResult.Status);
                                     }
                                     // Empties the working list so that the next polyline's records
                                     // do not follow this one's. allRecords is cleared at the start

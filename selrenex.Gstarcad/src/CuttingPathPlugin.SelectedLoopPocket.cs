@@ -679,14 +679,14 @@ namespace selrenex
                                     {
                                         rb.Add(new TypedValue((int)LispDataType.Text, "text"));
                                         rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xx1, yy1, kako)));
-                                        rb.Add(new TypedValue((int)LispDataType.Double, (int)5));
-                                        rb.Add(new TypedValue((int)LispDataType.Double, (int)0));
+                                        rb.Add(new TypedValue((int)LispDataType.Double, 5));
+                                        rb.Add(new TypedValue((int)LispDataType.Double, 0));
                                         rb.Add(new TypedValue((int)LispDataType.Text, "A"));
 
 
                                         rb.Add(new TypedValue((int)LispDataType.Text, "text"));
                                         rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xxf, yyf, kako)));
-                                        rb.Add(new TypedValue((int)LispDataType.Double, (int)5));
+                                        rb.Add(new TypedValue((int)LispDataType.Double, 5));
                                         rb.Add(new TypedValue((int)LispDataType.Double, (int)System.Convert.ToInt32(0)));
                                         rb.Add(new TypedValue((int)LispDataType.Text, "B"));
                                         acedCmd(rb.ResbufObject);
@@ -758,8 +758,8 @@ namespace selrenex
                                 {
                                     rb.Add(new TypedValue((int)LispDataType.Text, "text"));
                                     rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(ppr11.Value.X, ppr11.Value.Y, kako)));
-                                    rb.Add(new TypedValue((int)LispDataType.Double, (int)5));
-                                    rb.Add(new TypedValue((int)LispDataType.Double, (int)0));
+                                    rb.Add(new TypedValue((int)LispDataType.Double, 5));
+                                    rb.Add(new TypedValue((int)LispDataType.Double, 0));
                                     rb.Add(new TypedValue((int)LispDataType.Text, "S"));
                                     // _measure places points along the approach outline at the
                                     // offset interval. The nearest of these to the start point

@@ -370,7 +370,7 @@ namespace selrenex
                                     // taken from the matching record in the tool-condition file.
                                     foreach (string str5 in List6)
                                     {
-                                        d12 = (double)double.Parse(str5);
+                                        d12 = double.Parse(str5);
 
                                         i1 = 0;
 
@@ -465,7 +465,7 @@ namespace selrenex
                                                 // Only the record whose tool number equals the
                                                 // current List6 entry is written. Records for tools
                                                 // no step uses are skipped.
-                                                if ((double)double.Parse(s12) == d12)//List5の工具と同じとき
+                                                if (double.Parse(s12) == d12)//List5の工具と同じとき
                                                 {
                                                     // The line is built as G65, the second file line,
                                                     // the tool code, then record lines 2 and 3, with
@@ -501,7 +501,7 @@ namespace selrenex
                                         //工具盤に何番目のデータかを数える変数
                                         //工具番号、工具長、工具径
 
-                                        d12 = (double)double.Parse(str5);
+                                        d12 = double.Parse(str5);
 
                                         i1 = 0;
 
@@ -586,7 +586,7 @@ namespace selrenex
 
                                                 }
 
-                                                if ((double)double.Parse(s12) == d12)//List5の工具と同じとき
+                                                if (double.Parse(s12) == d12)//List5の工具と同じとき
                                                 {
 
                                                     // Record line 5 starts the tool-change section.
