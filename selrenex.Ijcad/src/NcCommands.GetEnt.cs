@@ -26,10 +26,10 @@ namespace selrenex
             // エディタの設定
             Editor editor = Application.DocumentManager.MdiActiveDocument.Editor;
 
-            public classGetEnt(string str1)
+            public classGetEnt(string message)
             {
                 // The leading newline puts the prompt on a fresh command-line row.
-                entityResult = editor.GetEntity("\n" + str1);
+                entityResult = editor.GetEntity("\n" + message);
                 if (entityResult.Status != PromptStatus.OK)
                 {
                     editor.WriteMessage("\n終了します");

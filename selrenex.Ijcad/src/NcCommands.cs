@@ -41,7 +41,7 @@ namespace selrenex
 		{
 			// The dialog is built before the trial check, so it is also created when the trial has
 			// expired, though it is never shown then.
-			Form7 testDialog = new Form7();
+			Form7 editorDialog = new Form7();
 			
 			Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 			Database db = doc.Database;
@@ -64,16 +64,16 @@ if(koshin == 1){
 				//テキスト表示
    				ed.WriteMessage("\n結果は {0} です", pr.StringResult);
    				//ダイアログに受け渡すデータ
-   				testDialog.testData1 = pr.StringResult;
+   				editorDialog.testData1 = pr.StringResult;
 
 				//別ダイアログ表示
-        		DialogResult result = Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(testDialog);
+        		DialogResult result = Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(editorDialog);
         		// The OK result is not acted on, so any other result is handled the same way.
         		if (result == DialogResult.OK)
         		{
         		}
         		//ダイアログ削除
-        		testDialog.Close();
+        		editorDialog.Close();
 			}
 			else
 			{
@@ -84,7 +84,7 @@ if(koshin == 1){
 } else {
 	MessageBox.Show("体験期限が過ぎました", "体験版");
 }
-			testDialog.Dispose();
+			editorDialog.Dispose();
 		}
 
 	    [Itjp.Ijcad.Runtime.CommandMethodAttribute("NC-VER")]
