@@ -16,9 +16,9 @@ namespace selrenex
             // エディタの設定
             Editor editor = Application.DocumentManager.MdiActiveDocument.Editor;
 
-            public classGetEnt(string str1)
+            public classGetEnt(string message)
             {
-                entityResult = editor.GetEntity("\n" + str1);
+                entityResult = editor.GetEntity("\n" + message);
                 if (entityResult.Status != PromptStatus.OK)
                 {
                     editor.WriteMessage("\n終了します");

@@ -34,7 +34,7 @@ public partial class CuttingPathPlugin : Form1
 		[CommandMethod("NC-EDIT")]
         public void EditNcFile()
         {
-            Form7 form1 = new Form7();
+            Form7 editorDialog = new Form7();
 
             Document document = Application.DocumentManager.MdiActiveDocument;
             Database database = document.Database;
@@ -72,12 +72,12 @@ public partial class CuttingPathPlugin : Form1
                 {
                     editor.WriteMessage("\n結果は {0} です", pr.StringResult);
                     // Form7 gets the chosen path before it is shown.
-                    form1.testData1 = pr.StringResult;
+                    editorDialog.testData1 = pr.StringResult;
                     
 					// ShowModalDialog blocks until the dialog closes, so Close runs only after the
 					// user is done.
-					Application.ShowModalDialog(form1);
-					form1.Close();
+					Application.ShowModalDialog(editorDialog);
+					editorDialog.Close();
                 }
                 else
                 {
@@ -89,7 +89,7 @@ public partial class CuttingPathPlugin : Form1
 			{
 				System.Windows.Forms.MessageBox.Show("体験期限が過ぎました", "体験版");
 			}
-			form1.Dispose();
+			editorDialog.Dispose();
 
 		}
 
