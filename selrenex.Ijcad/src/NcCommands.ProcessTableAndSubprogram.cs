@@ -34,7 +34,7 @@ namespace selrenex
 
         public static void InsertProcessTable()
         {
-            string sdata;
+            string holeSymbolText;
             Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Editor ed = doc.Editor;
 
@@ -61,9 +61,9 @@ namespace selrenex
                     PromptResult pr = ed.GetString("\n穴記号は:");
                     if (pr.Status == PromptStatus.OK)
                     {
-                        // Line 100 reads sdata[4], so the hole symbol entered here must give a
+                        // Line 100 reads holeSymbolText[4], so the hole symbol entered here must give a
                         // string of at least five characters.
-                        sdata = pr.ToString();
+                        holeSymbolText = pr.ToString();
                         ed.WriteMessage("\n結果は {0} です", pr.Status);
                     }
                     else
@@ -112,7 +112,7 @@ namespace selrenex
                                         // each stored line. NC-ANA5 strips the first character
                                         // when it saves a list, so a list saved there and inserted
                                         // here gets a leading character back.
-                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)LispDataType.Text, sdata[4] + get1));
+                                        rb.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)LispDataType.Text, holeSymbolText[4] + get1));
 
                                         acedCmd(rb.ResbufObject);
                                     }
@@ -165,7 +165,7 @@ namespace selrenex
 
             List<string> maker2 = new List<string>();
 
-            Form6 iii = new Form6();
+            Form6 overwriteDialog = new Form6();
 
             Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Editor ed = doc.Editor;
@@ -187,31 +187,31 @@ namespace selrenex
 
                     ///////////////////////////////////////////////////////////////////////////////
                     ////ファイルネームを指定
-                    PromptFileNameResult exten = ed.GetFileNameForOpen("登録加工工程名を");
-                    ed.WriteMessage("\nﾌｧｲﾙ名： {0}", exten.StringResult);
+                    PromptFileNameResult fileResult = ed.GetFileNameForOpen("登録加工工程名を");
+                    ed.WriteMessage("\nﾌｧｲﾙ名： {0}", fileResult.StringResult);
 
                     // Form6 receives the path so it can show which file is about to be replaced.
-                    iii.testData111 = exten.StringResult;//フォーム６に代入
+                    overwriteDialog.testData111 = fileResult.StringResult;//フォーム６に代入
 
 
 
                     ///フォーム６表示朝のメッセージ出す
-                    if (System.IO.File.Exists(exten.StringResult) == true)
+                    if (System.IO.File.Exists(fileResult.StringResult) == true)
                     {
-                        if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(iii) == DialogResult.Cancel)
+                        if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == DialogResult.Cancel)
                         {
-                            iii.Dispose();
+                            overwriteDialog.Dispose();
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                             return;
                         }
-                        iii.Dispose();
+                        overwriteDialog.Dispose();
                     }
 
 
 
 
 
-                    if (exten.Status == PromptStatus.OK)//orrよければつづける
+                    if (fileResult.Status == PromptStatus.OK)//orrよければつづける
                     {
                         //開始宣言
 
@@ -228,7 +228,7 @@ namespace selrenex
                             ed.WriteMessage("\nステータス {0}", pdata.Status);
                             return;
                         }
-                        using (StreamWriter s00 = new StreamWriter(exten.StringResult))
+                        using (StreamWriter sw = new StreamWriter(fileResult.StringResult))
                         {
 
                             if (pdata.Status == PromptStatus.OK)
@@ -266,11 +266,11 @@ namespace selrenex
                                     // length 0 or 1 gives an empty file line, and NC-ANA4 puts one
                                     // character back in front when it inserts the list.
                                     string ss = s.Length > 0 ? s.Substring(1) : s;
-                                    s00.WriteLine(ss);
+                                    sw.WriteLine(ss);
 
                                 }
                             }
-                            s00.Close();
+                            sw.Close();
 
                         }
                     }
@@ -312,21 +312,21 @@ namespace selrenex
             // Command that builds one NC file: a main program that calls each tool, one subprogram
             // per tool, and then coordinate subprograms O5001 and up, one for each hole symbol
             // letter used.
-            Form6 iii = new Form6();
+            Form6 overwriteDialog = new Form6();
             int i = 0, maker = 0;
             // Hole symbol letters in order. Position i-1 belongs to subprogram O5000+i, so 'A'
             // gives O5001, 'Z' gives O5026 and 'a' gives O5027. This matches the M98 table further
             // down.
             string code = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
-            string modade31 = "";
+            string macroCall = "";
             Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Editor ed = doc.Editor;
 
             List<string> list = new List<string>();
             List<string> list2 = new List<string>();
             List<string> maker2 = new List<string>();
-            List<string> makerZ = new List<string>();
-            List<string> makerR = new List<string>();
+            List<string> toolRecordLines = new List<string>();
+            List<string> toolNumbers = new List<string>();
 
             //体験版20240819
             DateTime dt = DateTime.Now;
@@ -473,60 +473,60 @@ namespace selrenex
                         string makerC = "";
 
                         ed.WriteMessage("\n工具条件ファイルを選択");
-                        PromptFileNameResult Prom0 = ed.GetFileNameForOpen("工具条件ファイルを選択");
+                        PromptFileNameResult toolFileResult = ed.GetFileNameForOpen("工具条件ファイルを選択");
 
                         // If the tool file prompt is cancelled, nothing is written, and only the
                         // closing messages print.
-                        if (Prom0.Status == PromptStatus.OK)
+                        if (toolFileResult.Status == PromptStatus.OK)
                         {
-                            ed.WriteMessage("\nステータス {0}", Prom0.Status);
+                            ed.WriteMessage("\nステータス {0}", toolFileResult.Status);
 
                             //READ用
 
                             ed.WriteMessage("\nＮＣデータファイルを");
-                            PromptFileNameResult P11F = ed.GetFileNameForOpen("ＮＣデータファイルを");
-                            ed.WriteMessage("\nﾌｧｲﾙ名： {0}", P11F.StringResult);
+                            PromptFileNameResult ncFileResult = ed.GetFileNameForOpen("ＮＣデータファイルを");
+                            ed.WriteMessage("\nﾌｧｲﾙ名： {0}", ncFileResult.StringResult);
 
-                            iii.testData111 = P11F.StringResult;//フォーム６に代入
+                            overwriteDialog.testData111 = ncFileResult.StringResult;//フォーム６に代入
                                                                 ///フォーム６表示朝のメッセージ出す
-                            if (System.IO.File.Exists(P11F.StringResult) == true)
+                            if (System.IO.File.Exists(ncFileResult.StringResult) == true)
                             {
                                 // Same overwrite confirmation as in NC-ANA5. Cancel leaves the
                                 // existing NC file untouched.
-                                if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(iii) == DialogResult.Cancel)
+                                if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == DialogResult.Cancel)
                                 {
-                                    iii.Dispose();
+                                    overwriteDialog.Dispose();
                                     ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                                     return;
                                 }
-                                iii.Dispose();
+                                overwriteDialog.Dispose();
                             }
 
-                            if (P11F.Status == PromptStatus.OK)
+                            if (ncFileResult.Status == PromptStatus.OK)
                             {
 
-                                ed.WriteMessage("\nステータス {0}", P11F.Status);
+                                ed.WriteMessage("\nステータス {0}", ncFileResult.Status);
                                 //一連なりのファイルを作ることにした　へ前半部分まずはＪＥＩコード　PROJECT２へ
                                 using (StreamWriter s
-                                      = new StreamWriter(P11F.StringResult))
+                                      = new StreamWriter(ncFileResult.StringResult))
                                 {
 
 
-                                    using (StreamReader ss002
-                                      = new StreamReader(Prom0.StringResult))
+                                    using (StreamReader sr
+                                      = new StreamReader(toolFileResult.StringResult))
                                     {
                                         string get1;
 
                                         // Layout of the tool file: line 0 is copied to the output
                                         // as is, line 1 is kept as the macro call part, and every
                                         // line from 2 on is tool data read in groups of nine.
-                                        for (ii4 = 0; (get1 = ss002.ReadLine()) != null;)
+                                        for (ii4 = 0; (get1 = sr.ReadLine()) != null;)
                                         {
 
                                             ////ラインマック
                                             if (ii4 == 2 && (get1.Length == 0 || get1[0] != 'T'))
                                             {
-                                                ss002.Close();
+                                                sr.Close();
                                                 s.Close();
                                                 ed.WriteMessage("\n工具条件ファイルではありません、ﾌﾟﾛｸﾞﾗﾑ中断します");
 
@@ -539,20 +539,20 @@ namespace selrenex
                                             else if (ii4 == 1)
                                             {
                                                 //G65  P9118みたいな感じ
-                                                modade31 = get1;
+                                                macroCall = get1;
                                             }
                                             else
                                             {
-                                                makerZ.Add(get1); //それ以外の場合データレベルアップ
+                                                toolRecordLines.Add(get1); //それ以外の場合データレベルアップ
                                             }
                                             ii4 = ii4 + 1;
                                         }
-                                        ss002.Close();
+                                        sr.Close();
                                     }
                                     ////////////////////////////////////////////e単体加工工程ＰＲＯＧＲＡＭ
 
 
-                                    //工具番号の組み合わせを登録 次はmakerRを使う
+                                    //工具番号の組み合わせを登録 次はtoolNumbersを使う
                                     for (i = 1; i <= 60; i++)
                                     {
                                         maker = 0;
@@ -582,10 +582,10 @@ namespace selrenex
 
 
                                             // maker is reset for each i, so a tool number used by
-                                            // many steps is still added to makerR only once.
+                                            // many steps is still added to toolNumbers only once.
                                             if (i == ss0 && maker == 0)
                                             {
-                                                makerR.Add(maker06);
+                                                toolNumbers.Add(maker06);
                                                 maker = maker + 1;
 
                                             }
@@ -595,18 +595,18 @@ namespace selrenex
 
 
 
-                                    // Main program: for each tool in makerR, the nine-line group
+                                    // Main program: for each tool in toolNumbers, the nine-line group
                                     // whose tool number matches produces one G65 line. Only the
                                     // group's lines 1 to 4 are used, and lines 3 and 4 are joined
                                     // without a space.
-                                    foreach (string s1 in makerR)
+                                    foreach (string s1 in toolNumbers)
                                     {
                                         ss0 = double.Parse(s1);
 
 
 
                                         i = 0;
-                                        foreach (string ss2 in makerZ)
+                                        foreach (string ss2 in toolRecordLines)
                                         {
                                             i = i + 1;
                                             if (i == 1)
@@ -651,7 +651,7 @@ namespace selrenex
                                                 if (double.Parse(makerS) == ss0)
                                                 {
 
-                                                    s.WriteLine("G65 " + modade31 + " " + maker01 + " " + maker02 + " " + maker03 + maker04);
+                                                    s.WriteLine("G65 " + macroCall + " " + maker01 + " " + maker02 + " " + maker03 + maker04);
                                                 }
 
 
@@ -677,11 +677,11 @@ namespace selrenex
                                     ////////////////////もう一度----
 
 
-                                    foreach (string s1 in makerR)
+                                    foreach (string s1 in toolNumbers)
                                     {
                                         ss0 = double.Parse(s1);
                                         i = 0;
-                                        foreach (string ss2 in makerZ)
+                                        foreach (string ss2 in toolRecordLines)
                                         {
                                             i = i + 1;
                                             if (i == 1)
@@ -730,7 +730,7 @@ namespace selrenex
                                                     s.WriteLine(maker05);
 
                                                     //M98Phosejyo追記../--
-                                                    string maker_memo = "";
+                                                    string previousCondition = "";
                                                     makerC = "";
                                                     //２文字っていう悲しい
                                                     if (maker01.Length < 3)
@@ -742,34 +742,34 @@ namespace selrenex
                                                         maker01 = maker01 + "/";
                                                     }
 
-                                                    foreach (string ss0034 in list2)
+                                                    foreach (string stepText in list2)
                                                     {
                                                         // Matching rows are taken in list2 order. The match
                                                         // must be at an index above 0, which the leading
                                                         // hole symbol always ensures.
-                                                        if (ss0034.IndexOf(maker01) > 0 || ss0034.IndexOf(makerC) > 0)
+                                                        if (stepText.IndexOf(maker01) > 0 || stepText.IndexOf(makerC) > 0)
                                                         {
 
                                                             // The step text from 'Z' to the end is the variable
                                                             // part of the cycle line.
-                                                            string makerS0035 = ss0034.Substring(ss0034.IndexOf("Z"));
+                                                            string stepCondition = stepText.Substring(stepText.IndexOf("Z"));
 
                                                             // A cycle line is written only when the Z part
                                                             // differs from the previous matching row.
                                                             // Consecutive rows with the same Z text share one
                                                             // cycle line but still get their own M98 call.
-                                                            if (makerS0035 != maker_memo)//文字列
+                                                            if (stepCondition != previousCondition)//文字列
                                                             {
-                                                                s.WriteLine(maker06 + " " + makerS0035 + " " + maker07 + " " + maker08 + " " + maker09);
+                                                                s.WriteLine(maker06 + " " + stepCondition + " " + maker07 + " " + maker08 + " " + maker09);
                                                             }
-                                                            maker_memo = makerS0035;
+                                                            previousCondition = stepCondition;
 
                                                             // The hole symbol is the first non-space character
                                                             // within the first four characters of the row.
-                                                            string js = ss0034.Substring(0, 1);
-                                                            if (js == " ") { js = ss0034.Substring(1, 1); }
-                                                            if (js == " ") { js = ss0034.Substring(2, 1); }
-                                                            if (js == " ") { js = ss0034.Substring(3, 1); }
+                                                            string js = stepText.Substring(0, 1);
+                                                            if (js == " ") { js = stepText.Substring(1, 1); }
+                                                            if (js == " ") { js = stepText.Substring(2, 1); }
+                                                            if (js == " ") { js = stepText.Substring(3, 1); }
 
                                                             // Each letter calls its coordinate subprogram, as in
                                                             // the table at line 276. ii4 records the highest

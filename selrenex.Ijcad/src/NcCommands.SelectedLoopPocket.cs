@@ -16,14 +16,14 @@ public partial class NcCommands : Form1
     public void GenerateSelectedLoopPocket()
     {
         Form5 frm = new Form5();
-        Form6 frm6 = new Form6();
-        double st2 = 0;
+        Form6 overwriteDialog = new Form6();
+        double nearestDistance = 0;
         double aa = 0;
         double bb = 0;
         double cc = 0;
         double dd = 0;
-        double kk;
-        double qq = 0;
+        double offsetDistance;
+        double passDepth = 0;
         double tt = 0;
         double uu = 0;
         double vv = 0;
@@ -55,7 +55,7 @@ public partial class NcCommands : Form1
         PromptEntityResult per;
         PromptEntityResult per2;
 
-        string LISP_FILE;
+        string settingsFileName;
         Polyline acPoly2;
         Polyline acPoly3;
         // Flat list of the records for the contour being written, nine strings per segment. The
@@ -161,13 +161,13 @@ public partial class NcCommands : Form1
                 // name with ".txt" appended.
                 pfr = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
                 ed.WriteMessage("\nﾌｧｲﾙ名： {0}", pfr.StringResult);
-                frm6.testData111 = pfr.StringResult;
+                overwriteDialog.testData111 = pfr.StringResult;
                 // If the file already exists, the overwrite dialog must be accepted. Cancel ends
                 // the command before anything is written.
                 if (System.IO.File.Exists(pfr.StringResult) == true)
                 {
                     //上書きウィンドへ飛びます。
-                    if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(frm6) == System.Windows.Forms.DialogResult.Cancel)
+                    if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                     {
                         ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                         return;
@@ -176,7 +176,7 @@ public partial class NcCommands : Form1
                 if (pfr.Status == PromptStatus.OK)
                 {
                     ed.WriteMessage("\n結果は {0} です", pfr.StringResult);
-                    LISP_FILE = pfr.StringResult + ".txt";
+                    settingsFileName = pfr.StringResult + ".txt";
 
                     PromptIntegerOptions pio = new PromptIntegerOptions("\n工具送り速度は:");
 
@@ -331,43 +331,43 @@ public partial class NcCommands : Form1
                         // These parse the strings the form returned, with the current culture. The
                         // form values were formatted with the same culture, so the round trip
                         // matches unless the user typed text in the dialog that cannot be parsed.
-                        double tn = Double.Parse(frm.testData1);
-                        double st = Double.Parse(frm.testData2);
-                        double AA = Double.Parse(frm.testData3);
-                        double BB = Double.Parse(frm.testData4);
-                        double CC = Double.Parse(frm.testData5);
-                        double DD = Double.Parse(frm.testData6);
-                        double FF = Double.Parse(frm.testData9);
+                        double feedRate = Double.Parse(frm.testData1);
+                        double spindleSpeed = Double.Parse(frm.testData2);
+                        double rapidHeight = Double.Parse(frm.testData3);
+                        double startHeight = Double.Parse(frm.testData4);
+                        double endHeight = Double.Parse(frm.testData5);
+                        double depthStep = Double.Parse(frm.testData6);
+                        double offsetSpacing = Double.Parse(frm.testData9);
                         double EE = Double.Parse(frm.testData7);
                         double GG = Double.Parse(frm.testData8);
-                        // HH reads the same field as AA, the rapid height.
+                        // HH reads the same field as rapidHeight, the rapid height.
                         double HH = Double.Parse(frm.testData3);
                         int DDD = int.Parse(frm.testData10);
-                        if (DD >= 0)
+                        if (depthStep >= 0)
                         {
                             ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
                             return;
                         }
-                        if (FF <= 0)
+                        if (offsetSpacing <= 0)
                         {
                             ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
                             return;
                         }
                         // Parameter summary file, written and closed before any G-code is
                         // produced.
-                        StreamWriter LISP = new StreamWriter(LISP_FILE);
+                        StreamWriter LISP = new StreamWriter(settingsFileName);
                         LISP.WriteLine("NCﾃﾞｰﾀ名=" + pfr.StringResult);
                         LISP.WriteLine("");
-                        LISP.WriteLine("工具送り速度=" + tn.ToString());
-                        LISP.WriteLine("工具回転数=" + st.ToString());
-                        LISP.WriteLine("早送り高さ=" + AA.ToString());
-                        LISP.WriteLine("加工開始高さ=" + BB.ToString());
-                        LISP.WriteLine("加工終了高さ=" + CC.ToString());
-                        LISP.WriteLine("加工ｽﾃｯﾌﾟ=" + DD.ToString());
+                        LISP.WriteLine("工具送り速度=" + feedRate.ToString());
+                        LISP.WriteLine("工具回転数=" + spindleSpeed.ToString());
+                        LISP.WriteLine("早送り高さ=" + rapidHeight.ToString());
+                        LISP.WriteLine("加工開始高さ=" + startHeight.ToString());
+                        LISP.WriteLine("加工終了高さ=" + endHeight.ToString());
+                        LISP.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
                         LISP.WriteLine("");
                         LISP.WriteLine("座標系設定 X=" + (ppo.Value.X - dumyx).ToString("0.000"));
                         LISP.WriteLine("座標系設定 Y=" + (ppo.Value.Y - dumyy).ToString("0.000"));
-                        LISP.WriteLine("ｵﾌｾｯﾄ間隔=" + FF.ToString("0.000"));
+                        LISP.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetSpacing.ToString("0.000"));
                         LISP.WriteLine("");
                         if (DDD == 0)
                         {
@@ -775,7 +775,7 @@ public partial class NcCommands : Form1
                                         //X点ﾁｪｯｸ
                                         rb.Add(new TypedValue((int)LispDataType.Text, ("text")));
                                         // The start point gets an "S" label. _measure then places
-                                        // POINT entities along the loop every FF units.
+                                        // POINT entities along the loop every offsetSpacing units.
                                         rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(ppoStart.Value.X, ppoStart.Value.Y, zz)));
                                         //上の5は文字ｻｲｽﾞ、下の０は文字の角度
                                         rb.Add(new TypedValue((int)LispDataType.Double, 5));
@@ -784,7 +784,7 @@ public partial class NcCommands : Form1
 
                                         rb.Add(new TypedValue((int)LispDataType.Text, ("_measure")));
                                         rb.Add(new TypedValue((int)LispDataType.ObjectId, per2.ObjectId));
-                                        rb.Add(new TypedValue((int)LispDataType.Double, FF));
+                                        rb.Add(new TypedValue((int)LispDataType.Double, offsetSpacing));
                                         // Send the values to the editor.
                                         acedCmd(rb.ResbufObject);
                                     }
@@ -802,9 +802,9 @@ public partial class NcCommands : Form1
                                         using (Transaction trr = doc.TransactionManager.StartTransaction())
                                         {
                                             // 10000 is the starting minimum. A loop whose points
-                                            // are all farther than that leaves st2 at 10000 and
+                                            // are all farther than that leaves nearestDistance at 10000 and
                                             // ptArc unchanged.
-                                            st2 = 10000;
+                                            nearestDistance = 10000;
                                             foreach (ObjectId id in idc)
                                             {
                                                 using (Entity ent = trr.GetObject(id, OpenMode.ForWrite) as Entity)
@@ -819,9 +819,9 @@ public partial class NcCommands : Form1
                                                         dist = new Point3d(ppoStart.Value.X, ppoStart.Value.Y, 0).DistanceTo(new Point3d(grip.X, grip.Y, 0));
                                                         // "<=" means the last of several equally near points
                                                         // wins.
-                                                        if (dist <= st2)
+                                                        if (dist <= nearestDistance)
                                                         {
-                                                            st2 = dist;
+                                                            nearestDistance = dist;
                                                             ptArc = new Point2d(grip.X, grip.Y);
                                                         }
                                                     }
@@ -878,18 +878,18 @@ public partial class NcCommands : Form1
                                     if (pddr.Value == 1)
                                     {
                                         // The first offset is 0.01 inside the distance to the
-                                        // nearest measured point. The next steps continue from st2
-                                        // itself in FF decrements. For example, with st2 = 10 and
-                                        // FF = 3 the offsets are 9.99, 7, 4 and 1. FF was checked
+                                        // nearest measured point. The next steps continue from nearestDistance
+                                        // itself in offsetSpacing decrements. For example, with nearestDistance = 10 and
+                                        // offsetSpacing = 3 the offsets are 9.99, 7, 4 and 1. offsetSpacing was checked
                                         // to be positive above, so this loop ends.
-                                        kk = st2 - 0.01;
-                                        while (kk > 0)
+                                        offsetDistance = nearestDistance - 0.01;
+                                        while (offsetDistance > 0)
                                         {
                                             using (ResultBuffer rb = new ResultBuffer())
                                             {
                                                 //図面制御のﾃﾞｰﾀ
                                                 rb.Add(new TypedValue((int)LispDataType.Text, ("_offset")));
-                                                rb.Add(new TypedValue((int)LispDataType.Double, kk));
+                                                rb.Add(new TypedValue((int)LispDataType.Double, offsetDistance));
                                                 rb.Add(new TypedValue((int)LispDataType.ObjectId, per2.ObjectId));
                                                 // The start point is the side point for each offset,
                                                 // so every copy goes toward it.
@@ -899,13 +899,13 @@ public partial class NcCommands : Form1
                                                 acedCmd(rb.ResbufObject);
                                             }
                                             // This exact double comparison holds only on the first
-                                            // pass, because kk still holds the value assigned just
+                                            // pass, because offsetDistance still holds the value assigned just
                                             // above.
-                                            if (kk == st2 - 0.01)
+                                            if (offsetDistance == nearestDistance - 0.01)
                                             {
-                                                kk += 0.01;
+                                                offsetDistance += 0.01;
                                             }
-                                            kk -= FF;
+                                            offsetDistance -= offsetSpacing;
                                         }
                                     }
                                     tr.Commit();
@@ -1216,12 +1216,12 @@ public partial class NcCommands : Form1
                                         // G92 sets the current position to the coordinate-system
                                         // offset at the rapid height, and the next G00 moves
                                         // there.
-                                        lisp_writer.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, AA);
-                                        lisp_writer.WriteLine("S{0:0}", st);
+                                        lisp_writer.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, rapidHeight);
+                                        lisp_writer.WriteLine("S{0:0}", spindleSpeed);
                                         lisp_writer.WriteLine("M03");
                                         lisp_writer.WriteLine("M08");
-                                        lisp_writer.WriteLine("F{0:0}", tn);
-                                        lisp_writer.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, AA);
+                                        lisp_writer.WriteLine("F{0:0}", feedRate);
+                                        lisp_writer.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, rapidHeight);
                                         headerWritten = 1;
                                     }
                                     int XH = 1;
@@ -1231,13 +1231,13 @@ public partial class NcCommands : Form1
                                     int RM = 0;
                                     int MP = 0;
                                     // Depth passes start at the machining start height and step by
-                                    // DD. For example, with start 0, end −5 and step −2 the passes
+                                    // depthStep. For example, with start 0, end −5 and step −2 the passes
                                     // are at 0, −2, −4 and −5, and the next value, −7, ends the
                                     // loop.
-                                    qq = BB;
+                                    passDepth = startHeight;
                                     lastPass = 0;
 
-                                    while (qq >= CC)
+                                    while (passDepth >= endHeight)
                                     {
                                         if (XH == 2)
                                         {
@@ -1366,7 +1366,7 @@ public partial class NcCommands : Form1
                                                 bool isLastLine = arcAngle == 0.001 && arcRadius == 0.001 && arcEnd == 0.001;
                                                 // Only the first record of a pass: move to its
                                                 // start, go down to start height + 5, then feed to
-                                                // the pass depth qq. The Z+5 line is the same for
+                                                // the pass depth. The Z+5 line is the same for
                                                 // every compensation value.
                                                 if (RM == 0)
                                                 {
@@ -1378,17 +1378,17 @@ public partial class NcCommands : Form1
                                                         {
                                                             // Approach height is 5 above the machining start
                                                             // height, for every pass.
-                                                            lisp_writer.WriteLine("Z{0:0.000}", BB + 5);
+                                                            lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
                                                         }
                                                         if (DDD == 1)
                                                         {
-                                                            lisp_writer.WriteLine("Z{0:0.000}", BB + 5);
+                                                            lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
                                                         }
                                                         if (DDD == 2)
                                                         {
-                                                            lisp_writer.WriteLine("Z{0:0.000}", BB + 5);
+                                                            lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
                                                         }
-                                                        lisp_writer.WriteLine("G01Z{0:0.000}", qq);
+                                                        lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
                                                     }
                                                     else
                                                     {
@@ -1400,19 +1400,19 @@ public partial class NcCommands : Form1
                                                             }
                                                             if (DDD == 0)
                                                             {
-                                                                lisp_writer.WriteLine("Z{0:0.000}", BB + 5);
+                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
                                                             if (DDD == 1)
                                                             {
-                                                                lisp_writer.WriteLine("Z{0:0.000}", BB + 5);
+                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
                                                             if (DDD == 2)
                                                             {
-                                                                lisp_writer.WriteLine("Z{0:0.000}", BB + 5);
+                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
                                                             if (!isLastLine)
                                                             {
-                                                                lisp_writer.WriteLine("G01Z{0:0.000}", qq);
+                                                                lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
                                                             }
                                                         }
                                                         else
@@ -1424,9 +1424,9 @@ public partial class NcCommands : Form1
                                                             else
                                                             {
                                                                 lisp_writer.WriteLine("X{0:0.000}Y{1:0.000}", endX - dumyx, endY - dumyy);
-                                                                lisp_writer.WriteLine("Z{0:0.000}", BB + 5);
+                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
-                                                            lisp_writer.WriteLine("G01Z{0:0.000}", qq);
+                                                            lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
                                                         }
                                                     }
                                                     zr = 1;
@@ -1478,7 +1478,7 @@ public partial class NcCommands : Form1
                                                                 WriteLinearMove(lisp_writer, endX - dumyx, endY - dumyy, DDD, ref MP);
                                                                 // In B→A order an end point at exactly (0,0) also
                                                                 // gets a feed back to the pass depth.
-                                                                lisp_writer.WriteLine("G01Z{0:0.000}", qq);
+                                                                lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
                                                             }
                                                             else
                                                             {
@@ -1528,21 +1528,21 @@ public partial class NcCommands : Form1
                                                 }
                                             }
                                         }
-                                        qq += DD;
+                                        passDepth += depthStep;
                                         // The first step that goes below the end height is clamped
-                                        // to it once, unless the last pass was already at CC, so the
-                                        // bottom pass is cut exactly once at CC. The next step then
+                                        // to it once, unless the last pass was already at endHeight, so the
+                                        // bottom pass is cut exactly once at endHeight. The next step then
                                         // ends the loop.
-                                        if (CC > qq && lastPass == 0 && qq - DD > CC)
+                                        if (endHeight > passDepth && lastPass == 0 && passDepth - depthStep > endHeight)
                                         {
-                                            qq = CC;
+                                            passDepth = endHeight;
                                             lastPass = 1;
                                         }
                                         // Compensation is cancelled and the tool retracted to the
                                         // rapid height after every pass. This is why MP is reset
                                         // at the start of each pass.
                                         lisp_writer.WriteLine("G40");
-                                        lisp_writer.WriteLine("G00Z{0, 0:F3}", AA);
+                                        lisp_writer.WriteLine("G00Z{0, 0:F3}", rapidHeight);
                                     }
                                     // A LWPOLYLINE pick here starts another loop in the same file.
                                     // Any other pick, or Enter/Esc, ends the outer loop and the

@@ -25,16 +25,16 @@ namespace selrenex
       // Form5 collects every entered value as text for confirmation, and Form6 is shown only when
       // the chosen NC file already exists.
       Form5 f5 = new Form5();
-      Form6 f6 = new Form6();
+      Form6 overwriteDialog = new Form6();
 
       // These values persist across vertices, polylines and passes, so each block reads values
       // left by the one before it.
-      double sx1 = 0, sy1 = 0, ss = 0;
+      double startX = 0, startY = 0, nearestDistance = 0;
       double longx1 = 0, longy1 = 0, longx2 = 0, longy2 = 0, longx3 = 0, longy3 = 0;
       double ar1 = 0, ar2 = 0;
-      double tx = 0;
+      double distance = 0;
       double xx1 = 0, xx2 = 0;
-      double zz1 = 0, zz2;
+      double zz1 = 0, offsetDistance;
       double depth1 = 0;
       double toX = 0, toY = 0, fromX = 0, fromY = 0;
       double cenX = 0, cenY = 0, angleS = 0, radiusS = 0, endAngleS = 0;
@@ -50,9 +50,9 @@ namespace selrenex
       // below, so passState is reset to 0 at the start of every depth pass.
       int passState = 0;
       int vertexFlag = 0;
-      // uu4 is the machining direction: 1 reads records forward from the A point, 2 reads the
+      // direction is the machining direction: 1 reads records forward from the A point, 2 reads the
       // reversed list from the opposite end.
-      int uu4 = 0;
+      int direction = 0;
       // depthFlag makes the final depth clamp happen once, so the loop ends after the pass at the
       // exact end height.
       int depthFlag = 0;
@@ -144,12 +144,12 @@ namespace selrenex
             // file; both are overwritten when written.
             PromptFileNameResult promptFileNameResult = docCommandLineEditor.GetFileNameForOpen("NCデータ作成ファイルを記入");
           docCommandLineEditor.WriteMessage("\nﾌｧｲﾙ名： {0}", promptFileNameResult.StringResult);
-          f6.testData111 = promptFileNameResult.StringResult;
+          overwriteDialog.testData111 = promptFileNameResult.StringResult;
 
           // An existing file needs confirmation in Form6; Cancel stops before anything is written.
           if (System.IO.File.Exists(promptFileNameResult.StringResult) == true)
           {
-            if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(f6) == System.Windows.Forms.DialogResult.Cancel)
+            if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
             {
               docCommandLineEditor.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
               return;
@@ -327,28 +327,28 @@ namespace selrenex
         // typed on the command line.
         if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(f5) == System.Windows.Forms.DialogResult.OK)
       {
-        double xx11 = double.Parse(f5.testData1);
-        double xx22 = double.Parse(f5.testData2);
-        double xx33 = double.Parse(f5.testData3);
-        double xx44 = double.Parse(f5.testData4);
+        double feedRate = double.Parse(f5.testData1);
+        double spindleSpeed = double.Parse(f5.testData2);
+        double rapidHeight = double.Parse(f5.testData3);
+        double startHeight = double.Parse(f5.testData4);
 
-        double xx55 = double.Parse(f5.testData5);
-        double xx66 = double.Parse(f5.testData6);
-        double xx99 = double.Parse(f5.testData9);
+        double endHeight = double.Parse(f5.testData5);
+        double depthStep = double.Parse(f5.testData6);
+        double offsetSpacing = double.Parse(f5.testData9);
 
-        double xx77 = double.Parse(f5.testData7);
-        double xx88 = double.Parse(f5.testData8);
+        double coordX = double.Parse(f5.testData7);
+        double coordY = double.Parse(f5.testData8);
 
-        double hin1 = double.Parse(f5.testData3);
+        double rapidZ = double.Parse(f5.testData3);
         // ttxx picks the G40, G41 or G42 code; any other value writes no compensation line here
         // and no approach moves in the cut loop.
         int ttxx = int.Parse(f5.testData10);
-        if (xx66 >= 0)
+        if (depthStep >= 0)
         {
           docCommandLineEditor.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
           return;
         }
-        if (xx99 <= 0)
+        if (offsetSpacing <= 0)
         {
           docCommandLineEditor.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
           return;
@@ -359,18 +359,18 @@ namespace selrenex
 
         file1.WriteLine("NCﾃﾞｰﾀ名=" + promptFileNameResult.StringResult);
         file1.WriteLine("");
-        file1.WriteLine("工具送り速度=" + xx11.ToString());
-        file1.WriteLine("工具回転数=" + xx22.ToString());
-        file1.WriteLine("早送り高さ=" + xx33.ToString());
-        file1.WriteLine("加工開始高さ=" + xx44.ToString());
-        file1.WriteLine("加工終了高さ=" + xx55.ToString());
-        file1.WriteLine("加工ｽﾃｯﾌﾟ=" + xx66.ToString());
+        file1.WriteLine("工具送り速度=" + feedRate.ToString());
+        file1.WriteLine("工具回転数=" + spindleSpeed.ToString());
+        file1.WriteLine("早送り高さ=" + rapidHeight.ToString());
+        file1.WriteLine("加工開始高さ=" + startHeight.ToString());
+        file1.WriteLine("加工終了高さ=" + endHeight.ToString());
+        file1.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
 
         file1.WriteLine("");
-        file1.WriteLine("座標系設定 X=" + xx77.ToString("0.000"));
-        file1.WriteLine("座標系設定 Y=" + xx88.ToString("0.000"));
+        file1.WriteLine("座標系設定 X=" + coordX.ToString("0.000"));
+        file1.WriteLine("座標系設定 Y=" + coordY.ToString("0.000"));
 
-        file1.WriteLine("ｵﾌｾｯﾄ間隔=" + xx99.ToString("0.000"));
+        file1.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetSpacing.ToString("0.000"));
         file1.WriteLine("");
 
         if (ttxx == 0)
@@ -746,7 +746,7 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
            if (hinRes21.Status == PromptStatus.OK)
         {
-                    uu4 = (int)hinRes21.Value;
+                    direction = (int)hinRes21.Value;
                    docCommandLineEditor.WriteMessage("\n加工方向は {0} です", hinRes21.Value);
 
                     // Undoes the view change just made so the drawing is back as before the
@@ -779,8 +779,8 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
         {
           docCommandLineEditor.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}",
                                                     pPtRes3.Value.X, pPtRes3.Value.Y, pPtRes3.Value.Z);
-          sx1 = pPtRes3.Value.X;
-          sy1 = pPtRes3.Value.Y;
+          startX = pPtRes3.Value.X;
+          startY = pPtRes3.Value.Y;
         }
         else
         {
@@ -800,7 +800,7 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
               myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "_measure"));
               myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.ObjectId, rPPoly21.ObjectId));
 
-             myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, xx99));
+             myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, offsetSpacing));
 
               acedCmd(myZoomExtendsCommand.ResbufObject);
 
@@ -821,9 +821,9 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                             using (Transaction myOwnTransaction23 = myDocument.TransactionManager.StartTransaction())
                             {
-                                // ss starts large so the first measured distance always replaces
+                                // nearestDistance starts large so the first measured distance always replaces
                                 // it; it ends as the nearest point distance to the start pick.
-                                ss = 10000;
+                                nearestDistance = 10000;
                                 foreach (ObjectId _id in SelIdsCol23)
                                 {
 
@@ -836,13 +836,13 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                                         foreach (Point3d myPoint23 in myVertices)
                                         {
-                                            tx = (new Point3d(pPtRes3.Value.X, pPtRes3.Value.Y, 0)).DistanceTo(new Point3d(myPoint23.X, myPoint23.Y, 0));
+                                            distance = (new Point3d(pPtRes3.Value.X, pPtRes3.Value.Y, 0)).DistanceTo(new Point3d(myPoint23.X, myPoint23.Y, 0));
 
                                             // Ties keep the last equal distance, which gives the
                                             // same minimum.
-                                            if (tx <= ss)
+                                            if (distance <= nearestDistance)
                                             {
-                                                ss = tx;
+                                                nearestDistance = distance;
                                             }
                                         }
 
@@ -858,7 +858,7 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
                             }
 
             }
-            docCommandLineEditor.WriteMessage("\nxxx  {0}", ss);
+            docCommandLineEditor.WriteMessage("\nxxx  {0}", nearestDistance);
 
         PromptDoubleOptions hinOpts134 = new PromptDoubleOptions("\n加工ﾗｲﾝのｵﾌｾｯﾄは <Yes--1 or No--2 >:");
 
@@ -866,9 +866,9 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
            if (hinRes134.Status == PromptStatus.OK)
         {
-                    // uu4 is read again from the direction answer, so the Yes/No answer here does
+                    // direction is read again from the direction answer, so the Yes/No answer here does
                     // not change the direction.
-                    uu4 = (int)hinRes21.Value;
+                    direction = (int)hinRes21.Value;
                    docCommandLineEditor.WriteMessage("\nｵﾌｾｯﾄは {0} です", hinRes134.Value);
 
        }
@@ -879,21 +879,21 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
         }
 
         // With answer 1 the polyline is offset toward the start point repeatedly, e.g. spacing 2
-        // and ss 7 gives offsets at 2, 4 and 6.
+        // and nearestDistance 7 gives offsets at 2, 4 and 6.
         if (hinRes134.Value == 1)
                 {
-                    zz2 = xx99;
+                    offsetDistance = offsetSpacing;
 
-                   // The loop ends once the next offset distance reaches ss; the spacing was
+                   // The loop ends once the next offset distance reaches nearestDistance; the spacing was
                    // checked to be positive above.
-                   while (ss > zz2)
+                   while (nearestDistance > offsetDistance)
                     {
 
                          using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
             {
                 myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "_offset"));
 
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, zz2));
+              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, offsetDistance));
               myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.ObjectId, rPPoly21.ObjectId));
               myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Point3d, pPtRes3.Value));
 
@@ -903,7 +903,7 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
             }
 
-                        zz2 = zz2 + xx99;
+                        offsetDistance = offsetDistance + offsetSpacing;
                     }
 
                 }
@@ -954,7 +954,7 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
                                 using (Transaction myOwnTransactionObject = dataBaseOfMe.TransactionManager.StartTransaction())
                                 {
 
-          depth1 = xx44;
+          depth1 = startHeight;
 
                     // The header is written only for the first cutting polyline: absolute mode,
                     // coordinate setting, spindle on, coolant on and feed.
@@ -965,13 +965,13 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
               file2.WriteLine("G90");
               // G92 sets the current position to the coordinate setting relative to the origin at
               // the rapid height.
-              file2.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", xx77, xx88, hin1);
-              file2.WriteLine("S{0:0}", xx22);
+              file2.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", coordX, coordY, rapidZ);
+              file2.WriteLine("S{0:0}", spindleSpeed);
               file2.WriteLine("M03");
               file2.WriteLine("M08");
-              file2.WriteLine("F{0:0}", xx11);
+              file2.WriteLine("F{0:0}", feedRate);
 
-              file2.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", xx77, xx88, hin1);
+              file2.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", coordX, coordY, rapidZ);
               data4 = 1;
 
             }
@@ -1015,7 +1015,7 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                     // The lead-in record has the 9999.999 line marker; in direction 2 its fields
                     // are written in reverse so that reversing ba06 restores the same field order.
-                    if (uu4 == 1)
+                    if (direction == 1)
                     {
                         ba06.Add(string.Format("{0:0.000}", polyLine22.GetPoint3dAt(0).X));
                         ba06.Add(string.Format("{0:0.000}", polyLine22.GetPoint3dAt(0).Y));
@@ -1325,7 +1325,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
               // Reversing the whole list reverses both the segment order and the nine fields
               // inside each record, which is why direction 2 reads the fields in the opposite
               // order.
-              if (uu4 == 2)
+              if (direction == 2)
               {
 
                 ba06.Reverse();
@@ -1345,13 +1345,13 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
         // Passes start at the start height and move by the step, so the step must be negative for
         // the depth to reach the end height.
-        depth1 = xx44;
+        depth1 = startHeight;
 
         depthFlag = 0;
 
                     // Example: start 0, end -3, step -1.25 gives passes at 0, -1.25, -2.5 and the
                     // clamped -3, then -4.25 ends the loop.
-                    while (depth1 >= xx55)
+                    while (depth1 >= endHeight)
             {
 
                 if(loopMode ==2)
@@ -1380,7 +1380,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       // assigned in reverse to match the reversed list.
                       if (data1 == 0)
                       {
-                        if (uu4 == 1)
+                        if (direction == 1)
                         {
                           toX = double.Parse(_ttt5);
                         }
@@ -1392,7 +1392,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       }
                       else if (data1 == 1)
                       {
-                          if (uu4 == 1)
+                          if (direction == 1)
                           {
                           toY = double.Parse(_ttt5);
                           }
@@ -1404,7 +1404,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       }
                       else if (data1 == 2)
                       {
-                            if (uu4 == 1)
+                            if (direction == 1)
                             {
                             fromX = double.Parse(_ttt5);
                             }
@@ -1416,7 +1416,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       }
                       else if (data1 == 3)
                       {
-                                  if (uu4 == 1)
+                                  if (direction == 1)
                                   {
                                   fromY = double.Parse(_ttt5);
                                   }
@@ -1433,7 +1433,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       }
                       else if (data1 == 5)
                       {
-                                      if (uu4 == 1)
+                                      if (direction == 1)
                                       {
                                       cenY = double.Parse(_ttt5);
                                       }
@@ -1445,7 +1445,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       }
                       else if (data1 == 6)
                       {
-                                          if (uu4 == 1)
+                                          if (direction == 1)
                                           {
                                           angleS = double.Parse(_ttt5);
                                           }
@@ -1457,7 +1457,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       }
                       else if (data1 == 7)
                       {
-                                              if (uu4 == 1)
+                                              if (direction == 1)
                                               {
                                               radiusS = double.Parse(_ttt5);
                                               }
@@ -1469,7 +1469,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                       }
                       else if (data1 == 8)
                       {
-                                                      if (uu4 == 1)
+                                                      if (direction == 1)
                                                       {
                                                       endAngleS = double.Parse(_ttt5);
                                                       }
@@ -1487,15 +1487,15 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                 docCommandLineEditor.WriteMessage("\nNCデータ作成中です。お待ちください。");
 
-                if (uu4 == 1)
+                if (direction == 1)
                 {
                   // Moves to the start point, down to 5 above the start height, then feeds to the
                   // pass depth.
-                  file2.WriteLine("X{0:0.000}Y{1:0.000}", sx1 - ptFirst.X, sy1 - ptFirst.Y);
+                  file2.WriteLine("X{0:0.000}Y{1:0.000}", startX - ptFirst.X, startY - ptFirst.Y);
 
                   if (ttxx == 0)
                   {
-                    file2.WriteLine("Z{0:0.000}", xx44 + 5);
+                    file2.WriteLine("Z{0:0.000}", startHeight + 5);
                     file2.WriteLine("G01Z{0:0.000}", depth1);
 
                     // In direction 1 compensation is switched on with the first feed to the
@@ -1507,7 +1507,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
               if (ttxx == 1)
                   {
-                    file2.WriteLine("Z{0:0.000}", xx44 + 5);
+                    file2.WriteLine("Z{0:0.000}", startHeight + 5);
                     file2.WriteLine("G01Z{0:0.000}", depth1);
 
                     file2.WriteLine("G41G01X{0:0.000}Y{1:0.000}D1", fromX - ptFirst.X, fromY - ptFirst.Y);
@@ -1516,7 +1516,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
               if (ttxx == 2)
                   {
-                    file2.WriteLine("Z{0:0.000}", xx44 + 5);
+                    file2.WriteLine("Z{0:0.000}", startHeight + 5);
                     file2.WriteLine("G01Z{0:0.000}", depth1);
 
                     file2.WriteLine("G42G01X{0:0.000}Y{1:0.000}D1", fromX - ptFirst.X, fromY - ptFirst.Y);
@@ -1527,23 +1527,23 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                 else
                 {
 
-                file2.WriteLine("X{0:0.000}Y{1:0.000}", sx1 - ptFirst.X, sy1 - ptFirst.Y);
+                file2.WriteLine("X{0:0.000}Y{1:0.000}", startX - ptFirst.X, startY - ptFirst.Y);
 
                   if (ttxx == 0)
                   {
-                    file2.WriteLine("Z{0:0.000}", xx44 + 5);
+                    file2.WriteLine("Z{0:0.000}", startHeight + 5);
                     file2.WriteLine("G01Z{0:0.000}", depth1);
                   }
 
               if (ttxx == 1)
                   {
-                    file2.WriteLine("Z{0:0.000}", xx44 + 5);
+                    file2.WriteLine("Z{0:0.000}", startHeight + 5);
                     file2.WriteLine("G01Z{0:0.000}", depth1);
                   }
 
               if (ttxx == 2)
                   {
-                    file2.WriteLine("Z{0:0.000}", xx44 + 5);
+                    file2.WriteLine("Z{0:0.000}", startHeight + 5);
                     file2.WriteLine("G01Z{0:0.000}", depth1);
                   }
 
@@ -1565,7 +1565,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                                         // Direction 2 swaps from and to so every move is written
                                         // from the segment's start to its end in cutting order.
-                                        if (uu4 == 2)
+                                        if (direction == 2)
                                         {
                                             longx2 = fromX;
                                             longy2 = fromY;
@@ -1592,7 +1592,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
                                              // are written as plain G01.
                                              if (angleS == 0.001 && radiusS == 0.001 && endAngleS == 0.001)
                                              {
-                                                 if (uu4 == 1)
+                                                 if (direction == 1)
                                                  {
 
                                                      // A target of exactly 0,0 is skipped in direction 1
@@ -1747,7 +1747,7 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                                          Point2d pp1 = Polar2Points(new Point2d(cenX, cenY), angleS - endAngleS, radiusS);
 
-                                         if (uu4 == 1)
+                                         if (direction == 1)
                                          {
 
                                              // If the end point lies within 0.1 of kk1 the arc
@@ -1794,20 +1794,20 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                     }
 
-               depth1 = depth1 + xx66;
+               depth1 = depth1 + depthStep;
 
                // A step past the end height is clamped once to the end height, so the last pass
                // cuts exactly there, unless the last pass was already there.
-               if (xx55 > depth1 && depthFlag == 0 && depth1 - xx66 > xx55)
+               if (endHeight > depth1 && depthFlag == 0 && depth1 - depthStep > endHeight)
                {
-                   depth1 = xx55;
+                   depth1 = endHeight;
                    depthFlag = 1;
                }
 
               // Each pass ends by canceling compensation and rising to the rapid height before the
               // next depth.
               file2.WriteLine("G40");
-              file2.WriteLine("G00Z{0, 0:F3}", hin1);
+              file2.WriteLine("G00Z{0, 0:F3}", rapidZ);
 
         }
 
