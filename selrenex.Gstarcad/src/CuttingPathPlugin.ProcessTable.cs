@@ -24,7 +24,7 @@ namespace selrenex
         public static void InsertProcessTable()
         {
             int no = 0;
-            string l_num = "";
+            string holeSymbolText = "";
 
             // Get the current document
             Document acDoc = GrxCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
@@ -67,7 +67,7 @@ namespace selrenex
 
                     if (pStrRes.Status == GrxCAD.EditorInput.PromptStatus.OK)
                     {
-                        l_num = pStrRes.ToString();
+                        holeSymbolText = pStrRes.ToString();
                         ed.WriteMessage("\n結果は {0} です", pStrRes.Status);
 
                     }
@@ -116,7 +116,7 @@ namespace selrenex
                                 new TypedValue((int) LispDataType.Point2d, p2),
                                 new TypedValue((int) LispDataType.Double, 5),
                                 new TypedValue((int) LispDataType.Double, 0),
-                                new TypedValue((int) LispDataType.Text, l_num[4].ToString() + text)
+                                new TypedValue((int) LispDataType.Text, holeSymbolText[4].ToString() + text)
                             };
                                         using (ResultBuffer rb = new ResultBuffer(values))
                                         {

@@ -19,14 +19,14 @@ namespace selrenex
         {
 
             Form5 ff5 = new Form5();
-            Form6 ff6 = new Form6();
+            Form6 overwriteDialog = new Form6();
 
             double LXx1 = 0, LYy1 = 0, xxs = 0, yys = 0, llx = 0, lly = 0, LXx3 = 0, LYy3 = 0, lr = 0;
-            double kako = 0, kotei = 0, ord1 = 0;
+            double labelZ = 0, offsetDistance = 0, ord1 = 0;
             double kyori = 0, kyori1 = 0, xxf = 0, yyf = 0, xxf2 = 0, yyf2 = 0, xx1 = 0, yy1 = 0, xx2 = 0, yy2 = 0;
-            double kjjj = 0;
+            double passDepth = 0;
             int lld = 0;
-            int kkr = 0, kka = 0, llm = 0;
+            int headerWritten = 0, kka = 0, lastPass = 0;
             int xx82 = 0, xr1 = 0;
 
             Document doc = Application.DocumentManager.MdiActiveDocument;
@@ -152,13 +152,13 @@ namespace selrenex
 
             pfnr = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
             ed.WriteMessage("\nﾌｧｲﾙ名： {0}", pfnr.StringResult);
-            ff6.testData111 = pfnr.StringResult;
+            overwriteDialog.testData111 = pfnr.StringResult;
             // If the chosen file already exists, the user must confirm in the dialog. Cancel stops
             // the command before anything is written.
             if ((File.Exists(pfnr.StringResult)))
             {
 
-                if (Application.ShowModalDialog(ff6) == System.Windows.Forms.DialogResult.Cancel)
+                if (Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                 {
                     ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                     return;
@@ -170,7 +170,7 @@ namespace selrenex
             {
                 ed.WriteMessage("\n結果は {0} です", pfnr.StringResult);
 
-                string ssx1 = pfnr.StringResult + ".txt";
+                string settingsFileName = pfnr.StringResult + ".txt";
 
                 PromptIntegerOptions pio1 = new PromptIntegerOptions("\n工具送り速度は:");
                 PromptIntegerResult pir1 = ed.GetInteger(pio1);
@@ -314,16 +314,16 @@ namespace selrenex
                 {
 
 
-                    double ssss3, ssss4, ssss5, ssss6, ssss7, ssss777, ssss999;
+                    double feedRate, spindleSpeed, rapidHeight, startHeight, endHeight, depthStep, offsetSpacing;
                     int ssss10;
 
-                    ssss3 = double.Parse(ff5.testData1);
-                    ssss4 = double.Parse(ff5.testData2);
-                    ssss5 = double.Parse(ff5.testData3);
-                    ssss6 = double.Parse(ff5.testData4);
-                    ssss7 = double.Parse(ff5.testData5);
-                    ssss777 = double.Parse(ff5.testData6);
-                    ssss999 = double.Parse(ff5.testData9);
+                    feedRate = double.Parse(ff5.testData1);
+                    spindleSpeed = double.Parse(ff5.testData2);
+                    rapidHeight = double.Parse(ff5.testData3);
+                    startHeight = double.Parse(ff5.testData4);
+                    endHeight = double.Parse(ff5.testData5);
+                    depthStep = double.Parse(ff5.testData6);
+                    offsetSpacing = double.Parse(ff5.testData9);
                     double.Parse(ff5.testData7);
                     double.Parse(ff5.testData8);
                     double.Parse(ff5.testData3);
@@ -331,31 +331,31 @@ namespace selrenex
                     // is turned into text and read back with int.Parse. Only 0, 1 and 2 produce a
                     // compensation line.
                     ssss10 = int.Parse(ff5.testData10);
-                    if (ssss777 >= 0)
+                    if (depthStep >= 0)
                     {
                         ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
                         return;
                     }
-                    if (ssss999 <= 0)
+                    if (offsetSpacing <= 0)
                     {
                         ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
                         return;
                     }
 
-                    System.IO.StreamWriter sw1 = new System.IO.StreamWriter(ssx1);
+                    System.IO.StreamWriter sw1 = new System.IO.StreamWriter(settingsFileName);
 
                     sw1.WriteLine("NCﾃﾞｰﾀ名=" + pfnr.StringResult);
                     sw1.WriteLine("");
-                    sw1.WriteLine("工具送り速度=" + ssss3.ToString());
-                    sw1.WriteLine("工具回転数=" + ssss4.ToString());
-                    sw1.WriteLine("早送り高さ=" + ssss5.ToString());
-                    sw1.WriteLine("加工開始高さ=" + ssss6.ToString());
-                    sw1.WriteLine("加工終了高さ=" + ssss7.ToString());
-                    sw1.WriteLine("加工ｽﾃｯﾌﾟ=" + ssss777.ToString());
+                    sw1.WriteLine("工具送り速度=" + feedRate.ToString());
+                    sw1.WriteLine("工具回転数=" + spindleSpeed.ToString());
+                    sw1.WriteLine("早送り高さ=" + rapidHeight.ToString());
+                    sw1.WriteLine("加工開始高さ=" + startHeight.ToString());
+                    sw1.WriteLine("加工終了高さ=" + endHeight.ToString());
+                    sw1.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
                     sw1.WriteLine("");
                     sw1.WriteLine("座標系設定 X=" + (ppr4.Value.X - pts.X).ToString("0.000"));
                     sw1.WriteLine("座標系設定 Y=" + (ppr4.Value.Y - pts.Y).ToString("0.000"));
-                    sw1.WriteLine("ｵﾌｾｯﾄ間隔=" + (ssss999).ToString("0.000"));
+                    sw1.WriteLine("ｵﾌｾｯﾄ間隔=" + (offsetSpacing).ToString("0.000"));
                     sw1.WriteLine("");
 
                     if (ssss10 == 0)
@@ -464,7 +464,7 @@ namespace selrenex
                                             xxf = currentPoly.GetPoint3dAt(i + 1).X;
                                             yyf = currentPoly.GetPoint3dAt(i + 1).Y;
 
-                                            kako = currentPoly.GetPoint3dAt(i).Z;
+                                            labelZ = currentPoly.GetPoint3dAt(i).Z;
                                             xr1 = 1;
                                         }
 
@@ -678,14 +678,14 @@ namespace selrenex
                                     using (ResultBuffer rb = new ResultBuffer())
                                     {
                                         rb.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xx1, yy1, kako)));
+                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xx1, yy1, labelZ)));
                                         rb.Add(new TypedValue((int)LispDataType.Double, 5));
                                         rb.Add(new TypedValue((int)LispDataType.Double, 0));
                                         rb.Add(new TypedValue((int)LispDataType.Text, "A"));
 
 
                                         rb.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xxf, yyf, kako)));
+                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xxf, yyf, labelZ)));
                                         rb.Add(new TypedValue((int)LispDataType.Double, 5));
                                         rb.Add(new TypedValue((int)LispDataType.Double, (int)System.Convert.ToInt32(0)));
                                         rb.Add(new TypedValue((int)LispDataType.Text, "B"));
@@ -757,7 +757,7 @@ namespace selrenex
                                 using (ResultBuffer rb = new ResultBuffer())
                                 {
                                     rb.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                    rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(ppr11.Value.X, ppr11.Value.Y, kako)));
+                                    rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(ppr11.Value.X, ppr11.Value.Y, labelZ)));
                                     rb.Add(new TypedValue((int)LispDataType.Double, 5));
                                     rb.Add(new TypedValue((int)LispDataType.Double, 0));
                                     rb.Add(new TypedValue((int)LispDataType.Text, "S"));
@@ -766,7 +766,7 @@ namespace selrenex
                                     // gives the offset distance below.
                                     rb.Add(new TypedValue((int)LispDataType.Text, "_measure"));
                                     rb.Add(new TypedValue((int)LispDataType.ObjectId, per.ObjectId));
-                                    rb.Add(new TypedValue((int)LispDataType.Double, ssss999));
+                                    rb.Add(new TypedValue((int)LispDataType.Double, offsetSpacing));
                                     acedCmd(rb.ResbufObject);
                                 }
 
@@ -880,13 +880,13 @@ namespace selrenex
                                     // interval until the distance would reach 0. For example, a
                                     // distance of 10 and an interval of 3 give offsets of 9.99, 7,
                                     // 4 and 1.
-                                    kotei = kyori - 0.01;
-                                    while (0 < kotei)
+                                    offsetDistance = kyori - 0.01;
+                                    while (0 < offsetDistance)
                                     {
                                         using (ResultBuffer rb = new ResultBuffer())
                                         {
                                             rb.Add(new TypedValue((int)LispDataType.Text, "_offset"));
-                                            rb.Add(new TypedValue((int)LispDataType.Double, kotei));
+                                            rb.Add(new TypedValue((int)LispDataType.Double, offsetDistance));
                                             rb.Add(new TypedValue((int)LispDataType.ObjectId, per.ObjectId));
                                             rb.Add(new TypedValue((int)LispDataType.Point3d, ppr11.Value));
                                             rb.Add(new TypedValue((int)LispDataType.Text, ""));
@@ -895,11 +895,11 @@ namespace selrenex
                                         // After the first offset the 0.01 margin is added back, so
                                         // later offsets fall on whole multiples of the interval
                                         // from the measured distance.
-                                        if (kotei == (kyori - 0.01))
+                                        if (offsetDistance == (kyori - 0.01))
                                         {
-                                            kotei = kotei + 0.01;
+                                            offsetDistance = offsetDistance + 0.01;
                                         }
-                                        kotei = kotei - ssss999;
+                                        offsetDistance = offsetDistance - offsetSpacing;
                                     }
 
                                 }
@@ -1201,27 +1201,27 @@ namespace selrenex
                                 prtest1.Clear();
                                 prtest1.AddRange(prtest);
 
-                                kjjj = ssss6;
+                                passDepth = startHeight;
                                 // The program header is written only once per file, even when
                                 // several approach outlines are processed. It starts the spindle
                                 // and coolant and rapids to the clearance height.
-                                if (kkr == 0)
+                                if (headerWritten == 0)
                                 {
                                     sw.WriteLine("%");
                                     sw.WriteLine("G90");
                                     // G92 sets the current tool position as the offset point at
                                     // the clearance height.
                                     sw.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}",
-                                    (ppr4.Value.X - pts.X), (ppr4.Value.Y - pts.Y), ssss5);
-                                    sw.WriteLine("S{0:0}", ssss4);
+                                    (ppr4.Value.X - pts.X), (ppr4.Value.Y - pts.Y), rapidHeight);
+                                    sw.WriteLine("S{0:0}", spindleSpeed);
                                     sw.WriteLine("M03");
                                     sw.WriteLine("M08");
-                                    sw.WriteLine("F{0:0}", ssss3);
+                                    sw.WriteLine("F{0:0}", feedRate);
 
                                     sw.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}",
-                                    (ppr4.Value.X - pts.X), (ppr4.Value.Y - pts.Y), ssss5);
+                                    (ppr4.Value.X - pts.X), (ppr4.Value.Y - pts.Y), rapidHeight);
 
-                                    kkr = 1;
+                                    headerWritten = 1;
 
                                 }
 
@@ -1232,11 +1232,11 @@ namespace selrenex
                                 yyf2 = 999;
                                 int ittt = 0;
                                 int zzz = 0;
-                                kjjj = ssss6;
-                                llm = 0;
+                                passDepth = startHeight;
+                                lastPass = 0;
                                 // The whole recorded path is replayed once per depth level, from
                                 // the machining start height down to the machining end height.
-                                while (kjjj >= ssss7)
+                                while (passDepth >= endHeight)
                                 {
 
                                     ittt = 0;
@@ -1399,18 +1399,18 @@ namespace selrenex
 
                                                     if (ssss10 == 0)
                                                     {
-                                                        sw.WriteLine("Z{0:0.000}", (ssss6 + 5));
+                                                        sw.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                     }
                                                     if (ssss10 == 1)
                                                     {
-                                                        sw.WriteLine("Z{0:0.000}", (ssss6 + 5));
+                                                        sw.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                     }
                                                     if (ssss10 == 2)
                                                     {
-                                                        sw.WriteLine("Z{0:0.000}", (ssss6 + 5));
+                                                        sw.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                     }
 
-                                                    sw.WriteLine("G01Z{0:0.000}", (kjjj));
+                                                    sw.WriteLine("G01Z{0:0.000}", (passDepth));
 
                                                 }
                                                 else
@@ -1431,27 +1431,27 @@ namespace selrenex
 
                                                         if (ssss10 == 0)
                                                         {
-                                                            sw.WriteLine("Z{0:0.000}", (ssss6 + 5));
+                                                            sw.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                         }
                                                         if (ssss10 == 1)
                                                         {
-                                                            sw.WriteLine("Z{0:0.000}", (ssss6 + 5));
+                                                            sw.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                         }
                                                         if (ssss10 == 2)
                                                         {
-                                                            sw.WriteLine("Z{0:0.000}", (ssss6 + 5));
+                                                            sw.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                         }
 
                                                         if ((LXx3 == 0.001 && LYy3 == 0.001 && lr == 0.001))
                                                         {
                                                             if (kka == 1)
                                                             {
-                                                                sw.WriteLine("G01Z{0:0.000}", (kjjj));
+                                                                sw.WriteLine("G01Z{0:0.000}", (passDepth));
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            sw.WriteLine("G01Z{0:0.000}", (kjjj));
+                                                            sw.WriteLine("G01Z{0:0.000}", (passDepth));
                                                         }
                                                     }
                                                     else
@@ -1463,10 +1463,10 @@ namespace selrenex
                                                         else
                                                         {
                                                             sw.WriteLine("X{0:0.000}Y{1:0.000}", (LXx1 - pts.X), (LYy1 - pts.Y));
-                                                            sw.WriteLine("Z{0:0.000}", (ssss6 + 5));
+                                                            sw.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                         }
 
-                                                        sw.WriteLine("G01Z{0:0.000}", (kjjj));
+                                                        sw.WriteLine("G01Z{0:0.000}", (passDepth));
                                                     }
                                                 }
                                             }
@@ -1567,7 +1567,7 @@ namespace selrenex
                                                             ittt = 1;
                                                         }
 
-                                                        sw.WriteLine("G01Z{0:0.000}", (kjjj));
+                                                        sw.WriteLine("G01Z{0:0.000}", (passDepth));
 
                                                     }
                                                     else if (iii == 2)
@@ -1653,8 +1653,8 @@ namespace selrenex
                                             {
                                                 //カット方向 arc zenhoudokei
 
-                                                Point2d kkk = Polar2Points(new Point2d(llx, lly), (LXx3 + lr), LYy3);
-                                                Point2d kkk1 = Polar2Points(new Point2d(llx, lly), (LXx3 - lr), LYy3);
+                                                Point2d ptCcw = Polar2Points(new Point2d(llx, lly), (LXx3 + lr), LYy3);
+                                                Point2d ptCw = Polar2Points(new Point2d(llx, lly), (LXx3 - lr), LYy3);
 
 
                                                 if (kka == 1)
@@ -1663,7 +1663,7 @@ namespace selrenex
                                                     // The match allows 0.1 in each axis, so rounding to
                                                     // three decimals in the record does not flip the arc
                                                     // direction.
-                                                    if ((LXx1 > kkk.X - 0.1 && LXx1 < kkk.X + 0.1 && LYy1 > kkk.Y - 0.1 && LYy1 < kkk.Y + 0.1))
+                                                    if ((LXx1 > ptCcw.X - 0.1 && LXx1 < ptCcw.X + 0.1 && LYy1 > ptCcw.Y - 0.1 && LYy1 < ptCcw.Y + 0.1))
                                                     {
                                                         sw.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", (LXx1 - pts.X), (LYy1 - pts.Y), (llx - xxs), (lly - yys));
                                                         xxf2 = LXx1;
@@ -1683,7 +1683,7 @@ namespace selrenex
                                                     // Direction 2 tests the start point, not the end,
                                                     // because the record was read reversed and then
                                                     // swapped.
-                                                    if ((xxs > kkk1.X - 0.1 && xxs < kkk1.X + 0.1 && yys > kkk1.Y - 0.1 && yys < kkk1.Y + 0.1))
+                                                    if ((xxs > ptCw.X - 0.1 && xxs < ptCw.X + 0.1 && yys > ptCw.Y - 0.1 && yys < ptCw.Y + 0.1))
                                                     {
                                                         sw.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", (LXx1 - pts.X), (LYy1 - pts.Y), (llx - xxs), (lly - yys));
                                                         xxf2 = LXx1;
@@ -1708,15 +1708,15 @@ namespace selrenex
                                     // each pass deeper. For example, a start of 0, an end of -5
                                     // and a step of -2 give passes at 0, -2, -4 and then -5. After
                                     // -5, the depth becomes -7, which fails the loop test.
-                                    kjjj = kjjj + ssss777;
+                                    passDepth = passDepth + depthStep;
                                     // If a step overshoots the final depth, the depth is clamped
                                     // to the final depth once, so the last pass lands exactly on
-                                    // it, unless the last pass was already there. llm stops the
+                                    // it, unless the last pass was already there. lastPass stops the
                                     // clamp from repeating forever.
-                                    if ((ssss7 > kjjj) && (llm == 0) && (kjjj - ssss777 > ssss7))
+                                    if ((endHeight > passDepth) && (lastPass == 0) && (passDepth - depthStep > endHeight))
                                     {
-                                        kjjj = ssss7;
-                                        llm = 1;
+                                        passDepth = endHeight;
+                                        lastPass = 1;
                                     }
 
 
@@ -1724,7 +1724,7 @@ namespace selrenex
                                     // the clearance height. This is why the next pass must
                                     // re-enter with a fresh G41/G42 move.
                                     sw.WriteLine("G40");
-                                    sw.WriteLine("G00Z{0, 0:F3}", (ssss5));
+                                    sw.WriteLine("G00Z{0, 0:F3}", (rapidHeight));
 
                                 }
 

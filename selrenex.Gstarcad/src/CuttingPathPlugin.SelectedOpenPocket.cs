@@ -16,7 +16,7 @@ namespace selrenex
         public void GenerateSelectedOpenPocket()
         {
             Form5 Job = new Form5();
-            Form6 Job1 = new Form6();
+            Form6 overwriteDialog = new Form6();
             double cenpoint1X = 0;//円の始点X(start point of the circle arc)
             double cenpoint1Y = 0;//円の始点Y(start point of the circle arc)
             double cenpoint2X = 0;//円の終点X(end point of the circle arc)
@@ -26,7 +26,7 @@ namespace selrenex
             Double cpz = 0;
             double startX = 0;
             double startY = 0;
-            double Xpoint = 0;
+            double vertexFlag = 0;
             double segEndX = 0;
             double segEndY = 0;
             double segStartX = 0;
@@ -41,7 +41,7 @@ namespace selrenex
             int index = 0;
             int direction = 0;
             Point2d pointArc;
-            double longLength = 0;
+            double nearestDistance = 0;
             double distance = 0;
             double latest_x = 0;
             double latest_y = 0;
@@ -125,14 +125,14 @@ namespace selrenex
             ed.WriteMessage("\nﾌｧｲﾙ名： {0}", fileResult.StringResult);//記入ファイル名を確認
 
             // The chosen name is passed to Form6 so the overwrite dialog can show it.
-            Job1.testData111 = fileResult.StringResult;//記入したファイル名をform6に伝達
+            overwriteDialog.testData111 = fileResult.StringResult;//記入したファイル名をform6に伝達
 
             // The overwrite check runs before the file prompt status is tested. A cancelled prompt
             // is therefore only caught at the status check below.
             if (File.Exists(fileResult.StringResult))
             {
                 // (If same name NC file exists then ask whether overwrite) これまで使われているﾌｧｲﾙ名なら
-                if (GrxCAD.ApplicationServices.Application.ShowModalDialog(Job1) == System.Windows.Forms.DialogResult.Cancel)
+                if (GrxCAD.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                 {
                     ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                     return;// ﾌﾟﾛｸﾞﾗﾑ実行を中断 cancel
@@ -211,17 +211,17 @@ namespace selrenex
 
                 //Define the end height
 
-                PromptDoubleOptions endPoint = new PromptDoubleOptions("\n加工終了高さは:");
-                PromptDoubleResult endPointResult = ed.GetDouble(endPoint);
+                PromptDoubleOptions endHeight = new PromptDoubleOptions("\n加工終了高さは:");
+                PromptDoubleResult endHeightResult = ed.GetDouble(endHeight);
 
-                if (endPointResult.Status == PromptStatus.OK)
+                if (endHeightResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\n結果は {0} です", endPointResult.Value);
-                    Job.testData5 = endPointResult.Value.ToString("0.000");
+                    ed.WriteMessage("\n結果は {0} です", endHeightResult.Value);
+                    Job.testData5 = endHeightResult.Value.ToString("0.000");
                 }
                 else
                 {
-                    ed.WriteMessage("\nステータス {0}", endPointResult.Status);
+                    ed.WriteMessage("\nステータス {0}", endHeightResult.Status);
                     return;
                 }
 
@@ -267,16 +267,16 @@ namespace selrenex
 
                 // define offset space //ｵﾌｾｯﾄ間隔
                 PromptDoubleOptions offset = new PromptDoubleOptions("\nｵﾌｾｯﾄ間隔は:");
-                PromptDoubleResult innerData = ed.GetDouble(offset);
+                PromptDoubleResult offsetResult = ed.GetDouble(offset);
 
-                if (innerData.Status == PromptStatus.OK)
+                if (offsetResult.Status == PromptStatus.OK)
                 {
-                    Job.testData9 = innerData.Value.ToString("0.000");
-                    ed.WriteMessage("\n結果は {0} です", innerData.Value);
+                    Job.testData9 = offsetResult.Value.ToString("0.000");
+                    ed.WriteMessage("\n結果は {0} です", offsetResult.Value);
                 }
                 else
                 {
-                    ed.WriteMessage("\nステータス {0}", innerData.Status);
+                    ed.WriteMessage("\nステータス {0}", offsetResult.Status);
 
                     return;
                 }
@@ -284,21 +284,21 @@ namespace selrenex
                 // utilizing the radius of the tool and offset調整
                 // Tool ﾙﾊﾟｽ補正値　--0,  1,  2
                 // correction type　　   G40, G41 , G42
-                PromptDoubleOptions ofter = new PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
-                PromptDoubleResult ofterResult = ed.GetDouble(ofter);
+                PromptDoubleOptions compensation = new PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
+                PromptDoubleResult compensationResult = ed.GetDouble(compensation);
 
-                if (ofterResult.Status == PromptStatus.OK)
+                if (compensationResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\n工具径補正は{0}", ofterResult.Value);
-                    Job.testData10 = ofterResult.Value.ToString();
+                    ed.WriteMessage("\n工具径補正は{0}", compensationResult.Value);
+                    Job.testData10 = compensationResult.Value.ToString();
                 }
                 else
                 {
-                    ed.WriteMessage("\nステータス {0}", ofterResult.Status);
+                    ed.WriteMessage("\nステータス {0}", compensationResult.Status);
 
                     return;
                 }
-                if (ofterResult.Value != 0 && ofterResult.Value != 1 && ofterResult.Value != 2)
+                if (compensationResult.Value != 0 && compensationResult.Value != 1 && compensationResult.Value != 2)
                 {
                     ed.WriteMessage("\n入力値が範囲外です、中断します");
                     return;
@@ -398,19 +398,19 @@ namespace selrenex
                                 var entRes = g.GetEnt;
                                 var ent = tr.GetObject(entRes.ObjectId, OpenMode.ForRead) as Polyline;
 
-                                // Xpoint makes only the first vertex of each source polyline set
+                                // vertexFlag makes only the first vertex of each source polyline set
                                 // latest_x/y and Z_axis. Those set the position of the "A" label.
-                                Xpoint = 0;
+                                vertexFlag = 0;
                                 if (ent != null)
                                 {
                                     for (int i = 0; i <= ent.NumberOfVertices - 1; i++)
                                     {
-                                        if (Xpoint == 0)
+                                        if (vertexFlag == 0)
                                         {
                                             latest_x = ent.GetPoint3dAt(i).X;
                                             latest_y = ent.GetPoint3dAt(i).Y;
                                             Z_axis = ent.GetPoint3dAt(i).Z;//z
-                                            Xpoint = 1;
+                                            vertexFlag = 1;
 
                                         }
                                         // After the first vertex, the start angle is measured from
@@ -634,14 +634,14 @@ namespace selrenex
                                 {
                                     // 1 starts at A, 2 starts at the opposite end. Any other value
                                     // ends the command below.
-                                    PromptDoubleOptions rado = new PromptDoubleOptions("\n加工方向は < A点ｽﾀｰﾄ--1 or Aの逆端点ｽﾀｰﾄ--2 >:");
-                                    PromptDoubleResult rado1 = ed.GetDouble(rado);
+                                    PromptDoubleOptions directionOptions = new PromptDoubleOptions("\n加工方向は < A点ｽﾀｰﾄ--1 or Aの逆端点ｽﾀｰﾄ--2 >:");
+                                    PromptDoubleResult directionResult = ed.GetDouble(directionOptions);
 
-                                    if (rado1.Status == PromptStatus.OK)
+                                    if (directionResult.Status == PromptStatus.OK)
                                     {
                                         // The value is truncated to int, so 1.9 becomes 1.
-                                        direction = (int)rado1.Value;
-                                        ed.WriteMessage("\n加工方向は {0} です", rado1.Value);
+                                        direction = (int)directionResult.Value;
+                                        ed.WriteMessage("\n加工方向は {0} です", directionResult.Value);
 
                                         using (ResultBuffer rb = new ResultBuffer())
                                         {
@@ -655,11 +655,11 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", rado1.Status);
+                                        ed.WriteMessage("\nステータス {0}", directionResult.Status);
 
                                         return;
                                     }
-                                    if (rado1.Value != 1 && rado1.Value != 2)
+                                    if (directionResult.Value != 1 && directionResult.Value != 2)
                                     {
                                         ed.WriteMessage("\n入力値が範囲外です、中断します");
                                         return;
@@ -711,9 +711,9 @@ namespace selrenex
                                         using (Transaction trs = doc.TransactionManager.StartTransaction())
                                         {
                                             // 10000 caps the search. A measured point farther than
-                                            // that from the start is never chosen, and longLength
+                                            // that from the start is never chosen, and nearestDistance
                                             // stays 10000.
-                                            longLength = 10000;
+                                            nearestDistance = 10000;
                                             foreach (ObjectId objID in fSet)
                                             {
                                                 i_object++;
@@ -722,15 +722,15 @@ namespace selrenex
                                                     Point3dCollection grips1 = new Point3dCollection();
                                                     entity.GetStretchPoints(grips1);
                                                     // The nearest measured point to the picked start is
-                                                    // kept. Its distance, longLength, limits how many
+                                                    // kept. Its distance, nearestDistance, limits how many
                                                     // offset passes are made.
                                                     foreach (Point3d grip1 in grips1)
                                                     {
                                                         Point3d startPt = new Point3d(cpsr.Value.X, cpsr.Value.Y, 0);
                                                         distance = startPt.DistanceTo(new Point3d(grip1.X, grip1.Y, 0));
-                                                        if (distance <= longLength)
+                                                        if (distance <= nearestDistance)
                                                         {
-                                                            longLength = distance;
+                                                            nearestDistance = distance;
                                                             pointArc = new Point2d(grip1.X, grip1.Y);
                                                         }
                                                     }
@@ -739,7 +739,7 @@ namespace selrenex
                                             }
                                         }
                                     }
-                                    ed.WriteMessage("\nxxx  {0}", longLength);
+                                    ed.WriteMessage("\nxxx  {0}", nearestDistance);
 
                                     //**************オフセットライン****************
 
@@ -751,7 +751,7 @@ namespace selrenex
                                         // direction is set again from the earlier direction
                                         // answer, not from the offset answer. The offset choice is
                                         // read only from offres.Value below.
-                                        direction = (int)rado1.Value;
+                                        direction = (int)directionResult.Value;
                                         ed.WriteMessage("\nｵﾌｾｯﾄは {0} です", offres.Value);
                                     }
                                     else
@@ -766,11 +766,11 @@ namespace selrenex
                                         double offsetcal = 0.00;
                                         offsetcal = testData9;
                                         // Offsets are made at one spacing, two spacings and so on
-                                        // while still below longLength, on the side of the picked
-                                        // start point. Example: spacing 5 and longLength 12 give
+                                        // while still below nearestDistance, on the side of the picked
+                                        // start point. Example: spacing 5 and nearestDistance 12 give
                                         // offsets at 5 and 10. The spacing was checked to be
                                         // positive above, so the loop ends.
-                                        while (longLength > offsetcal)
+                                        while (nearestDistance > offsetcal)
                                         {
                                             using (ResultBuffer rb = new ResultBuffer())
                                             {
@@ -856,7 +856,7 @@ namespace selrenex
                                         ed.WriteMessage("\nﾎﾟﾘﾗｲﾝ図形ではありません、中断します");
                                         return;
                                     }
-                                    Xpoint = 0;
+                                    vertexFlag = 0;
 
                                     // Polylines keep being processed until the pick is not an
                                     // LWPOLYLINE. Each one gets its full set of depth passes
@@ -1098,7 +1098,7 @@ namespace selrenex
                                         // During the passes it is reused to track the last written
                                         // end point.
                                         cenpoint1X = 999; cenpoint1Y = 999;
-                                        int loopAfter = 0;
+                                        int passStarted = 0;
                                         int compFlg = 0;
                                         Depth = testData4;
                                         int lastDepthFlg = 0;
@@ -1123,7 +1123,7 @@ namespace selrenex
                                             if (loopFlag == 1 && flg2 == 3)
                                                 flg2 = 2;
 
-                                            loopAfter = 0;
+                                            passStarted = 0;
                                             // p is read as a flat stream of nine-field records,
                                             // one record per vertex, and fieldIndex carries the
                                             // position across tokens. For direction 1 the order is
@@ -1218,7 +1218,7 @@ namespace selrenex
                                                     // the approach. The tool rapids to the picked start
                                                     // in XY, moves to 5 above the surface height, then
                                                     // feeds down to the current Depth.
-                                                    if (loopAfter == 0)
+                                                    if (passStarted == 0)
                                                     {
                                                         ed.WriteMessage("\nNCデータ作成中です。お待ちください。");
                                                         if (direction == 1)
@@ -1280,7 +1280,7 @@ namespace selrenex
                                                         // been written.
                                                         flg2 = 1;
                                                     }
-                                                    loopAfter = 1;
+                                                    passStarted = 1;
                                                     if (loopFlag == 1 && flg2 == 2 && compFlg == 0)
                                                         flg2 = 3;
                                                     // For direction 2 the start and end of each segment

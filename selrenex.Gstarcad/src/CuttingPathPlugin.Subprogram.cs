@@ -15,10 +15,10 @@ namespace selrenex
         [CommandMethod("NC-ANA1", CommandFlags.UsePickSet | CommandFlags.Redraw)]//ストレッチポイント副プロ版
         public static void CreateSubprograms()
         {
-            Form6 j1 = new Form6();
+            Form6 overwriteDialog = new Form6();
             int i = 0;
             string s1 = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
-            string s2 = "";
+            string macroCall = "";
 
             Document doc = Application.DocumentManager.MdiActiveDocument; //図面の情報を取得する
             Editor ed = doc.Editor;//編集情報を取得する
@@ -29,8 +29,8 @@ namespace selrenex
  
             List<string> List4 = new List<string>();
 
-            List<string> List5 = new List<string>();
-            List<string> List6 = new List<string>();
+            List<string> toolRecordLines = new List<string>();
+            List<string> toolNumbers = new List<string>();
             //西暦のチェック、日付制限
             DateTime dt = DateTime.Now;
             int Num1, Num2;
@@ -232,22 +232,22 @@ namespace selrenex
                             PromptFileNameResult result2 = ed.GetFileNameForOpen("ＮＣデータファイルを");
                             ed.WriteMessage("\nﾌｧｲﾙ名： {0}",result2.StringResult);
 
-                            j1.testData111 = result2.StringResult;
+                            overwriteDialog.testData111 = result2.StringResult;
                             
                             // An existing output file is only overwritten after the user confirms
                             // in Form6, which receives the path. Cancel leaves the file untouched
                             // and ends the command.
                             if (System.IO.File.Exists(result2.StringResult))
                             {
-                                if (Application.ShowModalDialog(j1) == System.Windows.Forms.DialogResult.Cancel)
+                                if (Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                                 {
-                                    j1.Dispose();
+                                    overwriteDialog.Dispose();
                     
                                     ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
 
                                     return;
                                 }
-                                j1.Dispose();
+                                overwriteDialog.Dispose();
 
                             }
 
@@ -297,7 +297,7 @@ namespace selrenex
                                             {
                                                 // The second line is kept and repeated after "G65"
                                                 // in every main-program line.
-                                                s2 = line;
+                                                macroCall = line;
                                             }
                                             else 
                                             {
@@ -305,7 +305,7 @@ namespace selrenex
                                                 // Every line from the third on belongs to
                                                 // consecutive 9-line tool records. Later loops count
                                                 // lines 1 to 9 to split them.
-                                                List5.Add(line);
+                                                toolRecordLines.Add(line);
                                             }
                                             j++;
 
@@ -316,13 +316,13 @@ namespace selrenex
 
                                     }
                                     // Tool numbers are collected in ascending order from 1 to 60.
-                                    // Step tools outside that range never reach List6 and are
+                                    // Step tools outside that range never reach toolNumbers and are
                                     // never output.
                                     for (i1 = 1; i1 <= 60; i1++)
                                     {
 
                                         // i7 is reset for each number, so a tool used by several
-                                        // steps is added to List6 only once.
+                                        // steps is added to toolNumbers only once.
                                         i7 = 0;
 
                                         foreach (String str in List2)
@@ -354,7 +354,7 @@ namespace selrenex
 
                                             if (i1 == d12 && i7 == 0)
                                             {
-                                                List6.Add(s12);
+                                                toolNumbers.Add(s12);
 
                                                 i7++;
 
@@ -368,13 +368,13 @@ namespace selrenex
                                     }
                                     // One G65 line is written per tool in ascending tool order,
                                     // taken from the matching record in the tool-condition file.
-                                    foreach (string str5 in List6)
+                                    foreach (string str5 in toolNumbers)
                                     {
                                         d12 = double.Parse(str5);
 
                                         i1 = 0;
 
-                                        foreach (string str6 in List5)
+                                        foreach (string str6 in toolRecordLines)
                                         {
 
 
@@ -463,15 +463,15 @@ namespace selrenex
                                                 }
 
                                                 // Only the record whose tool number equals the
-                                                // current List6 entry is written. Records for tools
+                                                // current toolNumbers entry is written. Records for tools
                                                 // no step uses are skipped.
-                                                if (double.Parse(s12) == d12)//List5の工具と同じとき
+                                                if (double.Parse(s12) == d12)//toolRecordLinesの工具と同じとき
                                                 {
                                                     // The line is built as G65, the second file line,
                                                     // the tool code, then record lines 2 and 3, with
                                                     // line 4 appended directly to line 3 without a
                                                     // space.
-                                                    sw.WriteLine("G65 " + s2 + " " + s3 + " " + s4 + " " + s5 + s6);
+                                                    sw.WriteLine("G65 " + macroCall + " " + s3 + " " + s4 + " " + s5 + s6);
                                                 }
 
                                                 i1 = 0;
@@ -496,7 +496,7 @@ namespace selrenex
 
                                     // One tool-change section is written per used tool, again in
                                     // ascending tool order.
-                                    foreach (string str5 in List6)
+                                    foreach (string str5 in toolNumbers)
                                     {
                                         //工具盤に何番目のデータかを数える変数
                                         //工具番号、工具長、工具径
@@ -505,7 +505,7 @@ namespace selrenex
 
                                         i1 = 0;
 
-                                        foreach (string str6 in List5)
+                                        foreach (string str6 in toolRecordLines)
                                         {
 
 
@@ -586,13 +586,13 @@ namespace selrenex
 
                                                 }
 
-                                                if (double.Parse(s12) == d12)//List5の工具と同じとき
+                                                if (double.Parse(s12) == d12)//toolRecordLinesの工具と同じとき
                                                 {
 
                                                     // Record line 5 starts the tool-change section.
                                                     sw.WriteLine(s7);
 
-                                                    string str8 = "";
+                                                    string previousCondition = "";
                                                     // s13 stays empty for three-character codes, so only
                                                     // s3 is searched for them.
                                                     s13 = "";
@@ -620,15 +620,15 @@ namespace selrenex
                                                             // record lines 6 to 9 only when it differs from the
                                                             // previous step of this tool, so repeated conditions
                                                             // appear once.
-                                                            string str4 = str3.Substring(str3.IndexOf("Z"));
-                                                            if (str4 != str8)//str8と異なるならstr4をstr8に
+                                                            string stepCondition = str3.Substring(str3.IndexOf("Z"));
+                                                            if (stepCondition != previousCondition)//previousConditionと異なるならstepConditionをpreviousConditionに
                                                             {
-                                                                sw.WriteLine(s8 + " " + str4 + " " + s9 + " " + s10 + " " + s11);
+                                                                sw.WriteLine(s8 + " " + stepCondition + " " + s9 + " " + s10 + " " + s11);
                                                             }
-                                                            // str8 starts empty for each tool record, so the
+                                                            // previousCondition starts empty for each tool record, so the
                                                             // first step of every tool always writes its
                                                             // condition line.
-                                                            str8 = str4;
+                                                            previousCondition = stepCondition;
 
                                                             // txtファイルにtoolコードを吐き出しの抽出」 
 
