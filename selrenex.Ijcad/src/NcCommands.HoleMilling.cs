@@ -25,7 +25,7 @@ namespace selrenex
         public void GenerateHoleMilling()
         {
             Form4 test1 = new Form4();
-            Form6 test2 = new Form6();
+            Form6 overwriteDialog = new Form6();
 
             Itjp.Ijcad.ApplicationServices.Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
@@ -41,9 +41,9 @@ namespace selrenex
             int i15 = 0;
             int iMonth = AppDateNow1.Month;
             double F_start = 0;
-            double fff1 = 0;
-            string C_RR = "";
-            string MM = "";
+            double clampDone = 0;
+            string compensationCode = "";
+            string offsetWord = "";
             int F_CK = 0;
 
             // Trial gate. F_CK becomes 1 only in the year and months tested on these two lines. At
@@ -62,38 +62,38 @@ namespace selrenex
                     double ddd1 = Double.Parse(test1.testData1);
                     double ddd2 = Double.Parse(test1.testData2);
                     double ddd3 = Double.Parse(test1.testData3);
-                    // The dialog value is halved, so ddd4 is the radius used for every offset and
-                    // arc. For example, an entry of 10 gives ddd4 = 5.
-                    double ddd4 = Double.Parse(test1.testData4) / 2;
-                    double ddd5 = Double.Parse(test1.testData5);
-                    double ddd6 = Double.Parse(test1.testData6);
+                    // The dialog value is halved, so holeRadius is the radius used for every offset and
+                    // arc. For example, an entry of 10 gives holeRadius = 5.
+                    double holeRadius = Double.Parse(test1.testData4) / 2;
+                    double compensationChoice = Double.Parse(test1.testData5);
+                    double offsetChoice = Double.Parse(test1.testData6);
                     double ddd7 = Double.Parse(test1.testData7);
                     double ddd8 = Double.Parse(test1.testData8);
                     test1.Dispose();
                     if (ddd3 >= 0) { editor.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します"); return; }
-                    // Only the codes 1 to 3 are mapped. Any other value leaves C_RR empty, so no
+                    // Only the codes 1 to 3 are mapped. Any other value leaves compensationCode empty, so no
                     // compensation word is written.
-                    if (ddd5 == 1) { C_RR = "G40"; }
-                    if (ddd5 == 2) { C_RR = "G41"; }
-                    if (ddd5 == 3) { C_RR = "G42"; }
-                    // Code 3, or any unmapped value, leaves MM empty, so no offset number is added
+                    if (compensationChoice == 1) { compensationCode = "G40"; }
+                    if (compensationChoice == 2) { compensationCode = "G41"; }
+                    if (compensationChoice == 3) { compensationCode = "G42"; }
+                    // Code 3, or any unmapped value, leaves offsetWord empty, so no offset number is added
                     // to the compensation line.
-                    if (ddd6 == 1) { MM = "D1"; }
-                    if (ddd6 == 2) { MM = "D2"; }
-                    if (ddd6 == 3) { MM = ""; }
+                    if (offsetChoice == 1) { offsetWord = "D1"; }
+                    if (offsetChoice == 2) { offsetWord = "D2"; }
+                    if (offsetChoice == 3) { offsetWord = ""; }
 
                     var promptFileNameResult = editor.GetFileNameForOpen("ファイルを選択");
                     editor.WriteMessage("\nﾌｧｲﾙ名： {0}", promptFileNameResult.StringResult);
                     // The chosen path is also given to Form6, which is shown below only when the
                     // file already exists.
-                    test2.testData111 = promptFileNameResult.StringResult;
+                    overwriteDialog.testData111 = promptFileNameResult.StringResult;
 
                     // StreamWriter replaces an existing file. Cancelling this confirmation ends
                     // the command before anything is written.
                     if (File.Exists(promptFileNameResult.StringResult))
                     {
-                        DialogResult result = Application.ShowModalDialog(test2);
-                        test2.Dispose();
+                        DialogResult result = Application.ShowModalDialog(overwriteDialog);
+                        overwriteDialog.Dispose();
                         if (result == DialogResult.Cancel)
                         {
                             editor.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
@@ -182,7 +182,7 @@ namespace selrenex
                                     // depth.
                                     Outfile.WriteLine("Z{0:0.000}", ddd1 + 5);
                                     F_start = ddd1;
-                                    double fff2 = 0;
+                                    double holeClampDone = 0;
 
                                     // ddd3 is added once per pass, and passes continue while the
                                     // depth is still at or above ddd2. For example, ddd1 = 0, ddd2
@@ -194,8 +194,8 @@ namespace selrenex
                                         // The move goes out by the radius in +X with compensation
                                         // on. G03 with I = -radius then cuts a full circle about
                                         // the hole centre.
-                                        Outfile.WriteLine(C_RR + "G01X{0:0.000}Y{1:0.000}" + MM, ddd4 + double.Parse(buffer.Substring(7, 9)), double.Parse(buffer.Substring(17)));
-                                        Outfile.WriteLine("G03I{0:0.000}J0.000", ddd4 * -1);
+                                        Outfile.WriteLine(compensationCode + "G01X{0:0.000}Y{1:0.000}" + offsetWord, holeRadius + double.Parse(buffer.Substring(7, 9)), double.Parse(buffer.Substring(17)));
+                                        Outfile.WriteLine("G03I{0:0.000}J0.000", holeRadius * -1);
                                         // Compensation is cancelled before the return to the
                                         // centre, so that move follows the programmed path
                                         // exactly.
@@ -203,7 +203,7 @@ namespace selrenex
                                         Outfile.WriteLine("G01X{0:0.000}Y{1:0.000}", double.Parse(buffer.Substring(7, 9)), double.Parse(buffer.Substring(17)));
                                         //***************** 切削部分　以上
                                         F_start = F_start + ddd3;
-                                        if (F_start < ddd2 && F_start - ddd3 > ddd2 && fff2 == 0) { F_start = ddd2; fff2 = 1; }
+                                        if (F_start < ddd2 && F_start - ddd3 > ddd2 && holeClampDone == 0) { F_start = ddd2; holeClampDone = 1; }
                                     }
 
                                     // After the last pass of each hole the tool retracts to Z100,
@@ -304,7 +304,7 @@ namespace selrenex
                                 if (reOpPlunge.Value == 0)
                                     Outfile.WriteLine("X{0:0.000}Y{1:0.000}", reOpPointC.Value.X - reOpPoint.Value.X, reOpPointC.Value.Y - reOpPoint.Value.Y);
                                 else
-                                    Outfile.WriteLine("X{0:0.000}Y{1:0.000}", reOpPlunge.Value + ddd4 + (reOpPointC.Value.X - reOpPoint.Value.X), reOpPointC.Value.Y - reOpPoint.Value.Y);
+                                    Outfile.WriteLine("X{0:0.000}Y{1:0.000}", reOpPlunge.Value + holeRadius + (reOpPointC.Value.X - reOpPoint.Value.X), reOpPointC.Value.Y - reOpPoint.Value.Y);
                                 // As in the table branch, the approach height is 5 above the start
                                 // depth.
                                 Outfile.WriteLine("Z{0:0.000}", ddd1 + 5);
@@ -313,31 +313,31 @@ namespace selrenex
                                 while (F_start >= ddd2)
                                 {
                                     Outfile.WriteLine("G01Z{0:0.000}", F_start);
-                                    Outfile.WriteLine(C_RR + "G01X{0:0.000}Y{1:0.000}" + MM, ddd4 + (reOpPointC.Value.X - reOpPoint.Value.X), reOpPointC.Value.Y - reOpPoint.Value.Y);
+                                    Outfile.WriteLine(compensationCode + "G01X{0:0.000}Y{1:0.000}" + offsetWord, holeRadius + (reOpPointC.Value.X - reOpPoint.Value.X), reOpPointC.Value.Y - reOpPoint.Value.Y);
 
                                     // The cut direction depends on the approach value: G03 for a
                                     // start at the centre, G02 for a start outside the circle.
                                     if (reOpPlunge.Value == 0)
                                     {
-                                        Outfile.WriteLine("G03I{0:0.000}J0.000", ddd4 * -1);
+                                        Outfile.WriteLine("G03I{0:0.000}J0.000", holeRadius * -1);
                                         Outfile.WriteLine("G40");
                                         Outfile.WriteLine("X{0:0.000}Y{1:0.000}", reOpPointC.Value.X - reOpPoint.Value.X, reOpPointC.Value.Y - reOpPoint.Value.Y);
                                     }
                                     else
                                     {
-                                        Outfile.WriteLine("G02I{0:0.000}J0.000", ddd4 * -1);
+                                        Outfile.WriteLine("G02I{0:0.000}J0.000", holeRadius * -1);
                                         Outfile.WriteLine("G40");
                                         // With an outside start, the tool returns to that outside
                                         // point after each pass, not to the centre.
-                                        Outfile.WriteLine("X{0:0.000}Y{1:0.000}", reOpPlunge.Value + ddd4 + (reOpPointC.Value.X - reOpPoint.Value.X), reOpPointC.Value.Y - reOpPoint.Value.Y);
+                                        Outfile.WriteLine("X{0:0.000}Y{1:0.000}", reOpPlunge.Value + holeRadius + (reOpPointC.Value.X - reOpPoint.Value.X), reOpPointC.Value.Y - reOpPoint.Value.Y);
                                     }
                                     //***************** 切削部分　以上
                                     F_start = F_start + ddd3;
                                     // If a step jumps past ddd2, one extra pass is made at exactly
-                                    // ddd2. fff1 allows this only once, so the next step ends the
+                                    // ddd2. clampDone allows this only once, so the next step ends the
                                     // loop. For example, ddd1 = 0, ddd2 = -3 and ddd3 = -2 give
                                     // passes at 0, -2 and -3.
-                                    if (F_start < ddd2 && F_start - ddd3 > ddd2 && fff1 == 0) { F_start = ddd2; fff1 = 1; }
+                                    if (F_start < ddd2 && F_start - ddd3 > ddd2 && clampDone == 0) { F_start = ddd2; clampDone = 1; }
                                 }
                                 Outfile.WriteLine("G00Z100.000");
                                 // The tool returns to the program origin only after the retract,

@@ -103,16 +103,16 @@ namespace selrenex
                             acedCmd(arg.ResbufObject);
                         }
                     }
-                    PromptPointOptions ptOpts = new PromptPointOptions("\n表作成位置を指示: ");
-                    PromptPointResult ptRs = ed.GetPoint(ptOpts);
-                    if (ptRs.Status != PromptStatus.OK)
+                    PromptPointOptions tablePointOptions = new PromptPointOptions("\n表作成位置を指示: ");
+                    PromptPointResult tablePointResult = ed.GetPoint(tablePointOptions);
+                    if (tablePointResult.Status != PromptStatus.OK)
                     {
-                        ed.WriteMessage("\nステータス {0}", ptRs.Status);
+                        ed.WriteMessage("\nステータス {0}", tablePointResult.Status);
                         return;
                     }
                     else
                     {
-                        ed.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ptRs.Value.X, ptRs.Value.Y, ptRs.Value.Z);
+                        ed.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", tablePointResult.Value.X, tablePointResult.Value.Y, tablePointResult.Value.Z);
                     }
                     // The implied (pre-picked) selection is replaced by the interactive prompt
                     // result on the next line.
@@ -602,7 +602,7 @@ namespace selrenex
                                     // Group n maps to the n-th character of letters, so up to 52
                                     // groups (A to Z, then a to z) are labelled. More groups were
                                     // refused above.
-                                    string str125 = letters.Substring((int)tally - 1, 1);
+                                    string groupLetter = letters.Substring((int)tally - 1, 1);
 
                                     // Each group letter keeps its own counter, so labels run A1,
                                     // A2, … independently of the other letters. serial holds that
@@ -929,7 +929,7 @@ namespace selrenex
                                     }
                                     // Each group gets its own table column, 120 drawing units to
                                     // the right of the picked table point per group number.
-                                    ptRow = Polar2Points(new Point2d(ptRs.Value.X, ptRs.Value.Y), 0, ((tally - 1) * 120));
+                                    ptRow = Polar2Points(new Point2d(tablePointResult.Value.X, tablePointResult.Value.Y), 0, ((tally - 1) * 120));
                                     // The Y heading sits 40 units right of the X heading, in line
                                     // with the middle divider drawn for each row.
                                     ptYHeader = Polar2Points(ptRow, 0, 40);
@@ -995,17 +995,17 @@ namespace selrenex
                                         // Notes are looked up in a file whose name is the code
                                         // formatted with three decimals, such as "73.000", so the
                                         // formatting here must match the stored file names.
-                                        string tmpPass = "C:\\NC\\";
+                                        string notesFolder = "C:\\NC\\";
                                         if (ptDblRes.Value < 3)
                                         {
-                                            if (System.IO.File.Exists(tmpPass + depth.ToString("0.000")))
+                                            if (System.IO.File.Exists(notesFolder + depth.ToString("0.000")))
                                             {
-                                                using (System.IO.StreamReader sr = new System.IO.StreamReader(tmpPass + depth.ToString("0.000")))
+                                                using (System.IO.StreamReader sr = new System.IO.StreamReader(notesFolder + depth.ToString("0.000")))
                                                 {
                                                     count = 0;
-                                                    string strWk;
+                                                    string noteLine;
 
-                                                    while ((strWk = sr.ReadLine()) != null)
+                                                    while ((noteLine = sr.ReadLine()) != null)
                                                     {
                                                         // Each file line is drawn 10 units below the
                                                         // previous one, starting 50 above the row. More than
@@ -1020,7 +1020,7 @@ namespace selrenex
                                                             arg.Add(new TypedValue((int)LispDataType.Double, 0));
                                                             // Each note line is prefixed with the group letter
                                                             // only, not the serial.
-                                                            arg.Add(new TypedValue((int)LispDataType.Text, (label[0] + strWk)));
+                                                            arg.Add(new TypedValue((int)LispDataType.Text, (label[0] + noteLine)));
                                                             acedCmd(arg.ResbufObject);
                                                         }
                                                         count = count + 10;
