@@ -20,7 +20,7 @@ namespace selrenex
         {
             Form4 myForm = new Form4();
 
-            Form6 myForm6 = new Form6();
+            Form6 overwriteDialog = new Form6();
 
             Document doc = GrxCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
@@ -30,12 +30,12 @@ namespace selrenex
             List<String> XYList = new List<String>();
             List<String> XYListHantei = new List<String>();
             int Tuika46 = 0;
-            int Tuika47 = 0;
+            int clampDone = 0;
             double Tuika7;
             double Tuika8;
             double Tuika15 = 0;
-            string Tuika13 = "";
-            string Tuika14 = "";
+            string compensationCode = "";
+            string offsetWord = "";
 
               
             DateTime DTimeNow = DateTime.Now;//現在日時を取得
@@ -78,12 +78,12 @@ namespace selrenex
 
                     // The dialog value is halved and used as the radius of the circle the path
                     // follows.
-                    double Tuika12 = double.Parse(myForm.testData4) / 2;
+                    double holeRadius = double.Parse(myForm.testData4) / 2;
 
 
-                    double Tuika5 = double.Parse(myForm.testData5);
+                    double compensationChoice = double.Parse(myForm.testData5);
 
-                    double Tuika6 = double.Parse(myForm.testData6);
+                    double offsetChoice = double.Parse(myForm.testData6);
 
 
                     Tuika7 = double.Parse(myForm.testData7);
@@ -94,30 +94,30 @@ namespace selrenex
 
                     // A compensation choice other than 1 to 3 leaves the prefix empty, and the
                     // G-code line is then written without a G40, G41 or G42.
-                    if (Tuika5 == 1) { Tuika13 = "G40"; }
-                    if (Tuika5 == 2) { Tuika13 = "G41"; }
-                    if (Tuika5 == 3) { Tuika13 = "G42"; }
+                    if (compensationChoice == 1) { compensationCode = "G40"; }
+                    if (compensationChoice == 2) { compensationCode = "G41"; }
+                    if (compensationChoice == 3) { compensationCode = "G42"; }
 
                     // Choice 3, or any value outside 1 to 3, writes no D offset word.
-                    if (Tuika6 == 1) { Tuika14 = "D1"; }
-                    if (Tuika6 == 2) { Tuika14 = "D2"; }
-                    if (Tuika6 == 3) { Tuika14 = ""; }
+                    if (offsetChoice == 1) { offsetWord = "D1"; }
+                    if (offsetChoice == 2) { offsetWord = "D2"; }
+                    if (offsetChoice == 3) { offsetWord = ""; }
 
                     PromptFileNameResult PrPObjToPolResult = ed.GetFileNameForOpen("ファイルを選択");
                     ed.WriteMessage("\nﾌｧｲﾙ名： {0}", PrPObjToPolResult.StringResult);
-                    myForm6.testData111= PrPObjToPolResult.StringResult;
+                    overwriteDialog.testData111= PrPObjToPolResult.StringResult;
                     // An existing file is only written after the confirmation dialog returns
                     // something other than Cancel. StreamWriter then overwrites the file rather
                     // than appending to it.
                     if (System.IO.File.Exists(PrPObjToPolResult.StringResult) == true)
                     {
-                        if (GrxCAD.ApplicationServices.Application.ShowModalDialog(myForm6) == System.Windows.Forms.DialogResult.Cancel)
+                        if (GrxCAD.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                         {
-                            myForm6.Dispose();
+                            overwriteDialog.Dispose();
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                             return;
                         }
-                        myForm6.Dispose();
+                        overwriteDialog.Dispose();
                     }
 
                     // The file prompt's status is checked only after the existence check. A
@@ -210,7 +210,7 @@ namespace selrenex
                                     // first feed move down.
                                     sr.WriteLine("Z{0:0.000}", Tuika9 + 5);
                                     Tuika15 = Tuika9;
-                                    int Tuika48 = 0;
+                                    int holeClampDone = 0;
                                     // The loop runs while the current Z is at or above the end
                                     // depth, adding the step after each pass. The step must be
                                     // negative (checked after the dialog), a step that would pass
@@ -219,15 +219,15 @@ namespace selrenex
                                     while (Tuika15 >= Tuika10)
                                     {
                                         sr.WriteLine("G01Z{0:0.000}", Tuika15);
-                                        sr.WriteLine(Tuika13 + "G01X{0:0.000}Y{1:0.000}" + Tuika14, Tuika12 + double.Parse(xy.Substring(7, 9)), double.Parse(xy.Substring(17)));
-                                        sr.WriteLine("G03I{0:0.000}J0.000", Tuika12 * -1);
+                                        sr.WriteLine(compensationCode + "G01X{0:0.000}Y{1:0.000}" + offsetWord, holeRadius + double.Parse(xy.Substring(7, 9)), double.Parse(xy.Substring(17)));
+                                        sr.WriteLine("G03I{0:0.000}J0.000", holeRadius * -1);
                                         // Compensation is cancelled before moving back to the
                                         // centre, so the next pass or hole starts uncompensated.
                                         sr.WriteLine("G40");
                                         sr.WriteLine("G01X{0:0.000}Y{1:0.000}", double.Parse(xy.Substring(7, 9)), double.Parse(xy.Substring(17)));
 
                                         Tuika15 = Tuika15 + Tuika11;
-                                        if (Tuika15 < Tuika10 && Tuika15 - Tuika11 > Tuika10 && Tuika48 == 0) { Tuika15 = Tuika10; Tuika48 = 1; }
+                                        if (Tuika15 < Tuika10 && Tuika15 - Tuika11 > Tuika10 && holeClampDone == 0) { Tuika15 = Tuika10; holeClampDone = 1; }
 
 
 
@@ -354,7 +354,7 @@ namespace selrenex
                                 }
                                 else
                                 {
-                                    sr.WriteLine("X{0:0.000}Y{1:0.000}", idRes6.Value + Tuika12 + PrPObjToPolResut7.Value.X - PrPObjToPolResult1.Value.X, PrPObjToPolResut7.Value.Y - PrPObjToPolResult1.Value.Y);
+                                    sr.WriteLine("X{0:0.000}Y{1:0.000}", idRes6.Value + holeRadius + PrPObjToPolResut7.Value.X - PrPObjToPolResult1.Value.X, PrPObjToPolResut7.Value.Y - PrPObjToPolResult1.Value.Y);
                                 }
 
                                 sr.WriteLine("Z{0:0.000}", Tuika9 + 5);
@@ -362,10 +362,10 @@ namespace selrenex
                                 while (Tuika15 >= Tuika10)
                                 {
                                     sr.WriteLine("G01Z{0:0.000}", Tuika15);
-                                    sr.WriteLine(Tuika13 + "G01X{0:0.000}Y{1:0.000}" + Tuika14, Tuika12 + PrPObjToPolResut7.Value.X - PrPObjToPolResult1.Value.X, PrPObjToPolResut7.Value.Y - PrPObjToPolResult1.Value.Y);
+                                    sr.WriteLine(compensationCode + "G01X{0:0.000}Y{1:0.000}" + offsetWord, holeRadius + PrPObjToPolResut7.Value.X - PrPObjToPolResult1.Value.X, PrPObjToPolResut7.Value.Y - PrPObjToPolResult1.Value.Y);
                                     if (idRes6.Value == 0)
                                     {
-                                        sr.WriteLine("G03I{0:0.000}J0.000", Tuika12 * -1);
+                                        sr.WriteLine("G03I{0:0.000}J0.000", holeRadius * -1);
                                         sr.WriteLine("G40");
                                         sr.WriteLine("X{0:0.000}Y{1:0.000}", PrPObjToPolResut7.Value.X - PrPObjToPolResult1.Value.X, PrPObjToPolResut7.Value.Y - PrPObjToPolResult1.Value.Y);
                                     }
@@ -374,11 +374,11 @@ namespace selrenex
                                         // In the outside-approach case the circle is cut with G02
                                         // rather than G03, so the direction differs from the
                                         // centre-approach case.
-                                        sr.WriteLine("G02I{0:0.000}J0.000", Tuika12 * -1);
+                                        sr.WriteLine("G02I{0:0.000}J0.000", holeRadius * -1);
                                         sr.WriteLine("G40");
                                         // After each pass the tool goes back to the outside
                                         // approach point rather than the centre.
-                                        sr.WriteLine("X{0:0.000}Y{1:0.000}", idRes6.Value + Tuika12 + PrPObjToPolResut7.Value.X - PrPObjToPolResult1.Value.X, PrPObjToPolResut7.Value.Y - PrPObjToPolResult1.Value.Y);
+                                        sr.WriteLine("X{0:0.000}Y{1:0.000}", idRes6.Value + holeRadius + PrPObjToPolResut7.Value.X - PrPObjToPolResult1.Value.X, PrPObjToPolResut7.Value.Y - PrPObjToPolResult1.Value.Y);
                                     }
 
                                     Tuika15 = Tuika15 + Tuika11;
@@ -387,10 +387,10 @@ namespace selrenex
                                     // clamped to it once, so the last pass lands exactly on the
                                     // end depth. The flag stops this clamp from repeating, and the
                                     // next step then ends the loop.
-                                    if (Tuika15 < Tuika10 && Tuika15 - Tuika11 > Tuika10 && Tuika47 == 0) 
+                                    if (Tuika15 < Tuika10 && Tuika15 - Tuika11 > Tuika10 && clampDone == 0) 
                                     {
                                         Tuika15 = Tuika10;
-                                        Tuika47 = 1;
+                                        clampDone = 1;
                                     }
 
 

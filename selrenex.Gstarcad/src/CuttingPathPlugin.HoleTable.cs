@@ -33,8 +33,8 @@ namespace selrenex
             int k = 0;
             int c1 = 0;
 
-            int i1 = 0;
-            int i2 = 0;
+            int groupNumber = 0;
+            int noteOffset = 0;
             int i4 = 0;
             int i7 = 0, i8 = 0;
 
@@ -53,7 +53,7 @@ namespace selrenex
             int at = 0, au = 0, av = 0, aw = 0;
             int ax = 0, ay = 0, az = 0;
 
-            string st2 = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
+            string letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
             string st = "";
 
             Document doc = GrxCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
@@ -153,29 +153,29 @@ namespace selrenex
 
                     //--1. ﾌﾟﾛﾝﾌﾟﾄ出力
 
-                    PromptSelectionResult pr = ed.SelectImplied();
+                    PromptSelectionResult selResult = ed.SelectImplied();
                     //--選択オブジェクトの取得
                     PromptSelectionOptions pSelOpts = new PromptSelectionOptions();
                     pSelOpts.MessageForAdding = "\n図形を選択: ";
-                    pr = ed.GetSelection(pSelOpts);
+                    selResult = ed.GetSelection(pSelOpts);
 
                     //
                     //==ワーク厚み考慮==
-                    PromptDoubleOptions ak2 = new PromptDoubleOptions("\nZ値を考慮<yes --1, No --2, 2D図面--3>:");
+                    PromptDoubleOptions zModeOptions = new PromptDoubleOptions("\nZ値を考慮<yes --1, No --2, 2D図面--3>:");
                     // 1 adds the circle's Z to the key. 2 ignores it. 3 is the 2D-drawing mode,
                     // which leaves out the key text and tool notes and puts X and Y in their own
                     // columns. Any other number behaves like 2 for the key and like 1 or 2 for the
                     // layout only when below 3.
-                    PromptDoubleResult av2 = ed.GetDouble(ak2);
+                    PromptDoubleResult zModeResult = ed.GetDouble(zModeOptions);
 
-                    if (av2.Status == PromptStatus.OK)
+                    if (zModeResult.Status == PromptStatus.OK)
                     {
 
-                        ed.WriteMessage("\n結果は {0} です", av2.Value);
+                        ed.WriteMessage("\n結果は {0} です", zModeResult.Value);
                     }
                     else
                     {
-                        ed.WriteMessage("\nステータス {0}", av2.Status);
+                        ed.WriteMessage("\nステータス {0}", zModeResult.Status);
                         return;
                     }
 
@@ -183,13 +183,13 @@ namespace selrenex
                     //--ﾌﾟﾛﾝﾌﾟﾄ出力ここまで
 
                     //--複数選択の場合はIDコレクションを取得
-                    if (pr.Status == PromptStatus.OK)
+                    if (selResult.Status == PromptStatus.OK)
                     {
                         //--オブジェクト用のトランザクションを作成
                         Transaction acTrans = doc.TransactionManager.StartTransaction();
                         try
                         {
-                            foreach (ObjectId acObjId in pr.Value.GetObjectIds())
+                            foreach (ObjectId acObjId in selResult.Value.GetObjectIds())
                             {
                                 DBObject acEnt = acTrans.GetObject(acObjId, OpenMode.ForRead);
                                 //-- 先頭の座標を取得               
@@ -220,7 +220,7 @@ namespace selrenex
                                     // combinations can reach the same sum and then fall into one
                                     // group.
                                     ss = (acCircle.Radius) * 10;
-                                    if (av2.Value == 1) ss = ss + acCircle.Center.Z;
+                                    if (zModeResult.Value == 1) ss = ss + acCircle.Center.Z;
 
                                     // Layers not named here add nothing, so they share a key with
                                     // the same radius and linetype on an unlisted layer.
@@ -410,9 +410,9 @@ namespace selrenex
                                 }
                             }
 
-                            m = 1; i1 = 1; n = 0;
+                            m = 1; groupNumber = 1; n = 0;
                             // i8 counts strings in waku33, four per centre, so the loop covers
-                            // every possible key rank. i1 only advances when some centre has rank
+                            // every possible key rank. groupNumber only advances when some centre has rank
                             // m, so group numbers come out consecutive from 1, in rising key
                             // order.
                             for (m = 1; m <= i8; m++)
@@ -438,13 +438,13 @@ namespace selrenex
                                             waku3.Add(ss1.ToString("0.000"));
                                             waku3.Add(ss2.ToString("0.000"));
                                             waku3.Add(ss3.ToString("0.000"));
-                                            waku3.Add(i1.ToString("0.000"));
+                                            waku3.Add(groupNumber.ToString("0.000"));
                                             mm = 1;
                                         }
                                         n = 0;
                                     }
                                 }
-                                if (mm == 1) { i1 = i1 + 1; }
+                                if (mm == 1) { groupNumber = groupNumber + 1; }
                             }
 
                             m = 1;
@@ -478,9 +478,9 @@ namespace selrenex
                                 }
                             }
 
-                            // i1 is now one above the last group number. Only 52 group letters
+                            // groupNumber is now one above the last group number. Only 52 group letters
                             // exist, so more groups end the command before the table is drawn.
-                            if (i1 - 1 > st2.Length)
+                            if (groupNumber - 1 > letters.Length)
                             {
                                 ed.WriteMessage("\n穴の種類が52を超えています、中断します");
                                 return;
@@ -500,7 +500,7 @@ namespace selrenex
 
                                     // Only valid for group numbers 1 to 52. Substring throws
                                     // outside that range; more than 52 groups were refused above.
-                                    st2.Substring((int)(ss4 - 1), 1);
+                                    letters.Substring((int)(ss4 - 1), 1);
                                     // Each group keeps its own running count, so st becomes the
                                     // group letter plus the hole's order within the group, for
                                     // example "B3" for the third hole of group 2. v1 keeps that
@@ -565,7 +565,7 @@ namespace selrenex
                                     // by the group number, not by the hole's row.
                                     Point2d p0 = Polar2Points(new Point2d(pR1.Value.X, pR1.Value.Y), 0, (ss4 - 1) * 120);
 
-                                    Point2d p3 = Polar2Points(p0, 0, 40);
+                                    Point2d ptYHeader = Polar2Points(p0, 0, 40);
 
                                     // The header, the key text and the tool notes are drawn only
                                     // once per group, with that group's first hole.
@@ -584,7 +584,7 @@ namespace selrenex
 
                                             // Below 3 means the user chose 1 or 2, the non-2D
                                             // modes. Only these show the key and tool notes.
-                                            if (av2.Value < 3)
+                                            if (zModeResult.Value < 3)
                                             {
                                                 acResBuf.Add(new TypedValue((int)LispDataType.Text, "text"));
                                                 acResBuf.Add(new TypedValue((int)LispDataType.Text, "j"));
@@ -604,7 +604,7 @@ namespace selrenex
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 0));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "     X"));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, p3));
+                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, ptYHeader));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 4));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 0));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "     Y"));
@@ -621,7 +621,7 @@ namespace selrenex
                                         // notes below are used.
                                         string filePath = "C:\\NC\\";
 
-                                        if (av2.Value < 3)
+                                        if (zModeResult.Value < 3)
                                         {
 
 
@@ -629,7 +629,7 @@ namespace selrenex
                                             {
                                                 using (StreamReader sr = new StreamReader(filePath + ss.ToString("0.000")))
                                                 {
-                                                    i2 = 0;
+                                                    noteOffset = 0;
                                                     string line;
 
                                                     while ((line = sr.ReadLine()) != null)
@@ -637,7 +637,7 @@ namespace selrenex
                                                         // The first line goes 50 above p0 and each next line
                                                         // 10 lower. Files longer than about five lines run
                                                         // down into the header and the rows.
-                                                        p2 = Polar2Points(p0, 1.570795, 50 - i2);
+                                                        p2 = Polar2Points(p0, 1.570795, 50 - noteOffset);
 
                                                         using (ResultBuffer acResBuf = new ResultBuffer())
                                                         {
@@ -652,7 +652,7 @@ namespace selrenex
                                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, st[0] + line));
                                                             acedCmd(acResBuf.ResbufObject);
                                                         }
-                                                        i2 = i2 + 10;
+                                                        noteOffset = noteOffset + 10;
                                                     }
                                                 }
 
@@ -703,18 +703,18 @@ namespace selrenex
                                     // row, with dividers at 0 and 40.
                                     Point2d p5 = Polar2Points(p0, 3.14159, 31);
                                     Point2d p55 = Polar2Points(new Point2d(p22.X, p22.Y), 3.14159, 31);
-                                    Point2d p77 = Polar2Points(new Point2d(p22.X, p22.Y), 3.14159, 15);
+                                    Point2d ptText = Polar2Points(new Point2d(p22.X, p22.Y), 3.14159, 15);
 
-                                    p77 = Polar2Points(new Point2d(p77.X, p77.Y), 1.570795, 0.7);
-                                    Point2d p444 = Polar2Points(new Point2d(p77.X, p77.Y), 0, 50);
-                                    Point2d p4444 = Polar2Points(new Point2d(p77.X, p77.Y), 0, 90);
+                                    ptText = Polar2Points(new Point2d(ptText.X, ptText.Y), 1.570795, 0.7);
+                                    Point2d ptXText = Polar2Points(new Point2d(ptText.X, ptText.Y), 0, 50);
+                                    Point2d ptYText = Polar2Points(new Point2d(ptText.X, ptText.Y), 0, 90);
                                     Point2d p44444 = Polar2Points(new Point2d(p33.X, p33.Y), 2.3561924999999997, 1);
                                     Point2d p444444 = Polar2Points(new Point2d(p44.X, p44.Y), 2.3561924999999997, 1);
                                     // Writes the hole label next to the hole itself. The drawing
                                     // point is shifted back by the origin, and the text sits at
                                     // 45° from the centre at a distance of the largest radius, so
                                     // it starts on the circle's edge.
-                                    Point2d p555 = Polar2Points(new Point2d(datax + pR.Value.X, datay + pR.Value.Y), 0.7853975, datad);
+                                    Point2d ptHoleLabel = Polar2Points(new Point2d(datax + pR.Value.X, datay + pR.Value.Y), 0.7853975, datad);
                                     using (ResultBuffer acResBuf = new ResultBuffer())
                                     {
                                         acResBuf.Add(new TypedValue((int)LispDataType.Text, "line"));
@@ -736,10 +736,10 @@ namespace selrenex
                                         acResBuf.Add(new TypedValue((int)LispDataType.Text, ""));
 
 
-                                        if (av2.Value < 3)
+                                        if (zModeResult.Value < 3)
                                         {
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(p77.X, p77.Y)));
+                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(ptText.X, ptText.Y)));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 3));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 0));
                                             // In modes 1 and 2, label, X and Y share one text
@@ -754,7 +754,7 @@ namespace selrenex
                                         else
                                         {
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(p77.X, p77.Y)));
+                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(ptText.X, ptText.Y)));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 3));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 0));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, st));
@@ -763,20 +763,20 @@ namespace selrenex
 
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "text"));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "R"));
-                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(p444.X, p444.Y)));
+                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(ptXText.X, ptXText.Y)));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 3));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 0));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, datax.ToString("0.000")));
 
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "text"));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, "R"));
-                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(p4444.X, p4444.Y)));
+                                            acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(ptYText.X, ptYText.Y)));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 3));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Double, 0));
                                             acResBuf.Add(new TypedValue((int)LispDataType.Text, datay.ToString("0.000")));
                                         }
                                         acResBuf.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                        acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(p555.X, p555.Y)));
+                                        acResBuf.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(ptHoleLabel.X, ptHoleLabel.Y)));
                                         acResBuf.Add(new TypedValue((int)LispDataType.Double, 2.5));
                                         acResBuf.Add(new TypedValue((int)LispDataType.Double, 0));
                                         acResBuf.Add(new TypedValue((int)LispDataType.Text, st));
