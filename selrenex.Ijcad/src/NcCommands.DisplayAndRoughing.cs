@@ -486,10 +486,10 @@ namespace selrenex
 
 
                                                 // 適当に6.28318を円周とした計算
-                                                double deg = (6.28318 * dRadius) / 6.28318 * (angleStart - angleEnd);
-                                                if (deg < 0) { deg += 6.28318 * dRadius; }
+                                                double arcLength = (6.28318 * dRadius) / 6.28318 * (angleStart - angleEnd);
+                                                if (arcLength < 0) { arcLength += 6.28318 * dRadius; }
 
-                                                totalLength += deg;
+                                                totalLength += arcLength;
 
                                                 try
                                                 {
@@ -545,10 +545,10 @@ namespace selrenex
 
 
                                                 // 適当に6.28318を円周とした計算
-                                                double deg = (6.28318 * dRadius) / 6.28318 * (angleEnd - angleStart);
-                                                if (deg < 0) { deg += 6.28318 * dRadius; }
+                                                double arcLength = (6.28318 * dRadius) / 6.28318 * (angleEnd - angleStart);
+                                                if (arcLength < 0) { arcLength += 6.28318 * dRadius; }
 
-                                                totalLength += deg;
+                                                totalLength += arcLength;
 
                                                 try
                                                 {
@@ -680,8 +680,8 @@ namespace selrenex
                         {
                             // ファイル名に記載
 
-                            double no = 0;
-                            double no2 = 0;
+                            double passDepth = 0;
+                            double deepestZ = 0;
                             // The companion ".TXT" file of the source is copied next to the
                             // output. Its first line is replaced with the new program name.
                             using (System.IO.StreamWriter sw1 = new System.IO.StreamWriter(prSaveResult.StringResult + ".TXT"))
@@ -735,12 +735,12 @@ namespace selrenex
 
 
                                     // 取敢えずの最深部分を追跡する変数
-                                    double no_z = 0;
+                                    double newZ = 0;
                                     // The first copy keeps every Z at or below cut4 raised to
-                                    // cut4, and no2 records the deepest Z seen. The Z value is
+                                    // cut4, and deepestZ records the deepest Z seen. The Z value is
                                     // read from after "Z" to the end of the line, so Z must be the
                                     // last word.
-                                    no2 = cut4;
+                                    deepestZ = cut4;
                                     string TagLine;
                                     ///Z値を検索して深さを変える
                                     while ((TagLine = sr.ReadLine()) != null)
@@ -754,22 +754,22 @@ namespace selrenex
                                         if (Z_bunsei_ichi > 0)
                                         {
                                             string Z_zen = TagLine.Substring(0, TagLine.IndexOf("Z"));
-                                            string Z_shns = TagLine.Substring((TagLine.IndexOf("Z") + 1));
+                                            string zText = TagLine.Substring((TagLine.IndexOf("Z") + 1));
 
-                                            if (Double.Parse(Z_shns) < (cut4))
+                                            if (Double.Parse(zText) < (cut4))
                                             {
-                                                no_z = cut4;
-                                                if (Double.Parse(Z_shns) < (no2))
+                                                newZ = cut4;
+                                                if (Double.Parse(zText) < (deepestZ))
                                                 {
-                                                    no2 = Double.Parse(Z_shns);
+                                                    deepestZ = Double.Parse(zText);
                                                 }
                                             }
                                             else
                                             {
-                                                no_z = Double.Parse(Z_shns);
+                                                newZ = Double.Parse(zText);
                                             }
 
-                                            string t_keisan = no_z.ToString("0.000");
+                                            string t_keisan = newZ.ToString("0.000");
                                             string Z_kaitou = Z_zen + "Z" + t_keisan;
 
                                             sw.WriteLine(Z_kaitou);
@@ -797,23 +797,23 @@ namespace selrenex
 
 
                             // 最後のデータを検査強化
-                            if (no2 < cut5)
+                            if (deepestZ < cut5)
                             {
-                                no2 = cut5;
+                                deepestZ = cut5;
                             }
                             else
                             {
-                                no2 = no2 - cut6;
+                                deepestZ = deepestZ - cut6;
                             }
                             //
-                            no = cut4;
+                            passDepth = cut4;
 
 
                             // Each pass appends a copy of the source with every Z below the
                             // current depth raised to it. The 0.001 allowance keeps a pass whose
                             // depth lands on cut5 after repeated subtraction of floating-point
                             // steps.
-                            while (no >= (cut5 - 0.001))
+                            while (passDepth >= (cut5 - 0.001))
                             {
                                 //
                                 kaisuu_done += (100 / kaisu);
@@ -825,7 +825,7 @@ namespace selrenex
                                 {
                                     using (System.IO.StreamReader sr = new System.IO.StreamReader(pr2.StringResult))
                                     {
-                                        double no97 = 0;
+                                        double newZ = 0;
                                         string TagLine;
                                         while ((TagLine = sr.ReadLine()) != null)
                                         {
@@ -838,18 +838,18 @@ namespace selrenex
                                             if (Z_bunsei_ichi > 0)
                                             {
                                                 string Z_zen = TagLine.Substring(0, TagLine.IndexOf("Z"));
-                                                string Z_shns = TagLine.Substring((TagLine.IndexOf("Z") + 1));
+                                                string zText = TagLine.Substring((TagLine.IndexOf("Z") + 1));
 
-                                                if (Double.Parse(Z_shns) < (no))
+                                                if (Double.Parse(zText) < (passDepth))
                                                 {
-                                                    no97 = no;
+                                                    newZ = passDepth;
                                                 }
                                                 else
                                                 {
-                                                    no97 = Double.Parse(Z_shns);
+                                                    newZ = Double.Parse(zText);
                                                 }
 
-                                                string t_keisan = no97.ToString("0.000");
+                                                string t_keisan = newZ.ToString("0.000");
                                                 string Z_kaitou = Z_zen + "Z" + t_keisan;
 
                                                 // Lines starting with G92 are left out of the
@@ -902,15 +902,15 @@ namespace selrenex
                                 // the final pass cuts exactly to the final depth. For example,
                                 // with a start of 0, a final depth of -5 and a step of 2, the
                                 // passes run at 0, -2, -4 and -5, and then -7 ends the loop.
-                                no = no - cut6;
+                                passDepth = passDepth - cut6;
 
-                                if (no < cut5)
+                                if (passDepth < cut5)
                                 {
-                                    if (no + cut6 > cut5)
+                                    if (passDepth + cut6 > cut5)
                                     {
                                         if (moushikomi_no == 0)
                                         {
-                                            no = cut5;
+                                            passDepth = cut5;
                                             moushikomi_no = 1;
                                         }
                                     }

@@ -16,9 +16,9 @@ namespace selrenex
         public void GenerateLoopPocket()
         {
             Form5 form555 = new Form5();
-            Form6 form7 = new Form6();
+            Form6 overwriteDialog = new Form6();
 
-            string s1;
+            string summaryPath;
 
             double x1 = 0.0, y1 = 0.0;
             double x2 = 0.0, y2 = 0.0;
@@ -30,7 +30,7 @@ namespace selrenex
 
             int i = 0;
             int ss = 0;
-            int qq = 0;
+            int headerWritten = 0;
             int n = 0;
             int y = 0;
             int direction = 0;
@@ -44,7 +44,7 @@ namespace selrenex
 
             int mage = 0;
             int mage2 = 0;
-            int mage3 = 0;
+            int endDepthClamped = 0;
             int mu = 0;
 
             Point2d ep, ap;
@@ -180,13 +180,13 @@ namespace selrenex
                 // the same name with ".txt" appended.
                 PromptFileNameResult pr8 = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
                 ed.WriteMessage("\nﾌｧｲﾙ名： {0}", pr8.StringResult);
-                form7.testData111 = pr8.StringResult;
+                overwriteDialog.testData111 = pr8.StringResult;
 
                 // If the file already exists, Form6 is shown before it is overwritten, and Cancel
                 // ends the command. The check runs before pr8.Status is tested.
                 if (System.IO.File.Exists(pr8.StringResult))
                 {
-                    if (Application.ShowModalDialog(form7) == System.Windows.Forms.DialogResult.Cancel)
+                    if (Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                     {
                         ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                         return;
@@ -196,7 +196,7 @@ namespace selrenex
                 if (pr8.Status == PromptStatus.OK)
                 {
                     ed.WriteMessage("\n結果は {0} です", pr8.StringResult);
-                    s1 = pr8.StringResult + ".txt";
+                    summaryPath = pr8.StringResult + ".txt";
 
                     PromptIntegerOptions pio01 = new PromptIntegerOptions("\n工具送り速度は:");
                     PromptIntegerResult ress01 = ed.GetInteger(pio01);
@@ -366,40 +366,40 @@ namespace selrenex
                     if (Application.ShowModalDialog(form555) == System.Windows.Forms.DialogResult.OK)
                     {
                         //工具送り速度
-                        double zz11 = double.Parse(form555.testData1);
+                        double feedRate = double.Parse(form555.testData1);
 
                         //工具回転数
-                        double zz12 = double.Parse(form555.testData2);
+                        double spindleSpeed = double.Parse(form555.testData2);
 
                         //早送り高さ
-                        double zz13 = double.Parse(form555.testData3);
+                        double rapidHeight = double.Parse(form555.testData3);
 
                         //加工開始高さ
-                        double zz14 = double.Parse(form555.testData4);
+                        double startHeight = double.Parse(form555.testData4);
 
                         //加工終了高さ
-                        double zz15 = double.Parse(form555.testData5);
+                        double endHeight = double.Parse(form555.testData5);
 
                         //加工ｽﾃｯﾌﾟ
-                        double zz16 = double.Parse(form555.testData6);
-                        if (zz16 >= 0)
+                        double depthStep = double.Parse(form555.testData6);
+                        if (depthStep >= 0)
                         {
                             ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
                             return;
                         }
 
                         //ｵﾌｾｯﾄ間隔
-                        double zz18 = double.Parse(form555.testData9);
-                        if (zz18 <= 0)
+                        double offsetSpacing = double.Parse(form555.testData9);
+                        if (offsetSpacing <= 0)
                         {
                             ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
                             return;
                         }
                         //座標系設定
-                        double zz13t = double.Parse(form555.testData7);
-                        double zz13t1 = double.Parse(form555.testData8);
+                        double settingX = double.Parse(form555.testData7);
+                        double settingY = double.Parse(form555.testData8);
                         //早送り高さ
-                        double zz19 = double.Parse(form555.testData3);
+                        double rapidHeightCopy = double.Parse(form555.testData3);
 
                         // The mode values 0, 1 and 2 map to G40, G41 and G42. Any other value
                         // writes no compensation line in the summary or in the entry moves.
@@ -407,22 +407,22 @@ namespace selrenex
 
                         // This writes the .txt settings summary. It is closed before the NC stream
                         // is opened.
-                        StreamWriter sw11 = new StreamWriter(s1);
+                        StreamWriter sw11 = new StreamWriter(summaryPath);
 
                         sw11.WriteLine("NCﾃﾞｰﾀ名=" + pr8.StringResult);
                         sw11.WriteLine("");
 
-                        sw11.WriteLine("工具送り速度=" + zz11.ToString());
-                        sw11.WriteLine("工具回転数=" + zz12.ToString());
-                        sw11.WriteLine("早送り高さ=" + zz13.ToString());
-                        sw11.WriteLine("加工開始高さ=" + zz14.ToString());
-                        sw11.WriteLine("加工終了高さ=" + zz15.ToString());
-                        sw11.WriteLine("加工ｽﾃｯﾌﾟ=" + zz16.ToString());
+                        sw11.WriteLine("工具送り速度=" + feedRate.ToString());
+                        sw11.WriteLine("工具回転数=" + spindleSpeed.ToString());
+                        sw11.WriteLine("早送り高さ=" + rapidHeight.ToString());
+                        sw11.WriteLine("加工開始高さ=" + startHeight.ToString());
+                        sw11.WriteLine("加工終了高さ=" + endHeight.ToString());
+                        sw11.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
                         sw11.WriteLine("");
 
                         sw11.WriteLine("座標系設定 X=" + (PointX42.Value.X - acPtOne.X).ToString("0.000"));
                         sw11.WriteLine("座標系設定 Y=" + (PointX42.Value.Y - acPtOne.Y).ToString("0.000"));
-                        sw11.WriteLine("ｵﾌｾｯﾄ間隔=" + zz18.ToString("0.000"));
+                        sw11.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetSpacing.ToString("0.000"));
                         sw11.WriteLine("");
                         if (qz88 == 0)
                         {
@@ -457,7 +457,7 @@ namespace selrenex
                         }
 
                         // A single NC stream collects every outline picked in the loop below. The
-                        // header is written once, guarded by qq, and the M05/M09/M30 trailer is
+                        // header is written once, guarded by headerWritten, and the M05/M09/M30 trailer is
                         // written once after the loop ends.
                         using (StreamWriter swsa = new StreamWriter(pr8.StringResult))
                         {
@@ -466,13 +466,13 @@ namespace selrenex
                             // writes the trailer.
                             while (per.Status == PromptStatus.OK && per.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                             {
-                                PromptPointResult PointX;
+                                PromptPointResult approachPointResult;
 
                                 using (Transaction Trans2 = acCurDb.TransactionManager.StartTransaction())
                                 {
-                                    PointX = ed.GetPoint("\nアプローチポイントは：");
+                                    approachPointResult = ed.GetPoint("\nアプローチポイントは：");
 
-                                    if (PointX.Status != PromptStatus.OK)
+                                    if (approachPointResult.Status != PromptStatus.OK)
                                         return;
 
                                     using (ResultBuffer acRbToBlock = new ResultBuffer())
@@ -485,7 +485,7 @@ namespace selrenex
                                         acRbToBlock.Add(new TypedValue((int)LispDataType.Text, "_top"));
                                         acRbToBlock.Add(new TypedValue((int)LispDataType.Text, "circle"));
                                         acRbToBlock.Add(
-                                          new TypedValue((int)LispDataType.Point3d, new Point3d(PointX.Value.X, PointX.Value.Y, PointX.Value.Z)
+                                          new TypedValue((int)LispDataType.Point3d, new Point3d(approachPointResult.Value.X, approachPointResult.Value.Y, approachPointResult.Value.Z)
                                             )
                                           );
                                         acRbToBlock.Add(new TypedValue((int)LispDataType.Double, 0.04));
@@ -497,7 +497,7 @@ namespace selrenex
                                         acRbToBlock.Add(new TypedValue((int)LispDataType.Text, "L"));
                                         acRbToBlock.Add(new TypedValue((int)LispDataType.Text, ""));
                                         acRbToBlock.Add(
-                                          new TypedValue((int)LispDataType.Point3d, new Point3d(PointX.Value.X, PointX.Value.Y, PointX.Value.Z)
+                                          new TypedValue((int)LispDataType.Point3d, new Point3d(approachPointResult.Value.X, approachPointResult.Value.Y, approachPointResult.Value.Z)
                                             )
                                           );
                                         acRbToBlock.Add(new TypedValue((int)LispDataType.Text, ""));
@@ -1168,7 +1168,7 @@ namespace selrenex
 
                                     // Once dk goes below 0, one final ring at 0.0001 is run, with
                                     // mu stopping a repeat. The next subtraction ends the loop.
-                                    dk = dk - zz18;
+                                    dk = dk - offsetSpacing;
                                     if (dk < 0 && mu == 0)
                                     {
                                         dk = 0.0001;
@@ -1184,13 +1184,13 @@ namespace selrenex
                                 cc3.AddRange(cc2);
 
                                 //加工ループ
-                                z88 = zz14;
+                                z88 = startHeight;
 
 
 
                                 // The header, with G92, the spindle, coolant, feed and the move to
                                 // the coordinate point, is written once for the whole file.
-                                if (qq == 0)
+                                if (headerWritten == 0)
                                 {
                                     swsa.WriteLine("%");
                                     swsa.WriteLine("G90");
@@ -1198,14 +1198,14 @@ namespace selrenex
                                     // at the rapid height. Later coordinates are written relative
                                     // to acPtOne.
                                     swsa.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}",
-                                        PointX42.Value.X - acPtOne.X, PointX42.Value.Y - acPtOne.Y, zz13);
-                                    swsa.WriteLine("S{0:0}", zz12);
+                                        PointX42.Value.X - acPtOne.X, PointX42.Value.Y - acPtOne.Y, rapidHeight);
+                                    swsa.WriteLine("S{0:0}", spindleSpeed);
                                     swsa.WriteLine("M03");
                                     swsa.WriteLine("M08");
-                                    swsa.WriteLine("F{0:0}", zz11);
+                                    swsa.WriteLine("F{0:0}", feedRate);
                                     swsa.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}",
-                                        PointX42.Value.X - acPtOne.X, PointX42.Value.Y - acPtOne.Y, zz13);
-                                    qq = 1;
+                                        PointX42.Value.X - acPtOne.X, PointX42.Value.Y - acPtOne.Y, rapidHeight);
+                                    headerWritten = 1;
                                 }
 
                                 s11 = 1;
@@ -1215,12 +1215,12 @@ namespace selrenex
                                 y4 = 999.0;
                                 s1111 = 0;
                                 mage = 0;
-                                z88 = zz14;
-                                mage3 = 0;
+                                z88 = startHeight;
+                                endDepthClamped = 0;
 
                                 // Each pass replays every ring record at depth z88. The depth
-                                // moves by zz16 until it drops below zz15.
-                                while (z88 >= zz15)
+                                // moves by depthStep until it drops below endHeight.
+                                while (z88 >= endHeight)
                                 {
                                     if (s11 == 2)
                                     {
@@ -1356,7 +1356,7 @@ namespace selrenex
                                             n = 0;
                                             // s1111 limits the rapid approach and plunge to the
                                             // first record of each depth pass. The approach goes
-                                            // above the start point, to zz14 + 5, then feeds down
+                                            // above the start point, to startHeight + 5, then feeds down
                                             // to z88.
                                             if (s1111 == 0)
                                             {
@@ -1366,7 +1366,7 @@ namespace selrenex
                                                 {
                                                     swsa.WriteLine("X{0:0.000}Y{1:0.000}",
                                                         x2 - acPtOne.X, y2 - acPtOne.Y);
-                                                    swsa.WriteLine("Z{0:0.000}", zz14 + 5.0);
+                                                    swsa.WriteLine("Z{0:0.000}", startHeight + 5.0);
                                                     swsa.WriteLine("G01Z{0:0.000}", z88);
                                                 }
                                                 else
@@ -1379,7 +1379,7 @@ namespace selrenex
                                                         {
                                                             swsa.WriteLine("X{0:0.000}Y{1:0.000}",
                                                                  x1 - acPtOne.X, y1 - acPtOne.Y);
-                                                            swsa.WriteLine("Z{0:0.000}", zz14 + 5.0);
+                                                            swsa.WriteLine("Z{0:0.000}", startHeight + 5.0);
                                                             swsa.WriteLine("G01Z{0:0.000}", z88);
                                                         }
                                                     }
@@ -1387,7 +1387,7 @@ namespace selrenex
                                                     {
                                                         swsa.WriteLine("X{0:0.000}Y{1:0.000}",
                                                              x1 - acPtOne.X, y1 - acPtOne.Y);
-                                                        swsa.WriteLine("Z{0:0.000}", zz14 + 5.0);
+                                                        swsa.WriteLine("Z{0:0.000}", startHeight + 5.0);
                                                         swsa.WriteLine("G01Z{0:0.000}", z88);
                                                     }
                                                 }
@@ -1591,12 +1591,12 @@ namespace selrenex
                                             else
                                             {
                                                 //円弧
-                                                Point2d pp2 = Polar2Points(new Point2d(cx, cy), sa + ea, cr);
-                                                Point2d pp3 = Polar2Points(new Point2d(cx, cy), sa - ea, cr);
+                                                Point2d sumAnglePoint = Polar2Points(new Point2d(cx, cy), sa + ea, cr);
+                                                Point2d diffAnglePoint = Polar2Points(new Point2d(cx, cy), sa - ea, cr);
 
                                                 if (direction == 1)
                                                 {
-                                                    if (x1 > pp2.X - 0.1 && x1 < pp2.X + 0.1 && y1 > pp2.Y - 0.1 && y1 < pp2.Y + 0.1)
+                                                    if (x1 > sumAnglePoint.X - 0.1 && x1 < sumAnglePoint.X + 0.1 && y1 > sumAnglePoint.Y - 0.1 && y1 < sumAnglePoint.Y + 0.1)
                                                     {
                                                         swsa.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}",
                                                             x1 - acPtOne.X, y1 - acPtOne.Y, (cx - x2), (cy - y2));
@@ -1615,7 +1615,7 @@ namespace selrenex
                                                 }
                                                 else
                                                 {
-                                                    if (x2 > pp3.X - 0.1 && x2 < pp3.X + 0.1 && y2 > pp3.Y - 0.1 && y2 < pp3.Y + 0.1)
+                                                    if (x2 > diffAnglePoint.X - 0.1 && x2 < diffAnglePoint.X + 0.1 && y2 > diffAnglePoint.Y - 0.1 && y2 < diffAnglePoint.Y + 0.1)
                                                     {
                                                         swsa.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}",
                                                             x1 - acPtOne.X, y1 - acPtOne.Y, (cx - x2), (cy - y2));
@@ -1635,13 +1635,13 @@ namespace selrenex
                                         }
                                     }
 
-                                    z88 = z88 + zz16;
+                                    z88 = z88 + depthStep;
                                     // The depth is clamped to the end height once, when the last
-                                    // pass was still above it, so the final pass cuts at exactly zz15.
-                                    if (zz15 > z88 && mage3 == 0 && z88 - zz16 > zz15)
+                                    // pass was still above it, so the final pass cuts at exactly endHeight.
+                                    if (endHeight > z88 && endDepthClamped == 0 && z88 - depthStep > endHeight)
                                     {
-                                        z88 = zz15;
-                                        mage3 = 1;
+                                        z88 = endHeight;
+                                        endDepthClamped = 1;
                                     }
 
                                     // G40 cancels compensation at the end of each pass. The next
@@ -1650,7 +1650,7 @@ namespace selrenex
                                     swsa.WriteLine("G40");
 
                                     //繰り返し加工するため、早送りを入れる
-                                    swsa.WriteLine("G00Z{0, 0:F3}", zz13);
+                                    swsa.WriteLine("G00Z{0, 0:F3}", rapidHeight);
 
                                 }
 

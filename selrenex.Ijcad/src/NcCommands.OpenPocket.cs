@@ -25,15 +25,15 @@ namespace selrenex
 
             // Form6 is shown only when the chosen NC file already exists. Cancel stops the command
             // before anything is written.
-            Form6 frm6 = new Form6();
+            Form6 overwriteDialog = new Form6();
 
-            double ppx = 0.0;
-            double ppy = 0.0;
+            double startPickX = 0.0;
+            double startPickY = 0.0;
             double endX = 0;
             double startX = 0;
             double centerX = 0;
-            double zbase = 0;
-            double d;
+            double labelZ = 0;
+            double offsetDist;
             double endY = 0;
             double startY = 0;
             double centerY = 0;
@@ -49,7 +49,7 @@ namespace selrenex
             int pointCount = 0;
             int headerDone = 0;
             Point2d cpt;
-            string fn;
+            string summaryFileName;
             Polyline acPoly2;
             double minDist = 0;
             double dist = 0;
@@ -66,7 +66,7 @@ namespace selrenex
             int arcCount = 0;
             int rate = 0;
             int clampDone = 0;
-            int b = 0;
+            int compFlag = 0;
             int c = 0;
             int firstRecord = 0;
 
@@ -167,12 +167,12 @@ namespace selrenex
 
                 acEd.WriteMessage(("\nﾌｧｲﾙ名： {0}"), new object[] { pFileNameRes.StringResult });
                 // Form6 gets the file name so it can show it when asking about an existing file.
-                frm6.testData111 = pFileNameRes.StringResult;
+                overwriteDialog.testData111 = pFileNameRes.StringResult;
 
                 if (System.IO.File.Exists(pFileNameRes.StringResult))
                 {
 
-                    if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(frm6) == System.Windows.Forms.DialogResult.Cancel)
+                    if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                     {
                         acEd.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                         return;
@@ -183,7 +183,7 @@ namespace selrenex
                     acEd.WriteMessage(("\n結果は {0} です"), new object[] { pFileNameRes.StringResult });
                     // The settings summary goes to a second file whose name is the NC file name
                     // with ".txt" appended. For example, "PART1.nc" produces "PART1.nc.txt".
-                    fn = pFileNameRes.StringResult + ".txt";
+                    summaryFileName = pFileNameRes.StringResult + ".txt";
 
                     PromptIntegerOptions velocity_options = new PromptIntegerOptions("\n工具送り速度は:");
                     PromptIntegerResult pResult1 = acEd.GetInteger(velocity_options);
@@ -372,9 +372,9 @@ namespace selrenex
                         double frm5xbase2 = double.Parse(frm5.testData7);
                         double frm5ybase2 = double.Parse(frm5.testData8);
 
-                        // frm5zohigh2 is parsed from the rapid-height field (testData3), the same
+                        // rapidHeight2 is parsed from the rapid-height field (testData3), the same
                         // field as frm5fp.
-                        double frm5zohigh2 = double.Parse(frm5.testData3);
+                        double rapidHeight2 = double.Parse(frm5.testData3);
 
                         // The only values handled below are 0, 1 and 2, which map to G40, G41 and
                         // G42. Any other value writes no compensation line.
@@ -382,7 +382,7 @@ namespace selrenex
 
                         // The summary file is written and closed before the NC file is opened. A
                         // failure here leaves no NC file.
-                        StreamWriter swy = new StreamWriter(fn);
+                        StreamWriter swy = new StreamWriter(summaryFileName);
                         swy.WriteLine("NCﾃﾞｰﾀ名=" + pFileNameRes.StringResult);
                         swy.WriteLine("");
                         swy.WriteLine("工具送り速度=" + frm5feed.ToString());
@@ -418,18 +418,18 @@ namespace selrenex
                         {
                             // classGetEnt prompts for one entity. The loop below repeats for as
                             // long as each new pick is an LWPOLYLINE.
-                            classGetEnt getline = new classGetEnt("\nポリラインを選択:");
-                            if (getline.GetEnt.Status != PromptStatus.OK)
+                            classGetEnt polylinePick = new classGetEnt("\nポリラインを選択:");
+                            if (polylinePick.GetEnt.Status != PromptStatus.OK)
                             {
-                                acEd.WriteMessage("\nステータス {0}", getline.GetEnt.Status);
+                                acEd.WriteMessage("\nステータス {0}", polylinePick.GetEnt.Status);
                                 return;
                             }
 
-                            acEd.WriteMessage("\n図形は: {0}", getline.GetEnt.ObjectId.ObjectClass.DxfName);
+                            acEd.WriteMessage("\n図形は: {0}", polylinePick.GetEnt.ObjectId.ObjectClass.DxfName);
 
                             // Only lightweight polylines are handled. Any other first pick ends
                             // the command before anything but the NC file has been created.
-                            if ((getline.GetEnt.ObjectId.ObjectClass.DxfName) != "LWPOLYLINE")
+                            if ((polylinePick.GetEnt.ObjectId.ObjectClass.DxfName) != "LWPOLYLINE")
                             {
                                 acEd.WriteMessage("\nﾎﾟﾘﾗｲﾝ図形ではありません、中断します");
                                 return;
@@ -438,12 +438,12 @@ namespace selrenex
                             // The loop condition re-reads the DXF name of each new pick. Picking a
                             // non-polyline, or ending the pick, ends the loop and the program footer
                             // is written.
-                            for (; getline.GetEnt.Status == PromptStatus.OK && getline.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE"; getline = new classGetEnt("\nポリラインを選択:"))
+                            for (; polylinePick.GetEnt.Status == PromptStatus.OK && polylinePick.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE"; polylinePick = new classGetEnt("\nポリラインを選択:"))
                             {
                                 // Start a transaction
                                 using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
                                 {
-                                    PromptEntityResult acSSPrompt_1 = getline.GetEnt;
+                                    PromptEntityResult acSSPrompt_1 = polylinePick.GetEnt;
 
                                     Polyline acPoly_1 = acTrans.GetObject(acSSPrompt_1.ObjectId, OpenMode.ForRead) as Polyline;
 
@@ -474,7 +474,7 @@ namespace selrenex
                                                 xb = acPoly_1.GetPoint3dAt(i + 1).X;
                                                 yb = acPoly_1.GetPoint3dAt(i + 1).Y;
 
-                                                zbase = acPoly_1.GetPoint3dAt(i).Z;
+                                                labelZ = acPoly_1.GetPoint3dAt(i).Z;
 
                                                 j = 1;
                                             }
@@ -735,7 +735,7 @@ namespace selrenex
 
                                             rb.Add(new TypedValue((int)LispDataType.Text, "text"));        //LISP command
 
-                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xc, yc, zbase))); //insertion point
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(xc, yc, labelZ))); //insertion point
                                             rb.Add(new TypedValue((int)LispDataType.Double, 5));       //font height
                                             rb.Add(new TypedValue((int)LispDataType.Double, 0)); //angle of rotation
                                             rb.Add(new TypedValue((int)LispDataType.Text, "A"));
@@ -789,8 +789,8 @@ namespace selrenex
                                         if (pPtResStart.Status == PromptStatus.OK)
                                         {
                                             acEd.WriteMessage(("\nX{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}"), new object[] { pPtResStart.Value.X, pPtResStart.Value.Y, pPtResStart.Value.Z });
-                                            ppx = pPtResStart.Value.X;
-                                            ppy = pPtResStart.Value.Y;
+                                            startPickX = pPtResStart.Value.X;
+                                            startPickY = pPtResStart.Value.Y;
                                             ptStart = pPtResStart.Value;
                                         }
                                         else
@@ -905,16 +905,16 @@ namespace selrenex
                                     }
 
                                     // Offsetting starts at minDist and moves toward the picked
-                                    // outline by offsetPitch each pass. When d first reaches 0 or
+                                    // outline by offsetPitch each pass. When offsetDist first reaches 0 or
                                     // below it becomes 0.0001 for one final near-zero pass. For
                                     // example, minDist 10 and pitch 4 give 10, 6, 2, 0.0001, and
                                     // then the loop ends.
-                                    for (d = minDist; d >= 0.0; )
+                                    for (offsetDist = minDist; offsetDist >= 0.0; )
                                     {
                                         using (ResultBuffer rbOFS = new ResultBuffer())
                                         {
                                             rbOFS.Add(new TypedValue((int)LispDataType.Text, "_offset"));     //LISP command
-                                            rbOFS.Add(new TypedValue((int)LispDataType.Double, d));      //offset distance
+                                            rbOFS.Add(new TypedValue((int)LispDataType.Double, offsetDist));      //offset distance
 
                                             rbOFS.Add(new TypedValue((int)LispDataType.ObjectId, acSSPrompt_1.ObjectId));   //object ID
 
@@ -964,9 +964,9 @@ namespace selrenex
                                             // created by OFFSET. If the last entity is not an
                                             // LWPOLYLINE the command returns and no footer is
                                             // written.
-                                            PromptSelectionResult acSSPrompt_343 = acEd2.SelectLast();
+                                            PromptSelectionResult offsetCurveRes = acEd2.SelectLast();
 
-                                            switch (acSSPrompt_343.Value[0].ObjectId.ObjectClass.DxfName)
+                                            switch (offsetCurveRes.Value[0].ObjectId.ObjectClass.DxfName)
                                             {
                                                 case "LWPOLYLINE":
 
@@ -979,7 +979,7 @@ namespace selrenex
                                             j = 0;
                                             arcCount = 0;
 
-                                            acPoly2 = acTrans2.GetObject(acSSPrompt_343.Value[0].ObjectId, OpenMode.ForRead) as Polyline;
+                                            acPoly2 = acTrans2.GetObject(offsetCurveRes.Value[0].ObjectId, OpenMode.ForRead) as Polyline;
 
                                             j = 0;
                                             arcCount = 0;
@@ -991,7 +991,7 @@ namespace selrenex
 
                                             acPoly2.DowngradeOpen();
 
-                                            if (acSSPrompt_343.Status == PromptStatus.OK)
+                                            if (offsetCurveRes.Status == PromptStatus.OK)
                                             {
                                                 // The first record moves from S (xc/yc) to vertex 0
                                                 // as a straight line. For direction 2 its nine
@@ -1262,7 +1262,7 @@ namespace selrenex
                                             xa = 999;
                                             ya = 999;
                                             firstRecord = 0;
-                                            b = 0;
+                                            compFlag = 0;
                                             zohigh = frm5zohigh;
                                             clampDone = 0;
                                             // Each pass through this loop cuts the whole contour
@@ -1402,39 +1402,39 @@ namespace selrenex
                                                         // moves over S, drops to 5 above the start height,
                                                         // and feeds down to the current depth. With
                                                         // direction 1 it also moves to the first start point
-                                                        // with compensation applied, and b = 1 records that.
+                                                        // with compensation applied, and compFlag = 1 records that.
                                                         if (firstRecord == 0)
                                                         {
                                                             acEd.WriteMessage("\nNCデータ作成中です。お待ちください。");
                                                             if (rate == 1)
                                                             {
-                                                                sw.WriteLine("X{0:0.000}Y{1:0.000}", (ppx - pt_s.X), (ppy - pt_s.Y));
+                                                                sw.WriteLine("X{0:0.000}Y{1:0.000}", (startPickX - pt_s.X), (startPickY - pt_s.Y));
 
                                                                 if (frm5hou == 0)
                                                                 {
                                                                     sw.WriteLine("Z{0:0.000}", frm5zohigh + 5);
                                                                     sw.WriteLine("G01Z{0:0.000}", (zohigh));
                                                                     sw.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (startX - pt_s.X), (startY - pt_s.Y));
-                                                                    b = 1;
+                                                                    compFlag = 1;
                                                                 }
                                                                 if (frm5hou == 1)
                                                                 {
                                                                     sw.WriteLine("Z{0:0.000}", frm5zohigh + 5);
                                                                     sw.WriteLine("G01Z{0:0.000}", (zohigh));
                                                                     sw.WriteLine("G41G01X{0:0.000}Y{1:0.000}D1", (startX - pt_s.X), (startY - pt_s.Y));
-                                                                    b = 1;
+                                                                    compFlag = 1;
                                                                 }
                                                                 if (frm5hou == 2)
                                                                 {
                                                                     sw.WriteLine("Z{0:0.000}", frm5zohigh + 5);
                                                                     sw.WriteLine("G01Z{0:0.000}", (zohigh));
                                                                     sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}D1", (startX - pt_s.X), (startY - pt_s.Y));
-                                                                    b = 1;
+                                                                    compFlag = 1;
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                sw.WriteLine("X{0:0.000}Y{1:0.000}", (ppx - pt_s.X), (ppy - pt_s.Y));
+                                                                sw.WriteLine("X{0:0.000}Y{1:0.000}", (startPickX - pt_s.X), (startPickY - pt_s.Y));
                                                                 if (frm5hou == 0)
                                                                 {
                                                                     sw.WriteLine("Z{0:0.000}", frm5zohigh + 5);
@@ -1450,7 +1450,7 @@ namespace selrenex
                                                                     sw.WriteLine("Z{0:0.000}", frm5zohigh + 5);
                                                                     sw.WriteLine("G01Z{0:0.000}", (zohigh));
                                                                 }
-                                                                b = 0;
+                                                                compFlag = 0;
 
                                                             }
                                                             a = 1;
@@ -1458,7 +1458,7 @@ namespace selrenex
 
                                                         firstRecord = 1;
 
-                                                        if ((c == 1) && (a == 2) && (b == 0))
+                                                        if ((c == 1) && (a == 2) && (compFlag == 0))
                                                         {
                                                             a = 3;
                                                         }
@@ -1496,7 +1496,7 @@ namespace selrenex
                                                                     {
                                                                         if (c == 1)
                                                                         {
-                                                                            if (b == 1)
+                                                                            if (compFlag == 1)
                                                                             {
                                                                                 sw.WriteLine("G01X{0:0.000}Y{1:0.000}", (endX - pt_s.X), (endY - pt_s.Y));
                                                                             }
@@ -1515,7 +1515,7 @@ namespace selrenex
                                                                                     sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}D1", (endX - pt_s.X), (endY - pt_s.Y));
                                                                                 }
 
-                                                                                b = 1;
+                                                                                compFlag = 1;
                                                                             }
                                                                         }
                                                                     }
@@ -1525,7 +1525,7 @@ namespace selrenex
                                                                 {
                                                                     if ((endX == 0) && (endY == 0))
                                                                     {
-                                                                        if (b == 1)
+                                                                        if (compFlag == 1)
                                                                         {
                                                                             sw.WriteLine("G01X{0:0.000}Y{1:0.000}", (endX - pt_s.X), (endY - pt_s.Y));
                                                                         }
@@ -1543,14 +1543,14 @@ namespace selrenex
                                                                             {
                                                                                 sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}D1", (endX - pt_s.X), (endY - pt_s.Y));
                                                                             }
-                                                                            b = 1;
+                                                                            compFlag = 1;
                                                                         }
                                                                     }
                                                                     else
                                                                     {
                                                                         if (c == 2)
                                                                         {
-                                                                            if (b == 1)
+                                                                            if (compFlag == 1)
                                                                             {
                                                                                 sw.WriteLine("G01X{0:0.000}Y{1:0.000}", (endX - pt_s.X), (endY - pt_s.Y));
                                                                             }
@@ -1568,12 +1568,12 @@ namespace selrenex
                                                                                 {
                                                                                     sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}D1", (endX - pt_s.X), (endY - pt_s.Y));
                                                                                 }
-                                                                                b = 1;
+                                                                                compFlag = 1;
                                                                             }
                                                                         }
                                                                         else
                                                                         {
-                                                                            if (b == 1)
+                                                                            if (compFlag == 1)
                                                                             {
                                                                                 sw.WriteLine("G01X{0:0.000}Y{1:0.000}", (startX - pt_s.X), (startY - pt_s.Y));
                                                                             }
@@ -1591,7 +1591,7 @@ namespace selrenex
                                                                                 {
                                                                                     sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}D1", (startX - pt_s.X), (startY - pt_s.Y));
                                                                                 }
-                                                                                b = 1;
+                                                                                compFlag = 1;
                                                                             }
                                                                         }
                                                                     }
@@ -1675,15 +1675,15 @@ namespace selrenex
                                             mr2.Clear();
                                         }
 
-                                        d = d - offsetPitch;
-                                        if ((d <= 0))
+                                        offsetDist = offsetDist - offsetPitch;
+                                        if ((offsetDist <= 0))
                                         {
                                             // zeroPass allows only one 0.0001 pass. It is reset
                                             // only after all offsets of the current polyline are
                                             // done.
                                             if (zeroPass == 0)
                                             {
-                                                d = 0.0001;
+                                                offsetDist = 0.0001;
                                                 zeroPass = 1;
                                             }
                                         }

@@ -336,8 +336,8 @@ namespace selrenex
         double depthStep = double.Parse(f5.testData6);
         double offsetSpacing = double.Parse(f5.testData9);
 
-        double coordX = double.Parse(f5.testData7);
-        double coordY = double.Parse(f5.testData8);
+        double settingX = double.Parse(f5.testData7);
+        double settingY = double.Parse(f5.testData8);
 
         double rapidZ = double.Parse(f5.testData3);
         // ttxx picks the G40, G41 or G42 code; any other value writes no compensation line here
@@ -367,8 +367,8 @@ namespace selrenex
         file1.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
 
         file1.WriteLine("");
-        file1.WriteLine("座標系設定 X=" + coordX.ToString("0.000"));
-        file1.WriteLine("座標系設定 Y=" + coordY.ToString("0.000"));
+        file1.WriteLine("座標系設定 X=" + settingX.ToString("0.000"));
+        file1.WriteLine("座標系設定 Y=" + settingY.ToString("0.000"));
 
         file1.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetSpacing.ToString("0.000"));
         file1.WriteLine("");
@@ -965,13 +965,13 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
               file2.WriteLine("G90");
               // G92 sets the current position to the coordinate setting relative to the origin at
               // the rapid height.
-              file2.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", coordX, coordY, rapidZ);
+              file2.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", settingX, settingY, rapidZ);
               file2.WriteLine("S{0:0}", spindleSpeed);
               file2.WriteLine("M03");
               file2.WriteLine("M08");
               file2.WriteLine("F{0:0}", feedRate);
 
-              file2.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", coordX, coordY, rapidZ);
+              file2.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", settingX, settingY, rapidZ);
               data4 = 1;
 
             }
