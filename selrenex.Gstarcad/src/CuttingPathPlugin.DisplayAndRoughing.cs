@@ -22,7 +22,7 @@ namespace selrenex
 
         {
 
-            Form2 TestForm1 = new Form2();
+            Form2 progressForm = new Form2();
 
             Document doc = GrxCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
 
@@ -172,7 +172,7 @@ namespace selrenex
                         try
                         {
 
-                            GrxCAD.ApplicationServices.Application.ShowModelessDialog(TestForm1); 
+                            GrxCAD.ApplicationServices.Application.ShowModelessDialog(progressForm); 
 
                             EndSize = 0;
                             ReadSize = 0;
@@ -196,7 +196,7 @@ namespace selrenex
 
                                 if (EndSize < 100)
                                 {
-                                    TestForm1.Progress = EndSize;
+                                    progressForm.Progress = EndSize;
                                 }
 
 
@@ -534,9 +534,9 @@ namespace selrenex
                                                 // times swept angle. For example, R2 = 10 and a
                                                 // sweep of 1.5708 rad gives 15.708 mm, which is
                                                 // added to the cutting length.
-                                                double D7 = 6.28318 * R2 / 6.28318 * (D3 - D4);
-                                                if (D7 < 0) { D7 = D7 + 6.28318 * R2; }
-                                                F1 = F1 + D7;
+                                                double arcLength = 6.28318 * R2 / 6.28318 * (D3 - D4);
+                                                if (arcLength < 0) { arcLength = arcLength + 6.28318 * R2; }
+                                                F1 = F1 + arcLength;
 
                                                 try
                                                 {
@@ -588,9 +588,9 @@ namespace selrenex
                                                 // point's angle is the start and the new point's
                                                 // angle is the end.
                                                 Arc TestLine2 = new Arc(apt3, R2, D3, D4);
-                                                double D7 = 6.28318 * R2 / 6.28318 * (D4 - D3);
-                                                if (D7 < 0) { D7 = D7 + 6.28318 * R2; }
-                                                F1 = F1 + D7;
+                                                double arcLength = 6.28318 * R2 / 6.28318 * (D4 - D3);
+                                                if (arcLength < 0) { arcLength = arcLength + 6.28318 * R2; }
+                                                F1 = F1 + arcLength;
 
 
                                                 try
@@ -625,7 +625,7 @@ namespace selrenex
                             trans.Commit();
 
                             sr.Close();
-                            TestForm1.Close();
+                            progressForm.Close();
 
                             if (Mabiki > 1)
                             {
@@ -786,8 +786,8 @@ namespace selrenex
                         if (TestFile3.Status == PromptStatus.OK)
                         {
                             // double型のXYZの定義 ただし使いまわし
-                            double YXYXY = 0;
-                            double TS = 0;
+                            double passDepth = 0;
+                            double deepestZ = 0;
 
 
                           // 一旦一行挿入しておく
@@ -859,8 +859,8 @@ namespace selrenex
                                 using (StreamReader sr5 = new StreamReader(TestFile2.StringResult))
                                 {
 
-                                    double YXYYX = 0;
-                                    TS = maxM;
+                                    double newZ = 0;
+                                    deepestZ = maxM;
 
                                     // 1行ずつ読み込んでいく
 
@@ -873,41 +873,41 @@ namespace selrenex
                                         if (line5.IndexOf("Z") + 1 > 0)
                                         {
 
-                                            string GXYYY6 = line5.Substring(0, line5.IndexOf("Z"));
+                                            string textBeforeZ = line5.Substring(0, line5.IndexOf("Z"));
 
 
 
 
 
-                                            string XYZXYYZ = line5.Substring(line5.IndexOf("Z") + 1);
+                                            string zText = line5.Substring(line5.IndexOf("Z") + 1);
                                             // In the first pass every Z below maxM is raised to
-                                            // maxM, so it only cuts down to maxM. TS keeps the
+                                            // maxM, so it only cuts down to maxM. deepestZ keeps the
                                             // lowest Z seen below maxM.
-                                            if (Double.Parse(XYZXYYZ) < maxM)
+                                            if (Double.Parse(zText) < maxM)
                                             {
-                                                YXYYX = maxM;
-                                                if (Double.Parse(XYZXYYZ) < TS)
+                                                newZ = maxM;
+                                                if (Double.Parse(zText) < deepestZ)
                                                 {
-                                                    TS = Double.Parse(XYZXYYZ);
+                                                    deepestZ = Double.Parse(zText);
                                                 }
                                             }
 
                                             else
                                             {
-                                                YXYYX = Double.Parse(XYZXYYZ);
+                                                newZ = Double.Parse(zText);
                                             }
 
-                                            string XYZ3 = YXYYX.ToString("0.000");
+                                            string zFormatted = newZ.ToString("0.000");
                                             // The line is rebuilt as the text before Z plus the
                                             // new Z with three decimals. Anything that followed Z
                                             // is expected to be the number alone, or Double.Parse
                                             // throws.
-                                            string XYZXYZ6 = GXYYY6 + "Z" + XYZ3;
+                                            string newLine = textBeforeZ + "Z" + zFormatted;
 
 
 
 
-                                            sw5.WriteLine(XYZXYZ6);
+                                            sw5.WriteLine(newLine);
                                         }
 
                                         else
@@ -943,14 +943,14 @@ namespace selrenex
 
                             
                             
-                            if (TS < minM)
+                            if (deepestZ < minM)
                             {
-                                TS = minM;
+                                deepestZ = minM;
 
                             }
                             else
                             {
-                                TS = TS - Mstep;
+                                deepestZ = deepestZ - Mstep;
                             }
 
 
@@ -958,11 +958,11 @@ namespace selrenex
 
                             // Each pass starts from maxM again and steps down by Mstep. The first
                             // loop pass repeats the maxM level already written above.
-                            YXYXY = maxM;
+                            passDepth = maxM;
 
                             // The 0.001 tolerance keeps a pass at minM that floating-point drift
                             // would otherwise leave out.
-                            while (YXYXY >= minM - 0.001)
+                            while (passDepth >= minM - 0.001)
                             {
                                 h = h + 100 / sline;
                                 if (h < 100)
@@ -983,7 +983,7 @@ namespace selrenex
                                     using (StreamReader sr6 = new StreamReader(TestFile2.StringResult))
                                     {
 
-                                        double YXYXYX = 0;
+                                        double newZ = 0;
 
 
                                         // 1行ずつ読み込んでいく
@@ -996,33 +996,33 @@ namespace selrenex
                                             if (line5.IndexOf("Z") + 1 > 0)
                                             {
 
-                                                string GXYYY5 = line5.Substring(0, line5.IndexOf("Z"));
+                                                string textBeforeZ = line5.Substring(0, line5.IndexOf("Z"));
 
 
 
 
 
-                                                string XYZXYYZ = line5.Substring(line5.IndexOf("Z") + 1);
+                                                string zText = line5.Substring(line5.IndexOf("Z") + 1);
                                                 // Points deeper than the current pass depth are
                                                 // raised to it, while points above it keep their own
                                                 // Z. This is what makes each copy a stepped roughing
                                                 // layer.
-                                                if (Double.Parse(XYZXYYZ) < YXYXY)
+                                                if (Double.Parse(zText) < passDepth)
                                                 {
-                                                    YXYXYX = YXYXY;
+                                                    newZ = passDepth;
                                                 }
                                                 else
                                                 {
-                                                    YXYXYX = Double.Parse(XYZXYYZ);
+                                                    newZ = Double.Parse(zText);
                                                 }
 
-                                                string XYZ = YXYXYX.ToString("0.000");
-                                                string XYZXYZ5 = GXYYY5 + "Z" + XYZ;
+                                                string zFormatted = newZ.ToString("0.000");
+                                                string newLine = textBeforeZ + "Z" + zFormatted;
                                                 // G92 lines are kept only in the first pass, so the
                                                 // coordinate setting is not repeated.
                                                 if (!line5.StartsWith("G92"))
                                                 {
-                                                    sw6.WriteLine(XYZXYZ5);
+                                                    sw6.WriteLine(newLine);
                                                 }
 
 
@@ -1061,15 +1061,15 @@ namespace selrenex
                                     TestForm2.Progress = h;
 
                                 }
-                                YXYXY = YXYXY - Mstep;
+                                passDepth = passDepth - Mstep;
 
                                 // When a step jumps past minM, one extra pass is run exactly at
                                 // minM, and g makes sure this happens only once. For max 0, min -7
                                 // and step 3, the passes are 0, 0, -3, -6 and -7, and then the
                                 // loop ends at -10.
-                                if (YXYXY < minM && YXYXY + Mstep > minM && g == 0)
+                                if (passDepth < minM && passDepth + Mstep > minM && g == 0)
                                 {
-                                    YXYXY = minM;
+                                    passDepth = minM;
                                     g = 1;
                                 }
 

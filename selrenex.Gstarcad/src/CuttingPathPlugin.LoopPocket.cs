@@ -22,12 +22,12 @@ namespace selrenex
         {
 
             Form5 f5 = new Form5();
-            Form6 f6 = new Form6();
+            Form6 overwriteDialog = new Form6();
 
 
            
             double X1 = 0, Y1 = 0, X2 = 0, Y2 = 0, Z2, Z3, X3 = 0, Y3 = 0, X4 = 0, Y4 = 0, X5 = 0, X6 = 0, X7 = 0, Y7 = 0, z3 = 0;
-            int t2 = 0, t3 = 0, t4 = 0;
+            int t2 = 0, headerWritten = 0, pointCount = 0;
             Polyline pl1;
             double x1 = 0, y1 = 0, x2 = 0, y2 = 0, y3 = 0, x4 = 0, y4 = 0, x5 = 0;
             int s1 = 0, s2 = 0, s3 = 0, s4 = 0;
@@ -126,11 +126,11 @@ namespace selrenex
 
                         PromptFileNameResult ress1 = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
                         ed.WriteMessage("\nﾌｧｲﾙ名： {0}", ress1.StringResult);
-                        f6.testData111 = ress1.StringResult;
-                        // If the NC file already exists, f6 asks for confirmation, and Cancel ends
+                        overwriteDialog.testData111 = ress1.StringResult;
+                        // If the NC file already exists, overwriteDialog asks for confirmation, and Cancel ends
                         // the command without writing anything. The order of the && keeps the
                         // dialog from appearing for a file that does not exist.
-                        if (File.Exists(ress1.StringResult) && Application.ShowModalDialog(f6) == System.Windows.Forms.DialogResult.Cancel)
+                        if (File.Exists(ress1.StringResult) && Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                         {
 
                             ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
@@ -144,7 +144,7 @@ namespace selrenex
                                 ed.WriteMessage("\n結果は {0} です", ress1.StringResult);
                                 // The parameter summary is written next to the NC file, named the
                                 // same with ".txt" added.
-                                string w1 = ress1.StringResult + ".txt";
+                                string summaryPath = ress1.StringResult + ".txt";
 
                                 PromptIntegerOptions opts3 = new PromptIntegerOptions("\n工具送り速度は:");
                                 PromptIntegerResult res3 = ed.GetInteger(opts3);
@@ -308,19 +308,19 @@ namespace selrenex
                                 // since the NC header computes them again from the points.
                                 if (Application.ShowModalDialog(f5) == System.Windows.Forms.DialogResult.OK)
                                 {
-                                    double d1 = Double.Parse(f5.testData1);
-                                    double d2 = Double.Parse(f5.testData2);
-                                    double d3 = Double.Parse(f5.testData3);
-                                    double d4 = Double.Parse(f5.testData4);
-                                    double d5 = Double.Parse(f5.testData5);
-                                    double d6 = Double.Parse(f5.testData6);
-                                    if (d6 >= 0)
+                                    double feedRate = Double.Parse(f5.testData1);
+                                    double spindleSpeed = Double.Parse(f5.testData2);
+                                    double rapidHeight = Double.Parse(f5.testData3);
+                                    double startHeight = Double.Parse(f5.testData4);
+                                    double endHeight = Double.Parse(f5.testData5);
+                                    double depthStep = Double.Parse(f5.testData6);
+                                    if (depthStep >= 0)
                                     {
                                         ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します");
                                         return;
                                     }
-                                    double d9 = Double.Parse(f5.testData9);
-                                    if (d9 <= 0)
+                                    double offsetSpacing = Double.Parse(f5.testData9);
+                                    if (offsetSpacing <= 0)
                                     {
                                         ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します");
                                         return;
@@ -335,19 +335,19 @@ namespace selrenex
 
                                     // The summary file is closed before the NC file is opened, so
                                     // only one writer is open at a time.
-                                    StreamWriter sw = new StreamWriter(w1);
+                                    StreamWriter sw = new StreamWriter(summaryPath);
                                     sw.WriteLine("NCﾃﾞｰﾀ名=" + ress1.StringResult);
                                     sw.WriteLine("");
-                                    sw.WriteLine("工具送り速度=" + d1.ToString());
-                                    sw.WriteLine("工具回転数=" + d2.ToString());
-                                    sw.WriteLine("早送り高さ=" + d3.ToString());
-                                    sw.WriteLine("加工開始高さ=" + d4.ToString());
-                                    sw.WriteLine("加工終了高さ=" + d5.ToString());
-                                    sw.WriteLine("加工ｽﾃｯﾌﾟ=" + d6.ToString());
+                                    sw.WriteLine("工具送り速度=" + feedRate.ToString());
+                                    sw.WriteLine("工具回転数=" + spindleSpeed.ToString());
+                                    sw.WriteLine("早送り高さ=" + rapidHeight.ToString());
+                                    sw.WriteLine("加工開始高さ=" + startHeight.ToString());
+                                    sw.WriteLine("加工終了高さ=" + endHeight.ToString());
+                                    sw.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
                                     sw.WriteLine("");
                                     sw.WriteLine("座標系設定 X=" + (ppr3.Value.X - p3.X).ToString("0.000"));
                                     sw.WriteLine("座標系設定 Y=" + (ppr3.Value.Y - p3.Y).ToString("0.000"));
-                                    sw.WriteLine("ｵﾌｾｯﾄ間隔=" + d9.ToString("0.000"));
+                                    sw.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetSpacing.ToString("0.000"));
                                     
                                     sw.WriteLine("");
                                     if (t1 == 0)
@@ -403,11 +403,11 @@ namespace selrenex
                                             // the direction choice.
                                             using (Transaction tr = doc.TransactionManager.StartTransaction())
                                             {
-                                                PromptPointResult o4 = ed.GetPoint("\nアプローチポイントは：");
+                                                PromptPointResult approachPointResult = ed.GetPoint("\nアプローチポイントは：");
                                                 // Cancelling the approach point leaves the command
                                                 // at once, before the NC file is closed, so no M30
                                                 // or % is written to the file.
-                                                if (o4.Status != PromptStatus.OK) return;
+                                                if (approachPointResult.Status != PromptStatus.OK) return;
                                                 {
 
                                                     using (ResultBuffer rb = new ResultBuffer())
@@ -415,7 +415,7 @@ namespace selrenex
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "_view"));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "_top"));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "circle"));
-                                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(o4.Value.X, o4.Value.Y, o4.Value.Z)));
+                                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(approachPointResult.Value.X, approachPointResult.Value.Y, approachPointResult.Value.Z)));
                                                         rb.Add(new TypedValue((int)LispDataType.Double, 0.04));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "zoom"));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "O"));
@@ -424,7 +424,7 @@ namespace selrenex
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "trim"));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "L"));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, ""));
-                                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(o4.Value.X, o4.Value.Y, o4.Value.Z)));
+                                                        rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(approachPointResult.Value.X, approachPointResult.Value.Y, approachPointResult.Value.Z)));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, ""));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "zoom"));
                                                         rb.Add(new TypedValue((int)LispDataType.Text, "P"));
@@ -434,11 +434,10 @@ namespace selrenex
                                                         acedCmd(rb.ResbufObject);
                                                     }
 
-                                                    PromptEntityResult o5 = o3;
                                                     // The selected polyline is read again inside this
                                                     // transaction after the trim, so the vertex list
                                                     // reflects the geometry as the trim left it.
-                                                    Polyline acPoly = tr.GetObject(o5.ObjectId, OpenMode.ForRead) as Polyline;
+                                                    Polyline acPoly = tr.GetObject(o3.ObjectId, OpenMode.ForRead) as Polyline;
                                                     s2 = 0;
                                                     if (acPoly != null)
                                                     {
@@ -796,7 +795,7 @@ namespace selrenex
                                                                 y3 = 10000;
                                                                 foreach (ObjectId id in ids)
                                                                 {
-                                                                    t4 += 1;
+                                                                    pointCount += 1;
                                                                     using (Entity ent = tr2.GetObject(id, OpenMode.ForWrite) as Entity)
                                                                     {
                                                                         Point3dCollection pts = new Point3dCollection();
@@ -903,7 +902,7 @@ namespace selrenex
                                                     }
                                                     {
                                                         // The 0.01 taken off for the first offset is added
-                                                        // back here, so later passes step down by exactly d9
+                                                        // back here, so later passes step down by exactly offsetSpacing
                                                         // from y3. This check matches only on the first
                                                         // pass, while Z2 still holds exactly y3 − 0.01.
                                                         if (Z2 == y3 - 0.01)
@@ -1179,14 +1178,14 @@ namespace selrenex
                                                     acTr.Commit();
                                                 }
 
-                                                // Offsets shrink by d9 each pass. The first time the
+                                                // Offsets shrink by offsetSpacing each pass. The first time the
                                                 // distance drops below zero, it is set once to
                                                 // 0.0001 so one last pass runs almost on the contour
                                                 // itself. s4 stops this clamp from repeating, so the
-                                                // loop then ends. For example, with y3 = 5.3 and d9
+                                                // loop then ends. For example, with y3 = 5.3 and offsetSpacing
                                                 // = 2 the offsets are 5.29, 3.3, 1.3 and 0.0001. A
-                                                // d9 of zero or less is refused after the dialog.
-                                                Z2 = Z2 - d9;
+                                                // offsetSpacing of zero or less is refused after the dialog.
+                                                Z2 = Z2 - offsetSpacing;
                                                 if (Z2 < 0 && s4 == 0)
                                                 {
                                                     Z2 = 0.0001;
@@ -1205,11 +1204,11 @@ namespace selrenex
                                             // The full path of all offsets is copied into L2,
                                             // which the depth loop reads on every pass.
                                             L2.AddRange(L1);
-                                            Z3 = d4;
+                                            Z3 = startHeight;
 
 
                                             // オフセットした線を送り
-                                            if (t3 == 0)
+                                            if (headerWritten == 0)
                                             {
 
 
@@ -1219,19 +1218,19 @@ namespace selrenex
                                                 // G92 sets the current position to the
                                                 // coordinate-setting point, which is measured from
                                                 // the origin, at the rapid height. This header goes
-                                                // out only once per file, since t3 stays 1 for the
+                                                // out only once per file, since headerWritten stays 1 for the
                                                 // rest of the command.
-                                                o2.WriteLine("G92X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", (ppr3.Value.X - p3.X), (ppr3.Value.Y - p3.Y), d3);
+                                                o2.WriteLine("G92X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", (ppr3.Value.X - p3.X), (ppr3.Value.Y - p3.Y), rapidHeight);
                                                 // Spindle speed and feed are written with no
                                                 // decimals, so fractional input is rounded here even
                                                 // though the summary file shows the full value.
-                                                o2.WriteLine($"S{d2:0}");
+                                                o2.WriteLine($"S{spindleSpeed:0}");
                                                 o2.WriteLine("M03");
                                                 o2.WriteLine("M08");
-                                                o2.WriteLine($"F{d1:0}");
+                                                o2.WriteLine($"F{feedRate:0}");
 
-                                                o2.WriteLine("G00X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", (ppr3.Value.X - p3.X), (ppr3.Value.Y - p3.Y), d3);
-                                                t3 = 1;
+                                                o2.WriteLine("G00X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", (ppr3.Value.X - p3.X), (ppr3.Value.Y - p3.Y), rapidHeight);
+                                                headerWritten = 1;
 
 
                                             }
@@ -1251,15 +1250,15 @@ namespace selrenex
                                                     int s = 0;
                                                     int st3 = 0;
                                                     int st5 = 0;
-                                                    Z3 = d4;
-                                                    int st4 = 0;
+                                                    Z3 = startHeight;
+                                                    int endDepthClamped = 0;
 
-                                                    // Depth passes run from the start height d4 down to
-                                                    // the end height d5, adding d6 each time, so d6 has
-                                                    // to be negative; a zero or positive d6 is refused
+                                                    // Depth passes run from the start height startHeight down to
+                                                    // the end height endHeight, adding depthStep each time, so depthStep has
+                                                    // to be negative; a zero or positive depthStep is refused
                                                     // after the dialog. Every pass replays the full
                                                     // L2 path at height Z3.
-                                                    while (Z3 >= d5)
+                                                    while (Z3 >= endHeight)
                                                     {
                                                         // s1 and st2 move through a small state cycle; with
                                                         // st2 always 1 here the states go 1 → 2 → 3 → 2. No
@@ -1421,7 +1420,7 @@ namespace selrenex
                                                                 st3 = 0;
                                                                 // s marks the first record of a depth pass. That
                                                                 // record gets the approach: a rapid XY move, a move
-                                                                // to 5 above the start height d4, then a G01 plunge
+                                                                // to 5 above the start height startHeight, then a G01 plunge
                                                                 // to the current depth Z3.
                                                                 if (s == 0)
                                                                 {
@@ -1433,7 +1432,7 @@ namespace selrenex
                                                                         // origin point p3 chosen first, so the program's
                                                                         // zero is that point and not the drawing's zero.
                                                                         o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X2 - p3.X), (Y2 - p3.Y));
-                                                                        o2.WriteLine("Z{0:0.000}", (d4 + 5));
+                                                                        o2.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                                         o2.WriteLine("G01Z{0:0.000}", Z3);
 
                                                                     }
@@ -1445,7 +1444,7 @@ namespace selrenex
                                                                             {
 
                                                                                 o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                                o2.WriteLine("Z{0:0.000}", (d4 + 5));
+                                                                                o2.WriteLine("Z{0:0.000}", (startHeight + 5));
 
 
 
@@ -1454,7 +1453,7 @@ namespace selrenex
                                                                         else
                                                                         {
                                                                             o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                            o2.WriteLine("Z{0:0.000}", (d4 + 5));
+                                                                            o2.WriteLine("Z{0:0.000}", (startHeight + 5));
 
 
                                                                         }
@@ -1482,7 +1481,7 @@ namespace selrenex
                                                                         {
 
                                                                             o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                            o2.WriteLine("Z{0:0.000}", (d4 + 5));
+                                                                            o2.WriteLine("Z{0:0.000}", (startHeight + 5));
 
 
                                                                         }
@@ -1490,7 +1489,7 @@ namespace selrenex
                                                                         else
                                                                         {
                                                                             o2.WriteLine("X{0:0.000}" + "Y{1:0.000}", (X1 - p3.X), (Y1 - p3.Y));
-                                                                            o2.WriteLine("Z{0:0.000}", (d4 + 5));
+                                                                            o2.WriteLine("Z{0:0.000}", (startHeight + 5));
 
                                                                         }
 
@@ -1706,21 +1705,21 @@ namespace selrenex
                                                                 {
                                                                     // The arc's direction is worked out from the stored
                                                                     // values: centre X7/Y7, the angle X5 in x5, the
-                                                                    // radius in y4 and the end angle in x4. center lies
-                                                                    // at angle x4+x5 from the centre and center1 at
+                                                                    // radius in y4 and the end angle in x4. sumAnglePoint lies
+                                                                    // at angle x4+x5 from the centre and diffAnglePoint at
                                                                     // angle x4-x5. The direction decides which of the
                                                                     // two must match the target point.
-                                                                    var center = Polar2Points(new Point2d(X7, Y7), x4 + x5, y4);
-                                                                    var center1 = Polar2Points(new Point2d(X7, Y7), x4 - x5, y4);
+                                                                    var sumAnglePoint = Polar2Points(new Point2d(X7, Y7), x4 + x5, y4);
+                                                                    var diffAnglePoint = Polar2Points(new Point2d(X7, Y7), x4 - x5, y4);
                                                                     if (t2 == 1)
                                                                     {
-                                                                        // A target within 0.1 of center in both X and Y is
+                                                                        // A target within 0.1 of sumAnglePoint in both X and Y is
                                                                         // taken as a counter-clockwise arc, so G03 is
                                                                         // written; any other target gets G02. The 0.1 box is
                                                                         // the only tolerance, so arcs whose end points are
                                                                         // closer together than that can be classed the wrong
                                                                         // way.
-                                                                        if ((X1 > center.X - 0.1) && (X1 < center.X + 0.1) && (Y1 > center.Y - 0.1) && (Y1 < center.Y + 0.1))
+                                                                        if ((X1 > sumAnglePoint.X - 0.1) && (X1 < sumAnglePoint.X + 0.1) && (Y1 > sumAnglePoint.Y - 0.1) && (Y1 < sumAnglePoint.Y + 0.1))
                                                                         {
 
                                                                             o2.WriteLine("G03X{0:0.000}" + "Y{1:0.000}" + "I{2:0.000}" + "J{3:0.000}", (X1 - p3.X), (Y1 - p3.Y), (X7 - X2), (Y7 - Y2));
@@ -1744,9 +1743,9 @@ namespace selrenex
 
                                                                         // In direction 2 the start point X2/Y2, not the
                                                                         // target, is tested, and it is tested against
-                                                                        // center1 (angle minus X5). This matches the way the
+                                                                        // diffAnglePoint (angle minus X5). This matches the way the
                                                                         // record was read in reverse.
-                                                                        if ((X2 > center1.X - 0.1) && (X2 < center1.X + 0.1) && (Y2 > center1.Y - 0.1) && (Y2 < center1.Y + 0.1))
+                                                                        if ((X2 > diffAnglePoint.X - 0.1) && (X2 < diffAnglePoint.X + 0.1) && (Y2 > diffAnglePoint.Y - 0.1) && (Y2 < diffAnglePoint.Y + 0.1))
                                                                         {
 
                                                                             o2.WriteLine("G03X{0:0.000}" + "Y{1:0.000}" + "I{2:0.000}" + "J{3:0.000}", (X1 - p3.X), (Y1 - p3.Y), (X7 - X2), (Y7 - Y2));
@@ -1770,24 +1769,24 @@ namespace selrenex
                                                             }
 
                                                         }
-                                                        // The first step past d5 is set to d5 once, when the
-                                                        // last pass was still above d5, so the floor is cut
-                                                        // exactly once. For example, d4 = 0, d5 = −5 and
-                                                        // d6 = −2 give passes at 0, −2, −4 and −5.
-                                                        Z3 = Z3 + d6;
-                                                        if (d5 > Z3 && st4 == 0 && Z3 - d6 > d5)
+                                                        // The first step past endHeight is set to endHeight once, when the
+                                                        // last pass was still above endHeight, so the floor is cut
+                                                        // exactly once. For example, startHeight = 0, endHeight = −5 and
+                                                        // depthStep = −2 give passes at 0, −2, −4 and −5.
+                                                        Z3 = Z3 + depthStep;
+                                                        if (endHeight > Z3 && endDepthClamped == 0 && Z3 - depthStep > endHeight)
                                                         {
-                                                            Z3 = d5;
-                                                            st4 = 1;
+                                                            Z3 = endHeight;
+                                                            endDepthClamped = 1;
                                                         }
 
 
 
                                                         // Each depth pass ends by cancelling compensation
-                                                        // and retracting rapidly to the rapid height d3, so
+                                                        // and retracting rapidly to the rapid height rapidHeight, so
                                                         // the next pass's approach starts clear of the part.
                                                         o2.WriteLine("G40");
-                                                        o2.WriteLine("G00Z{0, 0:F3}", d3);
+                                                        o2.WriteLine("G00Z{0, 0:F3}", rapidHeight);
 
                                                     }
 

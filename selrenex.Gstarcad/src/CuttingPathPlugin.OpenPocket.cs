@@ -18,9 +18,9 @@ namespace selrenex
         public void GenerateOpenPocket()
         {
             Form5 testForm1 = new Form5();
-            Form6 testForm2 = new Form6();
-            double xd = 0;
-            double yd = 0;
+            Form6 overwriteDialog = new Form6();
+            double startPickX = 0;
+            double startPickY = 0;
             double x1 = 0;
             double y2 = 0;
             double x3 = 0;
@@ -34,13 +34,13 @@ namespace selrenex
             double sy = 0;
             int fieldNo = 0;
             int compFlag = 0;
-            int kakDosuuA = 0;
-            int SortCount = 0;
+            int zeroPass = 0;
+            int headerDone = 0;
             Point2d cp;
-            string NCプログラム名;
+            string summaryFileName;
             Polyline plZ;
-            double lx = 0;
-            double ly = 0;
+            double minDist = 0;
+            double dist = 0;
             double bx = 0;
             double by = 0;
             double Cbx = 0;
@@ -50,7 +50,7 @@ namespace selrenex
             double Rt = 0;
             int Ra = 0;
             int Rb = 0;
-            int Rc = 0;
+            int firstRecord = 0;
             int Rd = 0;
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
@@ -113,10 +113,10 @@ namespace selrenex
                 ed.SelectImplied();
                 PromptFileNameResult pr = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
                 ed.WriteMessage("\n" + "ﾌｧｲﾙ名： {0}", pr.StringResult);
-                testForm2.testData111 = pr.StringResult;
+                overwriteDialog.testData111 = pr.StringResult;
                 // Overwriting an existing file needs confirmation in Form6. Cancel stops the
                 // command before anything is written. A new name skips the dialog.
-                if ((File.Exists(pr.StringResult) == true) && (Application.ShowModalDialog(testForm2) == DialogResult.Cancel))
+                if ((File.Exists(pr.StringResult) == true) && (Application.ShowModalDialog(overwriteDialog) == DialogResult.Cancel))
                 {
                     ed.WriteMessage("\n" + "ﾌﾟﾛｸﾞﾗﾑを中断します");
                     return;
@@ -126,7 +126,7 @@ namespace selrenex
                 if (pr.Status == PromptStatus.OK)
                 {
                     ed.WriteMessage("\n" + "結果は {0} です", pr.StringResult);
-                    NCプログラム名 = pr.StringResult + ".txt";
+                    summaryFileName = pr.StringResult + ".txt";
                     PromptIntegerOptions PIOpt = new PromptIntegerOptions("\n工具送り速度は:");
                     PromptIntegerResult PIRes = ed.GetInteger(PIOpt);
                     if (PIRes.Status == PromptStatus.OK)
@@ -258,20 +258,20 @@ namespace selrenex
                         // The form returns strings. Parsing them uses the current culture, as the
                         // "0.000" formatting did, so a value the user left unchanged parses back
                         // exactly. An edited field that is not numeric throws here.
-                        double testD1 = Double.Parse(testForm1.testData1);
-                        double testD2 = Double.Parse(testForm1.testData2);
-                        double testD3 = Double.Parse(testForm1.testData3);
-                        double testD4 = Double.Parse(testForm1.testData4);
-                        double testD5 = Double.Parse(testForm1.testData5);
-                        double testD6 = Double.Parse(testForm1.testData6);
-                        if (testD6 >= 0) { ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します"); return; }
-                        double testD9 = Double.Parse(testForm1.testData9);
-                        if (testD9 <= 0) { ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します"); return; }
-                        double testD7 = Double.Parse(testForm1.testData7);
-                        double testD8 = Double.Parse(testForm1.testData8);
-                        // testD10 reads the rapid height field again (testData3), not the
+                        double feedRate = Double.Parse(testForm1.testData1);
+                        double spindleSpeed = Double.Parse(testForm1.testData2);
+                        double rapidHeight = Double.Parse(testForm1.testData3);
+                        double startHeight = Double.Parse(testForm1.testData4);
+                        double endHeight = Double.Parse(testForm1.testData5);
+                        double depthStep = Double.Parse(testForm1.testData6);
+                        if (depthStep >= 0) { ed.WriteMessage("\n加工ｽﾃｯﾌﾟはマイナスの値を入力してください、中断します"); return; }
+                        double offsetPitch = Double.Parse(testForm1.testData9);
+                        if (offsetPitch <= 0) { ed.WriteMessage("\nｵﾌｾｯﾄ間隔はプラスの値を入力してください、中断します"); return; }
+                        double settingX = Double.Parse(testForm1.testData7);
+                        double settingY = Double.Parse(testForm1.testData8);
+                        // rapidHeight2 reads the rapid height field again (testData3), not the
                         // compensation field.
-                        double testD10 = Double.Parse(testForm1.testData3);
+                        double rapidHeight2 = Double.Parse(testForm1.testData3);
                         // Compensation is parsed as an int from the double's default string. A
                         // whole value such as "1" parses, while "1.5" throws. Values other than 0,
                         // 1 or 2 write no compensation words at all.
@@ -280,19 +280,19 @@ namespace selrenex
                         // The parameter summary goes to the chosen name plus ".txt". The G-code
                         // goes to the chosen name itself. Both writers create or overwrite their
                         // file.
-                        StreamWriter sw = new StreamWriter(NCプログラム名);
+                        StreamWriter sw = new StreamWriter(summaryFileName);
                         sw.WriteLine("NCﾃﾞｰﾀ名=" + pr.StringResult);
                         sw.WriteLine("");
-                        sw.WriteLine("工具送り速度=" + testD1.ToString());
-                        sw.WriteLine("工具回転数=" + testD2.ToString());
-                        sw.WriteLine("早送り高さ=" + testD3.ToString());
-                        sw.WriteLine("加工開始高さ=" + testD4.ToString());
-                        sw.WriteLine("加工終了高さ=" + testD5.ToString());
-                        sw.WriteLine("加工ｽﾃｯﾌﾟ=" + testD6.ToString());
+                        sw.WriteLine("工具送り速度=" + feedRate.ToString());
+                        sw.WriteLine("工具回転数=" + spindleSpeed.ToString());
+                        sw.WriteLine("早送り高さ=" + rapidHeight.ToString());
+                        sw.WriteLine("加工開始高さ=" + startHeight.ToString());
+                        sw.WriteLine("加工終了高さ=" + endHeight.ToString());
+                        sw.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
                         sw.WriteLine("");
-                        sw.WriteLine("座標系設定 X=" + testD7.ToString("0.000"));
-                        sw.WriteLine("座標系設定 Y=" + testD8.ToString("0.000"));
-                        sw.WriteLine("ｵﾌｾｯﾄ間隔=" + testD9.ToString("0.000"));
+                        sw.WriteLine("座標系設定 X=" + settingX.ToString("0.000"));
+                        sw.WriteLine("座標系設定 Y=" + settingY.ToString("0.000"));
+                        sw.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetPitch.ToString("0.000"));
                         sw.WriteLine("");
                         if (testData11 == 0) { sw.WriteLine("工具径補正　G40"); }
                         if (testData11 == 1) { sw.WriteLine("工具径補正　G41"); }
@@ -304,14 +304,14 @@ namespace selrenex
                             // The first polyline picked decides whether anything is cut. A
                             // non-polyline ends the command here, after both files have been
                             // created, with the G-code file left empty.
-                            classGetEnt pip1 = new classGetEnt("\nポリラインを選択:");
-                            if (pip1.GetEnt.Status != PromptStatus.OK)
+                            classGetEnt polylinePick = new classGetEnt("\nポリラインを選択:");
+                            if (polylinePick.GetEnt.Status != PromptStatus.OK)
                             {
-                                ed.WriteMessage("\n" + "ステータス {0}", pip1.GetEnt.Status);
+                                ed.WriteMessage("\n" + "ステータス {0}", polylinePick.GetEnt.Status);
                                 return;
                             }
-                            ed.WriteMessage("\n" + "図形は: {0}", pip1.GetEnt.ObjectId.ObjectClass.DxfName);
-                            if (pip1.GetEnt.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
+                            ed.WriteMessage("\n" + "図形は: {0}", polylinePick.GetEnt.ObjectId.ObjectClass.DxfName);
+                            if (polylinePick.GetEnt.ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
                             {
                                 ed.WriteMessage("\nﾎﾟﾘﾗｲﾝ図形ではありません、中断します");
                                 return;
@@ -325,7 +325,7 @@ namespace selrenex
                                 Transaction tr1 = db.TransactionManager.StartTransaction();
                                 try
                                 {
-                                    er = pip1.GetEnt;
+                                    er = polylinePick.GetEnt;
                                     plZ = tr1.GetObject(er.ObjectId, OpenMode.ForRead) as Polyline;
                                     // The colour is set to 3 so the picked curve stays marked.
                                     // Writing it needs the object opened for write, and it is set
@@ -665,8 +665,8 @@ namespace selrenex
                                         if (PPtRes2.Status == PromptStatus.OK)
                                         {
                                             ed.WriteMessage("\n" + "X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", PPtRes2.Value.X, PPtRes2.Value.Y, PPtRes2.Value.Z);
-                                            xd = PPtRes2.Value.X;
-                                            yd = PPtRes2.Value.Y;
+                                            startPickX = PPtRes2.Value.X;
+                                            startPickY = PPtRes2.Value.Y;
                                             pick_Pos = PPtRes2.Value;
                                         }
                                         else
@@ -698,7 +698,7 @@ namespace selrenex
                                             using (Transaction ptTran = doc.TransactionManager.StartTransaction())
                                             {
                                                 // Start the transaction
-                                                lx = 10000;
+                                                minDist = 10000;
                                                 // Only the POINT entities created by _measure are
                                                 // considered; the user's own are skipped.
                                                 foreach (ObjectId oid in selectionObjectIdCollection)
@@ -714,13 +714,13 @@ namespace selrenex
                                                         et.GetStretchPoints(p3dc);
                                                         foreach (Point3d p3d in p3dc)
                                                         {
-                                                            ly = (new Point3d(PPtRes2.Value.X, PPtRes2.Value.Y, 0)).DistanceTo(new Point3d(p3d.X, p3d.Y, 0));
+                                                            dist = (new Point3d(PPtRes2.Value.X, PPtRes2.Value.Y, 0)).DistanceTo(new Point3d(p3d.X, p3d.Y, 0));
                                                             // The nearest measure point to the picked start
                                                             // point decides the first offset distance. The test
                                                             // is <=, so on a tie the later point wins.
-                                                            if (ly <= lx)
+                                                            if (dist <= minDist)
                                                             {
-                                                                lx = ly;
+                                                                minDist = dist;
                                                                 cp = new Point2d(p3d.X, p3d.Y);
                                                             }
                                                         }
@@ -761,7 +761,7 @@ namespace selrenex
                                         sy = PPtRes2.Value.Y;
                                     }
                                     //offset
-                                    for (double offsetDist = lx; offsetDist >= 0;)
+                                    for (double offsetDist = minDist; offsetDist >= 0;)
                                     {           
                                         // The offset runs on the picked polyline (er), not on the
                                         // previous ring. Each pass therefore starts fresh from the
@@ -775,12 +775,12 @@ namespace selrenex
                                         Transaction tr6 = adb.TransactionManager.StartTransaction();
                                         try
                                         {
-                                            Rt = testD4;
+                                            Rt = startHeight;
                                             // The program header is written once per output file,
                                             // before the first ring of the first polyline.
-                                            // SortCount is never reset, so later polylines append
+                                            // headerDone is never reset, so later polylines append
                                             // motion only.
-                                            if (SortCount == 0)
+                                            if (headerDone == 0)
                                             {
                                                 sw1.WriteLine("%");
                                                 sw1.WriteLine("G90");
@@ -789,13 +789,13 @@ namespace selrenex
                                                 // rapid height. For example, with an origin at 100,50
                                                 // and a setting point at 120,50, the output is
                                                 // X20.000Y0.000.
-                                                sw1.WriteLine("G92X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", testD7, testD8, testD3);
-                                                sw1.WriteLine(("S" + "{0:0}"), testD2);
+                                                sw1.WriteLine("G92X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", settingX, settingY, rapidHeight);
+                                                sw1.WriteLine(("S" + "{0:0}"), spindleSpeed);
                                                 sw1.WriteLine(("M03"));
                                                 sw1.WriteLine(("M08"));
-                                                sw1.WriteLine(("F" + "{0:0}"), testD1);
-                                                sw1.WriteLine("G00X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", testD7, testD8, testD3);
-                                                SortCount = 1;
+                                                sw1.WriteLine(("F" + "{0:0}"), feedRate);
+                                                sw1.WriteLine("G00X{0, 0:F3}" + "Y{1, 0:F3}" + "Z{2, 0:F3}", settingX, settingY, rapidHeight);
+                                                headerDone = 1;
                                             }
                                             // dim1 is emptied on every ring. Its content from the
                                             // picked polyline and from earlier rings is never
@@ -805,24 +805,24 @@ namespace selrenex
                                             // _offset just created. If the offset produced
                                             // nothing, this is the previous last entity, and the
                                             // DXF check guards only against a non-polyline.
-                                            PromptSelectionResult pr2 = Application.DocumentManager.MdiActiveDocument.Editor.SelectLast();
-                                            // pr2.Value is read before pr2.Status is checked
+                                            PromptSelectionResult offsetCurveRes = Application.DocumentManager.MdiActiveDocument.Editor.SelectLast();
+                                            // offsetCurveRes.Value is read before offsetCurveRes.Status is checked
                                             // further down. When the selection fails, Value is
                                             // null and this line throws before the status test is
                                             // reached.
-                                            if (pr2.Value[0].ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
+                                            if (offsetCurveRes.Value[0].ObjectId.ObjectClass.DxfName != "LWPOLYLINE")
                                             {
                                                 ed.WriteMessage("\nﾎﾟﾘﾗｲﾝ図形ではありません、中断します");
                                                 return;
                                             }
                                             test = 0;
                                             Ra = 0;
-                                            cau = tr6.GetObject(pr2.Value[0].ObjectId, OpenMode.ForRead) as Polyline;
+                                            cau = tr6.GetObject(offsetCurveRes.Value[0].ObjectId, OpenMode.ForRead) as Polyline;
                                             test = 0; Ra = 0;
                                             cau.UpgradeOpen();
                                             cau.ColorIndex = 3;
                                             cau.DowngradeOpen();
-                                            if ((pr2.Status == PromptStatus.OK))
+                                            if ((offsetCurveRes.Status == PromptStatus.OK))
                                             {
                                                 // The lead-in record is built before the ring's own
                                                 // segments. It is a straight move from the picked
@@ -1104,17 +1104,17 @@ namespace selrenex
                                             Rb = 2;
                                             Cbx = 999;
                                             Cby = 999;
-                                            Rc = 0;
+                                            firstRecord = 0;
                                             compFlag = 0;
-                                            Rt = testD4;
-                                            int cct = 0;
+                                            Rt = startHeight;
+                                            int clampDone = 0;
                                             // This is the depth loop. Rt starts at the start
                                             // height and adds the step each pass until it drops
                                             // below the end height, so the step must be negative
                                             // to go down. For example, with start 0, end -3 and
                                             // step -2, the passes are at 0 and -2. Then -4 is
                                             // clamped once to -3, and -5 ends the loop.
-                                            for (; Rt >= testD5;)
+                                            for (; Rt >= endHeight;)
                                             {
                                                 if (Rb == 2)
                                                 {
@@ -1128,7 +1128,7 @@ namespace selrenex
                                                 {
                                                     test = 2;
                                                 }
-                                                Rc = 0;
+                                                firstRecord = 0;
                                                 // The list is read as flat nine-field records, and
                                                 // fieldNo counts the position inside the current
                                                 // record. With Rd 1 a record is end X, end Y, start
@@ -1261,11 +1261,11 @@ namespace selrenex
                                                         // motion output for a segment is written here, after
                                                         // every variable of that record has been filled.
                                                         fieldNo = 0;
-                                                        // Rc is 0 only for the first record of each depth
+                                                        // firstRecord is 0 only for the first record of each depth
                                                         // pass. Only that record writes the rapid to the
                                                         // picked start point, the approach 5 above the start
                                                         // height, and the plunge to the current depth Rt.
-                                                        if (Rc == 0)
+                                                        if (firstRecord == 0)
                                                         {
                                                             ed.WriteMessage("\n" + "NCデータ作成中です。お待ちください。");
                                                             if (Rd == 1)
@@ -1273,10 +1273,10 @@ namespace selrenex
                                                                 // This move has no G code. It inherits whatever
                                                                 // motion mode is modal from the previous line, which
                                                                 // on the first pass is the G00 from the header.
-                                                                sw1.WriteLine("X{0:0.000}Y{1:0.000}", (xd - st_Pos.X), (yd - st_Pos.Y));
+                                                                sw1.WriteLine("X{0:0.000}Y{1:0.000}", (startPickX - st_Pos.X), (startPickY - st_Pos.Y));
                                                                 if (testData11 == 0)
                                                                 {
-                                                                    sw1.WriteLine("Z{0:0.000}", (testD4 + 5));
+                                                                    sw1.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                                     sw1.WriteLine("G01Z{0:0.000}", (Rt));
                                                                     // In direction 1, compensation is switched on along
                                                                     // the first move to the record's start point.
@@ -1287,14 +1287,14 @@ namespace selrenex
                                                                 }
                                                                 if (testData11 == 1)
                                                                 {
-                                                                    sw1.WriteLine("Z{0:0.000}", (testD4 + 5));
+                                                                    sw1.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                                     sw1.WriteLine("G01Z{0:0.000}", (Rt));
                                                                     sw1.WriteLine("G41G01X{0:0.000}Y{1:0.000}D1", (x1 - st_Pos.X), (y5 - st_Pos.Y));
                                                                     compFlag = 1;
                                                                 }
                                                                 if (testData11 == 2)
                                                                 {
-                                                                    sw1.WriteLine("Z{0:0.000}", (testD4 + 5));
+                                                                    sw1.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                                     sw1.WriteLine("G01Z{0:0.000}", (Rt));
                                                                     sw1.WriteLine("G42G01X{0:0.000}Y{1:0.000}D1", (x1 - st_Pos.X), (y5 - st_Pos.Y));
                                                                     compFlag = 1;
@@ -1302,20 +1302,20 @@ namespace selrenex
                                                             }
                                                             else
                                                             {
-                                                                sw1.WriteLine("X{0:0.000}Y{1:0.000}", (xd - st_Pos.X), (yd - st_Pos.Y));
+                                                                sw1.WriteLine("X{0:0.000}Y{1:0.000}", (startPickX - st_Pos.X), (startPickY - st_Pos.Y));
                                                                 if (testData11 == 0)
                                                                 {
-                                                                    sw1.WriteLine("Z{0:0.000}", (testD4 + 5));
+                                                                    sw1.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                                     sw1.WriteLine("G01Z{0:0.000}", (Rt));
                                                                 }
                                                                 if (testData11 == 1)
                                                                 {
-                                                                    sw1.WriteLine("Z{0:0.000}", (testD4 + 5));
+                                                                    sw1.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                                     sw1.WriteLine("G01Z{0:0.000}", (Rt));
                                                                 }
                                                                 if (testData11 == 2)
                                                                 {
-                                                                    sw1.WriteLine("Z{0:0.000}", (testD4 + 5));
+                                                                    sw1.WriteLine("Z{0:0.000}", (startHeight + 5));
                                                                     sw1.WriteLine("G01Z{0:0.000}", (Rt));
                                                                 }
                                                                 // In direction 2, compensation is not started at
@@ -1325,7 +1325,7 @@ namespace selrenex
                                                             }
                                                             test = 1;
                                                         }
-                                                        Rc = 1;
+                                                        firstRecord = 1;
                                                         // Rb is set to 2 before the depth loop and never
                                                         // changed. The Rb==1 branches, and the test states 2
                                                         // and 3, do not affect the output.
@@ -1544,17 +1544,17 @@ namespace selrenex
                                                         }
                                                     }
                                                 }
-                                                Rt = Rt + testD6;
-                                                // cct makes the clamp to the end height happen only
+                                                Rt = Rt + depthStep;
+                                                // clampDone makes the clamp to the end height happen only
                                                 // once. Without it, the clamped value would be
                                                 // clamped again on every pass and the loop would
                                                 // never end.
-                                                if (testD5 > Rt && cct == 0 && Rt - testD6 > testD5) { Rt = testD5; cct = 1; }
+                                                if (endHeight > Rt && clampDone == 0 && Rt - depthStep > endHeight) { Rt = endHeight; clampDone = 1; }
                                                 // Every depth pass ends with compensation cancelled
                                                 // and a rapid retract to the rapid height. The next
                                                 // pass begins again with the lead-in.
                                                 sw1.WriteLine("G40");
-                                                sw1.WriteLine("G00Z{0, 0:F3}", testD3);                                                                              
+                                                sw1.WriteLine("G00Z{0, 0:F3}", rapidHeight);                                                                              
                                             }
                                             dim2.Clear();
                                         }
@@ -1562,11 +1562,11 @@ namespace selrenex
                                         {
                                             tr6.Dispose();
                                         }
-                                        offsetDist = offsetDist - testD9;
-                                        // kakDosuuA allows the 0.0001 substitution only once per
+                                        offsetDist = offsetDist - offsetPitch;
+                                        // zeroPass allows the 0.0001 substitution only once per
                                         // polyline, which keeps the loop finite. The offset
                                         // spacing is refused unless positive, so offsetDist drops.
-                                        if (offsetDist <= 0 && kakDosuuA == 0) { offsetDist = 0.0001; kakDosuuA = 1; }
+                                        if (offsetDist <= 0 && zeroPass == 0) { offsetDist = 0.0001; zeroPass = 1; }
                                     }
                                 }
                                 finally
@@ -1574,10 +1574,10 @@ namespace selrenex
                                     tr1.Dispose();
                                 }
                                 // The one-time 0.0001 pass is re-armed for the next polyline.
-                                kakDosuuA = 0;
-                                pip1 = new classGetEnt("\nポリラインを選択:");
+                                zeroPass = 0;
+                                polylinePick = new classGetEnt("\nポリラインを選択:");
                             }
-                            while (pip1.GetEnt.Status == PromptStatus.OK && pip1.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE");
+                            while (polylinePick.GetEnt.Status == PromptStatus.OK && polylinePick.GetEnt.ObjectId.ObjectClass.DxfName == "LWPOLYLINE");
                             // The trailer stops the spindle and the coolant, ends the program, and
                             // closes the tape with %. It is written once, after the last polyline.
                             sw1.WriteLine("M05");
