@@ -45,12 +45,12 @@ namespace selrenex
             }
 
             int tulush_flag = 0;
-            int oso_flag = 0;
-            int flag1 = 0;
-            int corYN = 0;
-            List<string> testData = new List<string>();
+            int sectionNumber = 0;
+            int toolLineNumber = 0;
+            int toolBlockWritten = 0;
+            List<string> sourceLines = new List<string>();
             List<string> SF = new List<string>();
-            List<string> MH = new List<string>();
+            List<string> mainProgramLines = new List<string>();
 
             List<string> P5001 = new List<string>();
             List<string> P5002 = new List<string>();
@@ -106,29 +106,29 @@ namespace selrenex
             List<string> P5052 = new List<string>();
             if (flag == 1)
             {
-                PromptDoubleOptions setdata = new PromptDoubleOptions("\nダミー工具の設定は < なし--0 or あり(T00)--1 or あり(T99)--2 >:");
-                PromptDoubleResult getdata = ed.GetDouble(setdata);
-                if (getdata.Status == PromptStatus.OK)
+                PromptDoubleOptions dummyToolOptions = new PromptDoubleOptions("\nダミー工具の設定は < なし--0 or あり(T00)--1 or あり(T99)--2 >:");
+                PromptDoubleResult dummyToolResult = ed.GetDouble(dummyToolOptions);
+                if (dummyToolResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\nダミー工具の設定は {0} です", getdata.Value);
+                    ed.WriteMessage("\nダミー工具の設定は {0} です", dummyToolResult.Value);
                 }
                 else
                 {
-                    ed.WriteMessage("\nステータス {0}", getdata.Status);
+                    ed.WriteMessage("\nステータス {0}", dummyToolResult.Status);
                     return;
                 }
                 ed.WriteMessage("\nサブプログラム変換ＮＣデータ作成プログラム");
-                PromptFileNameResult fileRs = ed.GetFileNameForOpen("元ファイル(ｻﾌﾞﾌﾟﾛｸﾞﾗﾑ)を選択");
-                if (fileRs.Status == PromptStatus.OK)
+                PromptFileNameResult sourceFileResult = ed.GetFileNameForOpen("元ファイル(ｻﾌﾞﾌﾟﾛｸﾞﾗﾑ)を選択");
+                if (sourceFileResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\nステータス {0}", fileRs.Status);
-                    PromptFileNameResult fileRs1 = ed.GetFileNameForOpen("変換ファイルを");
-                    ed.WriteMessage("\nﾌｧｲﾙ名： {0}", fileRs1.StringResult);
-                    form6.testData111 = fileRs1.StringResult;
+                    ed.WriteMessage("\nステータス {0}", sourceFileResult.Status);
+                    PromptFileNameResult outputFileResult = ed.GetFileNameForOpen("変換ファイルを");
+                    ed.WriteMessage("\nﾌｧｲﾙ名： {0}", outputFileResult.StringResult);
+                    form6.testData111 = outputFileResult.StringResult;
 
                     // The overwrite confirmation appears only when the chosen output file already
                     // exists. Cancel ends the command before anything is read or written.
-                    if (System.IO.File.Exists(fileRs1.StringResult) == true)
+                    if (System.IO.File.Exists(outputFileResult.StringResult) == true)
                     {
                         if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(form6) == DialogResult.Cancel)
                         {
@@ -141,21 +141,21 @@ namespace selrenex
                     // The status of the second file prompt is checked only after the overwrite
                     // dialog. A cancelled prompt therefore still reaches the File.Exists test
                     // above.
-                    if (fileRs1.Status == PromptStatus.OK)
+                    if (outputFileResult.Status == PromptStatus.OK)
                     {
-                        ed.WriteMessage("\nステータス {0}", fileRs1.Status);
+                        ed.WriteMessage("\nステータス {0}", outputFileResult.Status);
 
-                        using (StreamReader sr = new StreamReader(fileRs.StringResult))
+                        using (StreamReader sr = new StreamReader(sourceFileResult.StringResult))
                         {
                             // Peek returns -1 at end of file, so every line is read, including a
                             // blank last line.
                             while (sr.Peek() >= 0)
                             {
-                                testData.Add(sr.ReadLine());
+                                sourceLines.Add(sr.ReadLine());
                             }
                             sr.Close();
                         }
-                        foreach (string s in testData)
+                        foreach (string s in sourceLines)
                         {
                             // A line counts as a spindle/feed line only if both "S" and "F" appear
                             // after its first character, because IndexOf > 0 rejects a match at
@@ -168,21 +168,21 @@ namespace selrenex
                                 SF.Add(s);
                             }
 
-                            // A line is added to MH once, even when it matches more than one of
+                            // A line is added to mainProgramLines once, even when it matches more than one of
                             // these tests.
                             if (s.Contains("M98"))
                             {
-                                MH.Add(s);
+                                mainProgramLines.Add(s);
                             }
                             // The "Z" test uses > 0, so a line that starts with "Z" is not added.
                             // Z lines inside a subprogram body are left to that subprogram.
                             else if (s.IndexOf("Z") > 0 && tulush_flag == 0)
                             {
-                                MH.Add(s);
+                                mainProgramLines.Add(s);
                             }
                             else if (s.Contains("M99"))
                             {
-                                MH.Add(s);
+                                mainProgramLines.Add(s);
                                 tulush_flag = 0;
                             }
                             // A subprogram header is matched only when the whole line is exactly
@@ -771,51 +771,51 @@ namespace selrenex
                         tulush_flag = 0;
                         // StreamWriter with only a path replaces any existing content of the
                         // output file.
-                        using (StreamWriter sw = new StreamWriter(fileRs1.StringResult))
+                        using (StreamWriter sw = new StreamWriter(outputFileResult.StringResult))
                         {
-                            oso_flag = 0;
+                            sectionNumber = 0;
                             sw.WriteLine("%");
-                            foreach (string s in MH)
+                            foreach (string s in mainProgramLines)
                             {
                                 // Any line containing "G" starts or continues a section.
                                 if (s.IndexOf("G") >= 0)
                                 {
-                                    flag1 = 0;
+                                    toolLineNumber = 0;
                                     if (tulush_flag == 0)
                                     {
-                                        // oso_flag counts the G lines that start a new section.
+                                        // sectionNumber counts the G lines that start a new section.
                                         // The inner loop walks SF until its own counter equals
-                                        // oso_flag, so the third section takes the third SF line.
+                                        // sectionNumber, so the third section takes the third SF line.
                                         // If SF has fewer lines than there are sections, the later
                                         // sections get no tool block at all.
-                                        oso_flag += 1;
+                                        sectionNumber += 1;
                                         foreach (string s1 in SF)
                                         {
-                                            flag1 += 1;
-                                            if (oso_flag == flag1)
+                                            toolLineNumber += 1;
+                                            if (sectionNumber == toolLineNumber)
                                             {
                                                 // The first tool block skips spindle stop and
                                                 // coolant off, because nothing is running yet. Every
                                                 // later block stops both before the tool change.
-                                                if (corYN == 0)
+                                                if (toolBlockWritten == 0)
                                                 {
                                                     sw.WriteLine("G91 G28 Z0");
                                                     sw.WriteLine("G49");
-                                                    // getdata.Value is a double entered by the user.
+                                                    // dummyToolResult.Value is a double entered by the user.
                                                     // Only exactly 1 or 2 add a dummy tool; 0 and any
                                                     // other value add none.
-                                                    if (getdata.Value == 1)
+                                                    if (dummyToolResult.Value == 1)
                                                     {
                                                         sw.WriteLine("T00");
                                                         sw.WriteLine("M06");
                                                     }
                                                     // In the first block, T99 is written without M06,
                                                     // unlike the T00 branch and the later blocks.
-                                                    if (getdata.Value == 2)
+                                                    if (dummyToolResult.Value == 2)
                                                     {
                                                         sw.WriteLine("T99");
                                                     }
-                                                    corYN = 1;
+                                                    toolBlockWritten = 1;
                                                 }
                                                 else
                                                 {
@@ -823,12 +823,12 @@ namespace selrenex
                                                     sw.WriteLine("M09");
                                                     sw.WriteLine("G91 G28 Z0");
                                                     sw.WriteLine("G49");
-                                                    if (getdata.Value == 1)
+                                                    if (dummyToolResult.Value == 1)
                                                     {
                                                         sw.WriteLine("T00");
                                                         sw.WriteLine("M06");
                                                     }
-                                                    if (getdata.Value == 2)
+                                                    if (dummyToolResult.Value == 2)
                                                     {
                                                         sw.WriteLine("T99");
                                                         sw.WriteLine("M06");
@@ -1258,7 +1258,7 @@ namespace selrenex
                                 }
 
                             }
-                            // The closing sequence is always written after the last MH line, even
+                            // The closing sequence is always written after the last mainProgramLines line, even
                             // when no section was opened, so an empty source still gives a
                             // complete program frame.
                             sw.WriteLine("G80 X0Y0");
@@ -1266,12 +1266,12 @@ namespace selrenex
                             sw.WriteLine("M09");
                             sw.WriteLine("G91 G28 Z0");
                             sw.WriteLine("G49");
-                            if (getdata.Value == 1)
+                            if (dummyToolResult.Value == 1)
                             {
                                 sw.WriteLine("T00");
                                 sw.WriteLine("M06");
                             }
-                            if (getdata.Value == 2)
+                            if (dummyToolResult.Value == 2)
                             {
                                 sw.WriteLine("T99");
                                 sw.WriteLine("M06");
@@ -1284,14 +1284,14 @@ namespace selrenex
                     }
                     else
                     {
-                        ed.WriteMessage("\nステータス {0}", fileRs1.Status);
+                        ed.WriteMessage("\nステータス {0}", outputFileResult.Status);
                         return;
                     }
 
                 }
                 else
                 {
-                    ed.WriteMessage("\nステータス {0}", fileRs.Status);
+                    ed.WriteMessage("\nステータス {0}", sourceFileResult.Status);
                     return;
                 }
             }
