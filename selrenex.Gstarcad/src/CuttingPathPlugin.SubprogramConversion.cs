@@ -52,14 +52,14 @@ namespace selrenex
             // temp2 holds the number of the O50xx subprogram currently being read. Later it is
             // reused as a flag for "inside a machining group" while writing.
             int temp2 = 0;
-            // temp3 counts the machining groups that have been started, so the first group is 1.
-            int temp3 = 0;
-            // temp4 is the position of the start block currently being examined while the start
-            // blocks are scanned for the one matching temp3.
-            int temp4 = 0;
-            // temp5 stays 0 until the first tool-change header is written. The first header omits
+            // sectionNumber counts the machining groups that have been started, so the first group is 1.
+            int sectionNumber = 0;
+            // toolLineNumber is the position of the start block currently being examined while the start
+            // blocks are scanned for the one matching sectionNumber.
+            int toolLineNumber = 0;
+            // toolBlockWritten stays 0 until the first tool-change header is written. The first header omits
             // the spindle stop and coolant off, because nothing is running yet.
-            int temp5 = 0;
+            int toolBlockWritten = 0;
             //-------------------------------------------------------------------------------
             //条件
             if (y == 2025 && m == 1 && temp == 0)
@@ -79,38 +79,38 @@ namespace selrenex
                 //-------------------------------------------------------------------------------
                 //ダミー工具設定
                 //-------------------------------------------------------------------------------
-                PromptDoubleOptions pdo = new PromptDoubleOptions("\nダミー工具の設定は < なし--0 or あり(T00)--1 or あり(T99)--2 >:");
+                PromptDoubleOptions dummyToolOptions = new PromptDoubleOptions("\nダミー工具の設定は < なし--0 or あり(T00)--1 or あり(T99)--2 >:");
                 // The value is read as a double and is later compared only with exactly 1 and 2.
                 // Zero, or any other number such as 3 or 1.5, adds no dummy tool block anywhere.
-                PromptDoubleResult pr = ed.GetDouble(pdo);
-                if (pr.Status == PromptStatus.OK)
+                PromptDoubleResult dummyToolResult = ed.GetDouble(dummyToolOptions);
+                if (dummyToolResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\nダミー工具の設定は {0} です", pr.Value);
+                    ed.WriteMessage("\nダミー工具の設定は {0} です", dummyToolResult.Value);
                 }
                 else
                 {
                     // Cancelling or failing the first prompt ends the command before any file is
                     // chosen.
-                    ed.WriteMessage("\nステータス {0}", pr.Status);
+                    ed.WriteMessage("\nステータス {0}", dummyToolResult.Status);
                     return;
                 }
 
                 ed.WriteMessage("\nサブプログラム変換ＮＣデータ作成プログラム");
                 // The source file must hold the main program and every subprogram together,
                 // because only this one file is read.
-                PromptFileNameResult pr1 = ed.GetFileNameForOpen("元ファイル(ｻﾌﾞﾌﾟﾛｸﾞﾗﾑ)を選択");
-                if (pr1.Status == PromptStatus.OK)
+                PromptFileNameResult sourceFileResult = ed.GetFileNameForOpen("元ファイル(ｻﾌﾞﾌﾟﾛｸﾞﾗﾑ)を選択");
+                if (sourceFileResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\nステータス {0}", pr1.Status);
+                    ed.WriteMessage("\nステータス {0}", sourceFileResult.Status);
                     // The output path is chosen with an open-file dialog. This status is only
                     // checked further down, after the existence check and the overwrite dialog.
-                    PromptFileNameResult pr2 = ed.GetFileNameForOpen("変換ファイルを");
-                    ed.WriteMessage("\nﾌｧｲﾙ名： {0}", pr2.StringResult);
+                    PromptFileNameResult outputFileResult = ed.GetFileNameForOpen("変換ファイルを");
+                    ed.WriteMessage("\nﾌｧｲﾙ名： {0}", outputFileResult.StringResult);
                     // The chosen path is passed to Form6 before it is shown, so the dialog can
                     // show which file would be overwritten.
-                    form.testData111 = pr2.StringResult;
+                    form.testData111 = outputFileResult.StringResult;
                     // ファイルが存在しているとき、warningを表示
-                    if (System.IO.File.Exists(pr2.StringResult))
+                    if (System.IO.File.Exists(outputFileResult.StringResult))
                     {
                         // The dialog is shown only when the output file already exists. Any result
                         // other than Cancel continues and overwrites the file.
@@ -124,18 +124,18 @@ namespace selrenex
 
                     }
 
-                    if (pr2.Status == PromptStatus.OK)
+                    if (outputFileResult.Status == PromptStatus.OK)
                     {
-                        ed.WriteMessage("\nステータス {0}", pr2.Status);
+                        ed.WriteMessage("\nステータス {0}", outputFileResult.Status);
                         // The whole source is read into memory first, because the collecting pass
                         // below is a single forward loop over the lines.
-                        List<string> list = new List<string>();
-                        using (StreamReader sr = new StreamReader(pr1.StringResult))
+                        List<string> sourceLines = new List<string>();
+                        using (StreamReader sr = new StreamReader(sourceFileResult.StringResult))
                         {
                             string line;
                             while ((line = sr.ReadLine()) != null)
                             {
-                                list.Add(line);
+                                sourceLines.Add(line);
                             }
 
                             // Close is redundant inside the using block and has no further effect.
@@ -144,7 +144,7 @@ namespace selrenex
                         //イニシャル(Ｓ指令とＴ指令)
                         List<string> kaisi = new List<string> { };
                         //基本プログラム
-                        List<string> kisyo1 = new List<string>();
+                        List<string> mainProgramLines = new List<string>();
                         // kisyo2 to kisyo53 hold the X lines of subprograms O5001 to O5052, offset
                         // by one. kisyo2 is O5001 and kisyo53 is O5052. Keep this pairing in step
                         // with both the reading and the writing sections.
@@ -200,7 +200,7 @@ namespace selrenex
                         List<string> kisyo51 = new List<string> { };
                         List<string> kisyo52 = new List<string> { };
                         List<string> kisyo53 = new List<string> { };
-                        foreach (string line in list)
+                        foreach (string line in sourceLines)
                         {
                             // IndexOf > 0, not >= 0, so a line that starts with S or F does not
                             // count. Only lines that contain both S and F further in become start
@@ -211,24 +211,24 @@ namespace selrenex
                             {
                                 kaisi.Add(line);
                             }
-                            // kisyo1 becomes the main program skeleton. It holds M98 calls, lines
+                            // mainProgramLines becomes the main program skeleton. It holds M98 calls, lines
                             // with a Z after the first column, and M99 lines, in file order. A
                             // line that matches several tests, for example one with both Z and
                             // M98, is added once.
                             if (line.Contains("M98"))
                             {
-                                kisyo1.Add(line);
+                                mainProgramLines.Add(line);
                             }
                             // Z must not be the first character (> 0). Z lines inside a
                             // subprogram body are left to that subprogram and do not reach the
                             // skeleton.
                             else if (line.IndexOf("Z") > 0 && temp2 == 0)
                             {
-                                kisyo1.Add(line);
+                                mainProgramLines.Add(line);
                             }
                             else if (line.Contains("M99"))
                             {
-                                kisyo1.Add(line);
+                                mainProgramLines.Add(line);
                                 temp2 = 0;
                             }
                             //5001の読み込み
@@ -924,14 +924,14 @@ namespace selrenex
                         // temp2 was reset to 0 just before this point. From here on it means "a
                         // machining group is open": 0 until a G line is written, back to 0 after a
                         // bare M99.
-                        using (StreamWriter sw = new StreamWriter(pr2.StringResult))
+                        using (StreamWriter sw = new StreamWriter(outputFileResult.StringResult))
                         {
 
                             // The output starts with "%" and ends with "M30" and "%" after the
                             // loop, framing the single flat program.
-                            temp3 = 0;
+                            sectionNumber = 0;
                             sw.WriteLine("%");
-                            foreach (string line in kisyo1)
+                            foreach (string line in mainProgramLines)
                             {
 
                                 // Any skeleton line containing G starts or continues a group. Only
@@ -939,33 +939,33 @@ namespace selrenex
                                 // header written before the line.
                                 if (line.IndexOf("G") >= 0)
                                 {
-                                    temp4 = 0;
+                                    toolLineNumber = 0;
                                     // Because temp2 is reset only by an exact "M99" line,
                                     // consecutive G lines within one group get a single
                                     // tool-change header.
                                     if (temp2 == 0)
                                     {
-                                        temp3 += 1;
+                                        sectionNumber += 1;
 
 
 
-                                        // The scan looks for the temp3-th start block. Example: on
+                                        // The scan looks for the sectionNumber-th start block. Example: on
                                         // the third group, the third collected S/F line supplies
                                         // the tool. If there are fewer start blocks than groups,
                                         // that group gets no header at all.
                                         foreach (string line1 in kaisi)
                                         {
-                                            temp4 += 1;
-                                            if (temp3 == temp4)
+                                            toolLineNumber += 1;
+                                            if (sectionNumber == toolLineNumber)
                                             {
                                                 // The first header has no M05/M09 because no spindle
                                                 // or coolant is on yet. Later headers stop them
                                                 // before returning Z home.
-                                                if (temp5 == 0)
+                                                if (toolBlockWritten == 0)
                                                 {
                                                     sw.WriteLine("G91 G28 Z0");
                                                     sw.WriteLine("G49");
-                                                    if (pr.Value == 1)
+                                                    if (dummyToolResult.Value == 1)
                                                     {
                                                         sw.WriteLine("T00");
                                                         sw.WriteLine("M06");
@@ -973,11 +973,11 @@ namespace selrenex
                                                     // For value 2, the first header writes T99 without
                                                     // M06, while later headers and the ending write T99
                                                     // followed by M06.
-                                                    if (pr.Value == 2)
+                                                    if (dummyToolResult.Value == 2)
                                                     {
                                                         sw.WriteLine("T99");
                                                     }
-                                                    temp5 = 1;
+                                                    toolBlockWritten = 1;
                                                 }
                                                 else
                                                 {
@@ -985,12 +985,12 @@ namespace selrenex
                                                     sw.WriteLine("M09");
                                                     sw.WriteLine("G91 G28 Z0");
                                                     sw.WriteLine("G49");
-                                                    if (pr.Value == 1)
+                                                    if (dummyToolResult.Value == 1)
                                                     {
                                                         sw.WriteLine("T00");
                                                         sw.WriteLine("M06");
                                                     }
-                                                    if (pr.Value == 2)
+                                                    if (dummyToolResult.Value == 2)
                                                     {
                                                         sw.WriteLine("T99");
                                                         sw.WriteLine("M06");
@@ -1550,12 +1550,12 @@ namespace selrenex
                             sw.WriteLine("M09");
                             sw.WriteLine("G91 G28 Z0");
                             sw.WriteLine("G49");
-                            if (pr.Value == 1)
+                            if (dummyToolResult.Value == 1)
                             {
                                 sw.WriteLine("T00");
                                 sw.WriteLine("M06");
                             }
-                            if (pr.Value == 2)
+                            if (dummyToolResult.Value == 2)
                             {
                                 sw.WriteLine("T99");
                                 sw.WriteLine("M06");
@@ -1574,13 +1574,13 @@ namespace selrenex
                     {
                         // Reached when the output dialog did not return OK. Nothing has been
                         // written at this point.
-                        ed.WriteMessage("\nステータス {0}", pr2.Status);
+                        ed.WriteMessage("\nステータス {0}", outputFileResult.Status);
                         return;
                     }
                 }
                 else
                 {
-                    ed.WriteMessage("\nステータス {0}", pr1.Status);
+                    ed.WriteMessage("\nステータス {0}", sourceFileResult.Status);
                     return;
                 }
             }
