@@ -61,7 +61,7 @@ namespace selrenex
                     PromptResult pr = ed.GetString("\n穴記号は:");
                     if (pr.Status == PromptStatus.OK)
                     {
-                        // Line 100 reads holeSymbolText[4], so the hole symbol entered here must give a
+                        // The label below reads holeSymbolText[4], so the hole symbol entered here must give a
                         // string of at least five characters.
                         holeSymbolText = pr.ToString();
                         ed.WriteMessage("\n結果は {0} です", pr.Status);
@@ -344,7 +344,7 @@ namespace selrenex
 
                     // First selection: the coordinate table rows. Each row must start with the
                     // hole symbol letter, hold X at characters 10–18 and Y from character 20 on
-                    // (see line 753).
+                    // (see the coordinate subprograms below).
                     PromptSelectionResult pdata = ed.SelectImplied();   //本家
                     PromptSelectionOptions pp = new PromptSelectionOptions();
                     pp.MessageForAdding = "\n座標表を選択: ";
@@ -772,7 +772,7 @@ namespace selrenex
                                                             if (js == " ") { js = stepText.Substring(3, 1); }
 
                                                             // Each letter calls its coordinate subprogram, as in
-                                                            // the table at line 276. ii4 records the highest
+                                                            // the letter table code above. ii4 records the highest
                                                             // letter index used, and that decides how many O50xx
                                                             // blocks are written below.
                                                             if (js == "A") { s.WriteLine("M98 P5001"); if (ii4 < 1) { ii4 = 1; } }
