@@ -116,7 +116,7 @@ namespace selrenex
                         // 表示原点にｏマークをつける
                         using (var rb = new ResultBuffer())
                         {
-                            // The buffer holds a command name, the picked point, two integers and
+                            // The buffer holds a command name, the picked point, two reals and
                             // the string "O". Together these put an "O" marker at the drawing
                             // origin before the path is drawn.
                             rb.Add(new TypedValue((int)LispDataType.Text, "text"));
