@@ -449,9 +449,9 @@ namespace selrenex
                                                 Point3d ptCenter = new Point3d((ptFrom.X + X_Chuushin), (ptFrom.Y + Y_Chuushin), Z_Ato);
                                                 double dRadius = ptFrom.DistanceTo(ptCenter);
 
-                                                Point2d ptStart = Polar2Points(new Point2d(ptCenter.X, ptCenter.Y), 0, 10);
+                                                Point2d ptOnXAxis = Polar2Points(new Point2d(ptCenter.X, ptCenter.Y), 0, 10);
 
-                                                Vector2d v1 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(ptStart);
+                                                Vector2d v1 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(ptOnXAxis);
                                                 Vector2d v2 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(
                                                     new Point2d(ptFrom.X, ptFrom.Y));
                                                 Vector2d v3 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(
@@ -516,9 +516,9 @@ namespace selrenex
                                                 Point3d ptCenter = new Point3d((ptFrom.X + X_Chuushin), (ptFrom.Y + Y_Chuushin), Z_Ato);
                                                 double dRadius = ptFrom.DistanceTo(ptCenter);
 
-                                                Point2d ptStart = Polar2Points(new Point2d(ptCenter.X, ptCenter.Y), 0, 10);
+                                                Point2d ptOnXAxis = Polar2Points(new Point2d(ptCenter.X, ptCenter.Y), 0, 10);
 
-                                                Vector2d v1 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(ptStart);
+                                                Vector2d v1 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(ptOnXAxis);
                                                 Vector2d v2 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(
                                                     new Point2d(ptFrom.X, ptFrom.Y));
                                                 Vector2d v3 = new Point2d(ptCenter.X, ptCenter.Y).GetVectorTo(

@@ -64,7 +64,7 @@ namespace selrenex
             double zohigh = 0;
             int j = 0;
             int arcCount = 0;
-            int rate = 0;
+            int direction = 0;
             int clampDone = 0;
             int compFlag = 0;
             int c = 0;
@@ -755,7 +755,7 @@ namespace selrenex
                                             // 1 starts at A and 2 starts at the opposite end. The
                                             // double is truncated, so 1.9 becomes 1. Any value
                                             // other than 1 or 2 ends the command below.
-                                            rate = (int)pDblDir.Value;
+                                            direction = (int)pDblDir.Value;
 
                                             acEd.WriteMessage("\n加工方向は {0} です", pDblDir.Value);
 
@@ -775,7 +775,7 @@ namespace selrenex
                                             acEd.WriteMessage(("\nステータス {0}"), new object[] { pDblDir.Status });
                                             return;
                                         }
-                                        if (rate != 1 && rate != 2)
+                                        if (direction != 1 && direction != 2)
                                         {
                                             acEd.WriteMessage("\n入力値が範囲外です、中断します");
                                             return;
@@ -998,7 +998,7 @@ namespace selrenex
                                                 // fields are stored reversed, so that after
                                                 // mr2.Reverse() they come out in forward order like
                                                 // the other records.
-                                                if (rate == 1)
+                                                if (direction == 1)
                                                 {
                                                     mr2.Add(acPoly2.GetPoint3dAt(0).X.ToString("0.000"));
                                                     mr2.Add(acPoly2.GetPoint3dAt(0).Y.ToString("0.000"));
@@ -1251,8 +1251,8 @@ namespace selrenex
                                             // Direction 2 reverses the whole string list. Each
                                             // record's fields then arrive in reverse order, which
                                             // is why the parse below maps indices differently when
-                                            // rate is not 1.
-                                            if (rate == 2)
+                                            // direction is not 1.
+                                            if (direction == 2)
                                             { mr2.Reverse(); }
 
                                             a = 0;
@@ -1292,7 +1292,7 @@ namespace selrenex
                                                 {
                                                     if (fieldIndex == 0)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             endX = double.Parse(str);
                                                         }
@@ -1304,7 +1304,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 1)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             endY = double.Parse(str);
                                                         }
@@ -1316,7 +1316,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 2)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             startX = double.Parse(str);
                                                         }
@@ -1328,7 +1328,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 3)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             startY = double.Parse(str);
                                                         }
@@ -1340,7 +1340,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 4)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             centerX = double.Parse(str);
                                                         }
@@ -1352,7 +1352,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 5)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             centerY = double.Parse(str);
                                                         }
@@ -1364,7 +1364,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 6)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             arcAngle = double.Parse(str);
                                                         }
@@ -1376,7 +1376,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 7)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             arcRadius = double.Parse(str);
                                                         }
@@ -1388,7 +1388,7 @@ namespace selrenex
                                                     }
                                                     else if (fieldIndex == 8)
                                                     {
-                                                        if (rate == 1)
+                                                        if (direction == 1)
                                                         {
                                                             arcEndAngle = double.Parse(str);
                                                         }
@@ -1406,7 +1406,7 @@ namespace selrenex
                                                         if (firstRecord == 0)
                                                         {
                                                             acEd.WriteMessage("\nNCデータ作成中です。お待ちください。");
-                                                            if (rate == 1)
+                                                            if (direction == 1)
                                                             {
                                                                 sw.WriteLine("X{0:0.000}Y{1:0.000}", (startPickX - pt_s.X), (startPickY - pt_s.Y));
 
@@ -1465,7 +1465,7 @@ namespace selrenex
 
                                                         // With direction 2 the start and end are swapped, so
                                                         // the motion runs along the reversed contour.
-                                                        if (rate == 2)
+                                                        if (direction == 2)
                                                         {
                                                             xa = startX;
                                                             ya = startY;
@@ -1485,7 +1485,7 @@ namespace selrenex
                                                         {
                                                             if ((arcAngle == 0.001) && (arcRadius == 0.001) && (arcEndAngle == 0.001))
                                                             {
-                                                                if (rate == 1)
+                                                                if (direction == 1)
                                                                 {
                                                                     // With direction 1, a closing record whose end is
                                                                     // exactly (0,0) writes nothing.
@@ -1616,7 +1616,7 @@ namespace selrenex
 
                                                             Point2d arcPt2 = Polar2Points(new Point2d(centerX, centerY), arcAngle - arcEndAngle, arcRadius);
 
-                                                            if (rate == 1)
+                                                            if (direction == 1)
                                                             {
                                                                 if ((endX > arcPt1.X - 0.1) && (endX < arcPt1.X + 0.1) && (endY > arcPt1.Y - 0.1) && (endY < arcPt1.Y + 0.1))
                                                                 {

@@ -355,34 +355,34 @@ public partial class NcCommands : Form1
                         }
                         // Parameter summary file, written and closed before any G-code is
                         // produced.
-                        StreamWriter LISP = new StreamWriter(settingsFileName);
-                        LISP.WriteLine("NCﾃﾞｰﾀ名=" + pfr.StringResult);
-                        LISP.WriteLine("");
-                        LISP.WriteLine("工具送り速度=" + feedRate.ToString());
-                        LISP.WriteLine("工具回転数=" + spindleSpeed.ToString());
-                        LISP.WriteLine("早送り高さ=" + rapidHeight.ToString());
-                        LISP.WriteLine("加工開始高さ=" + startHeight.ToString());
-                        LISP.WriteLine("加工終了高さ=" + endHeight.ToString());
-                        LISP.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
-                        LISP.WriteLine("");
-                        LISP.WriteLine("座標系設定 X=" + (ppo.Value.X - dumyx).ToString("0.000"));
-                        LISP.WriteLine("座標系設定 Y=" + (ppo.Value.Y - dumyy).ToString("0.000"));
-                        LISP.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetSpacing.ToString("0.000"));
-                        LISP.WriteLine("");
+                        StreamWriter settingsWriter = new StreamWriter(settingsFileName);
+                        settingsWriter.WriteLine("NCﾃﾞｰﾀ名=" + pfr.StringResult);
+                        settingsWriter.WriteLine("");
+                        settingsWriter.WriteLine("工具送り速度=" + feedRate.ToString());
+                        settingsWriter.WriteLine("工具回転数=" + spindleSpeed.ToString());
+                        settingsWriter.WriteLine("早送り高さ=" + rapidHeight.ToString());
+                        settingsWriter.WriteLine("加工開始高さ=" + startHeight.ToString());
+                        settingsWriter.WriteLine("加工終了高さ=" + endHeight.ToString());
+                        settingsWriter.WriteLine("加工ｽﾃｯﾌﾟ=" + depthStep.ToString());
+                        settingsWriter.WriteLine("");
+                        settingsWriter.WriteLine("座標系設定 X=" + (ppo.Value.X - dumyx).ToString("0.000"));
+                        settingsWriter.WriteLine("座標系設定 Y=" + (ppo.Value.Y - dumyy).ToString("0.000"));
+                        settingsWriter.WriteLine("ｵﾌｾｯﾄ間隔=" + offsetSpacing.ToString("0.000"));
+                        settingsWriter.WriteLine("");
                         if (DDD == 0)
                         {
-                            LISP.WriteLine("工具径補正　G40");
+                            settingsWriter.WriteLine("工具径補正　G40");
                         }
                         if (DDD == 1)
                         {
-                            LISP.WriteLine("工具径補正　G41");
+                            settingsWriter.WriteLine("工具径補正　G41");
                         }
                         if (DDD == 2)
                         {
-                            LISP.WriteLine("工具径補正　G42");
+                            settingsWriter.WriteLine("工具径補正　G42");
                         }
-                        LISP.WriteLine("");
-                        LISP.Close();
+                        settingsWriter.WriteLine("");
+                        settingsWriter.Close();
                         PromptEntityOptions peo = new PromptEntityOptions("\nポリラインを選択:");
                         per = ed.GetEntity(peo);
                         if (per.Status != PromptStatus.OK)
@@ -400,7 +400,7 @@ public partial class NcCommands : Form1
                         }
                         // One G-code file covers every loop picked in the outer while. The header
                         // is written once, the footer once after the last loop.
-                        using (StreamWriter lisp_writer = new StreamWriter(pfr.StringResult))
+                        using (StreamWriter ncWriter = new StreamWriter(pfr.StringResult))
                         {
                             // The outer loop runs once per picked loop. It ends when the pick at
                             // the bottom of the loop is not a LWPOLYLINE or is ended by Enter/Esc.
@@ -1211,17 +1211,17 @@ public partial class NcCommands : Form1
                                     //ｼﾞｰ-ｺｰﾄﾞの初め頭
                                     if (headerWritten == 0)
                                     {
-                                        lisp_writer.WriteLine("%");
-                                        lisp_writer.WriteLine("G90");
+                                        ncWriter.WriteLine("%");
+                                        ncWriter.WriteLine("G90");
                                         // G92 sets the current position to the coordinate-system
                                         // offset at the rapid height, and the next G00 moves
                                         // there.
-                                        lisp_writer.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, rapidHeight);
-                                        lisp_writer.WriteLine("S{0:0}", spindleSpeed);
-                                        lisp_writer.WriteLine("M03");
-                                        lisp_writer.WriteLine("M08");
-                                        lisp_writer.WriteLine("F{0:0}", feedRate);
-                                        lisp_writer.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, rapidHeight);
+                                        ncWriter.WriteLine("G92X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, rapidHeight);
+                                        ncWriter.WriteLine("S{0:0}", spindleSpeed);
+                                        ncWriter.WriteLine("M03");
+                                        ncWriter.WriteLine("M08");
+                                        ncWriter.WriteLine("F{0:0}", feedRate);
+                                        ncWriter.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}", ppo.Value.X - dumyx, ppo.Value.Y - dumyy, rapidHeight);
                                         headerWritten = 1;
                                     }
                                     int XH = 1;
@@ -1373,22 +1373,22 @@ public partial class NcCommands : Form1
                                                     ed.WriteMessage("\nNCデータ作成中です。お待ちください。");
                                                     if (cc1 == 1)
                                                     {
-                                                        lisp_writer.WriteLine("X{0:0.000}Y{1:0.000}", startX - dumyx, startY - dumyy);
+                                                        ncWriter.WriteLine("X{0:0.000}Y{1:0.000}", startX - dumyx, startY - dumyy);
                                                         if (DDD == 0)
                                                         {
                                                             // Approach height is 5 above the machining start
                                                             // height, for every pass.
-                                                            lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
+                                                            ncWriter.WriteLine("Z{0:0.000}", startHeight + 5);
                                                         }
                                                         if (DDD == 1)
                                                         {
-                                                            lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
+                                                            ncWriter.WriteLine("Z{0:0.000}", startHeight + 5);
                                                         }
                                                         if (DDD == 2)
                                                         {
-                                                            lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
+                                                            ncWriter.WriteLine("Z{0:0.000}", startHeight + 5);
                                                         }
-                                                        lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
+                                                        ncWriter.WriteLine("G01Z{0:0.000}", passDepth);
                                                     }
                                                     else
                                                     {
@@ -1396,37 +1396,37 @@ public partial class NcCommands : Form1
                                                         {
                                                             if (!isLastLine)
                                                             {
-                                                                lisp_writer.WriteLine("X{0:0.000}Y{1:0.000}", endX - dumyx, endY - dumyy);
+                                                                ncWriter.WriteLine("X{0:0.000}Y{1:0.000}", endX - dumyx, endY - dumyy);
                                                             }
                                                             if (DDD == 0)
                                                             {
-                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
+                                                                ncWriter.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
                                                             if (DDD == 1)
                                                             {
-                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
+                                                                ncWriter.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
                                                             if (DDD == 2)
                                                             {
-                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
+                                                                ncWriter.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
                                                             if (!isLastLine)
                                                             {
-                                                                lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
+                                                                ncWriter.WriteLine("G01Z{0:0.000}", passDepth);
                                                             }
                                                         }
                                                         else
                                                         {
                                                             if (isLastLine)
                                                             {
-                                                                lisp_writer.WriteLine("X{0:0.000}Y{1:0.000}", endX - dumyx, endY - dumyy);
+                                                                ncWriter.WriteLine("X{0:0.000}Y{1:0.000}", endX - dumyx, endY - dumyy);
                                                             }
                                                             else
                                                             {
-                                                                lisp_writer.WriteLine("X{0:0.000}Y{1:0.000}", endX - dumyx, endY - dumyy);
-                                                                lisp_writer.WriteLine("Z{0:0.000}", startHeight + 5);
+                                                                ncWriter.WriteLine("X{0:0.000}Y{1:0.000}", endX - dumyx, endY - dumyy);
+                                                                ncWriter.WriteLine("Z{0:0.000}", startHeight + 5);
                                                             }
-                                                            lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
+                                                            ncWriter.WriteLine("G01Z{0:0.000}", passDepth);
                                                         }
                                                     }
                                                     zr = 1;
@@ -1467,7 +1467,7 @@ public partial class NcCommands : Form1
                                                             {
                                                                 if (XH == 1)
                                                                 {
-                                                                    WriteLinearMove(lisp_writer, endX - dumyx, endY - dumyy, DDD, ref MP);
+                                                                    WriteLinearMove(ncWriter, endX - dumyx, endY - dumyy, DDD, ref MP);
                                                                 }
                                                             }
                                                         }
@@ -1475,20 +1475,20 @@ public partial class NcCommands : Form1
                                                         {
                                                             if (endX == 0 && endY == 0)
                                                             {
-                                                                WriteLinearMove(lisp_writer, endX - dumyx, endY - dumyy, DDD, ref MP);
+                                                                WriteLinearMove(ncWriter, endX - dumyx, endY - dumyy, DDD, ref MP);
                                                                 // In B→A order an end point at exactly (0,0) also
                                                                 // gets a feed back to the pass depth.
-                                                                lisp_writer.WriteLine("G01Z{0:0.000}", passDepth);
+                                                                ncWriter.WriteLine("G01Z{0:0.000}", passDepth);
                                                             }
                                                             else
                                                             {
-                                                                WriteLinearMove(lisp_writer, endX - dumyx, endY - dumyy, DDD, ref MP);
+                                                                WriteLinearMove(ncWriter, endX - dumyx, endY - dumyy, DDD, ref MP);
                                                             }
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        WriteLinearMove(lisp_writer, endX - dumyx, endY - dumyy, DDD, ref MP);
+                                                        WriteLinearMove(ncWriter, endX - dumyx, endY - dumyy, DDD, ref MP);
                                                     }
                                                     cc = endX;
                                                     dd = endY;
@@ -1505,22 +1505,22 @@ public partial class NcCommands : Form1
                                                             // I/J are the centre minus the start, in drawing
                                                             // units without the origin offset. X/Y are relative
                                                             // to the origin.
-                                                            lisp_writer.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
+                                                            ncWriter.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
                                                         }
                                                         else
                                                         {
-                                                            lisp_writer.WriteLine("G02X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
+                                                            ncWriter.WriteLine("G02X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
                                                         }
                                                     }
                                                     else
                                                     {
                                                         if (startX > ptCw.X - 0.1 && startX < ptCw.X + 0.1 && startY > ptCw.Y - 0.1 && startY < ptCw.Y + 0.1)
                                                         {
-                                                            lisp_writer.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
+                                                            ncWriter.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
                                                         }
                                                         else
                                                         {
-                                                            lisp_writer.WriteLine("G02X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
+                                                            ncWriter.WriteLine("G02X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", endX - dumyx, endY - dumyy, centerX - startX, centerY - startY);
                                                         }
                                                     }
                                                     cc = endX;
@@ -1541,8 +1541,8 @@ public partial class NcCommands : Form1
                                         // Compensation is cancelled and the tool retracted to the
                                         // rapid height after every pass. This is why MP is reset
                                         // at the start of each pass.
-                                        lisp_writer.WriteLine("G40");
-                                        lisp_writer.WriteLine("G00Z{0, 0:F3}", rapidHeight);
+                                        ncWriter.WriteLine("G40");
+                                        ncWriter.WriteLine("G00Z{0, 0:F3}", rapidHeight);
                                     }
                                     // A LWPOLYLINE pick here starts another loop in the same file.
                                     // Any other pick, or Enter/Esc, ends the outer loop and the
@@ -1555,11 +1555,11 @@ public partial class NcCommands : Form1
                             }
                             // Program footer: spindle stop, coolant off, program end, and the
                             // closing tape mark.
-                            lisp_writer.WriteLine("M05");
-                            lisp_writer.WriteLine("M09");
-                            lisp_writer.WriteLine("M30");
-                            lisp_writer.WriteLine("%");
-                            lisp_writer.Close();
+                            ncWriter.WriteLine("M05");
+                            ncWriter.WriteLine("M09");
+                            ncWriter.WriteLine("M30");
+                            ncWriter.WriteLine("%");
+                            ncWriter.Close();
                         }
                         using (ResultBuffer rb = new ResultBuffer())
                         {

@@ -108,18 +108,18 @@ namespace selrenex
 
             // Runs a drawing command at the picked origin with object snap turned off, so later
             // point picks are not pulled onto nearby geometry.
-            using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
+            using (ResultBuffer commandBuffer = new ResultBuffer())
             {
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "osnap"));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "none"));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "text"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "osnap"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "none"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "text"));
 
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(pPtRes.Value.X, pPtRes.Value.Y)));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, 5));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, 0));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "O"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(pPtRes.Value.X, pPtRes.Value.Y)));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Double, 5));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Double, 0));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "O"));
 
-              acedCmd(myZoomExtendsCommand.ResbufObject);
+              acedCmd(commandBuffer.ResbufObject);
             }
                         // ptFirst is the program origin: every X and Y written to the NC file is
                         // taken relative to it.
@@ -721,17 +721,17 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                             // The view is set to top around the first vertex before the direction
                             // prompt so the A point can be seen.
-                            using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
+                            using (ResultBuffer commandBuffer = new ResultBuffer())
                             {
-                                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "_view"));
-                                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "_top"));
-                                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(longx1, longy1, zz1)));
-                                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, 5));
-                                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, 0));
-                                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "A"));
+                                commandBuffer.Add(new TypedValue((int)LispDataType.Text, "_view"));
+                                commandBuffer.Add(new TypedValue((int)LispDataType.Text, "_top"));
+                                commandBuffer.Add(new TypedValue((int)LispDataType.Text, "text"));
+                                commandBuffer.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(longx1, longy1, zz1)));
+                                commandBuffer.Add(new TypedValue((int)LispDataType.Double, 5));
+                                commandBuffer.Add(new TypedValue((int)LispDataType.Double, 0));
+                                commandBuffer.Add(new TypedValue((int)LispDataType.Text, "A"));
 
-                                acedCmd(myZoomExtendsCommand.ResbufObject);
+                                acedCmd(commandBuffer.ResbufObject);
                             }
 
                         }
@@ -751,11 +751,11 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
                     // Undoes the view change just made so the drawing is back as before the
                     // prompt.
-                    using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
+                    using (ResultBuffer commandBuffer = new ResultBuffer())
             {
-                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "U"));
+                commandBuffer.Add(new TypedValue((int)LispDataType.Text, "U"));
 
-              acedCmd(myZoomExtendsCommand.ResbufObject);
+              acedCmd(commandBuffer.ResbufObject);
             }
 
        }
@@ -790,19 +790,19 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
            // Measure puts point objects at the offset spacing along the selected polyline,
            // starting from the picked start point.
-           using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
+           using (ResultBuffer commandBuffer = new ResultBuffer())
             {
-                  myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "text"));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(pPtRes3.Value.X, pPtRes3.Value.Y)));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, 5));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, 0));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "S"));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "_measure"));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.ObjectId, rPPoly21.ObjectId));
+                  commandBuffer.Add(new TypedValue((int)LispDataType.Text, "text"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(pPtRes3.Value.X, pPtRes3.Value.Y)));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Double, 5));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Double, 0));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "S"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "_measure"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.ObjectId, rPPoly21.ObjectId));
 
-             myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, offsetSpacing));
+             commandBuffer.Add(new TypedValue((int)LispDataType.Double, offsetSpacing));
 
-              acedCmd(myZoomExtendsCommand.ResbufObject);
+              acedCmd(commandBuffer.ResbufObject);
 
             }
 
@@ -889,17 +889,17 @@ ba05.Add(string.Format("{0:0.000}", arc4.EndAngle));
                    while (nearestDistance > offsetDistance)
                     {
 
-                         using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
+                         using (ResultBuffer commandBuffer = new ResultBuffer())
             {
-                myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "_offset"));
+                commandBuffer.Add(new TypedValue((int)LispDataType.Text, "_offset"));
 
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Double, offsetDistance));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.ObjectId, rPPoly21.ObjectId));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Point3d, pPtRes3.Value));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Double, offsetDistance));
+              commandBuffer.Add(new TypedValue((int)LispDataType.ObjectId, rPPoly21.ObjectId));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Point3d, pPtRes3.Value));
 
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, ""));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, ""));
 
-              acedCmd(myZoomExtendsCommand.ResbufObject);
+              acedCmd(commandBuffer.ResbufObject);
 
             }
 
@@ -1837,11 +1837,11 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 
               file2.Close();
 
-              using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
+              using (ResultBuffer commandBuffer = new ResultBuffer())
             {
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "REDO"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "REDO"));
 
-              acedCmd(myZoomExtendsCommand.ResbufObject);
+              acedCmd(commandBuffer.ResbufObject);
             }
 
         }
@@ -1857,12 +1857,12 @@ ba06.Add(string.Format("{0:0.000}", arc4.EndAngle));
 }
 
                       // Two undo steps take back drawing changes made by the command.
-                      using (ResultBuffer myZoomExtendsCommand = new ResultBuffer())
+                      using (ResultBuffer commandBuffer = new ResultBuffer())
             {
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "U"));
-              myZoomExtendsCommand.Add(new TypedValue((int)LispDataType.Text, "U"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "U"));
+              commandBuffer.Add(new TypedValue((int)LispDataType.Text, "U"));
 
-              acedCmd(myZoomExtendsCommand.ResbufObject);
+              acedCmd(commandBuffer.ResbufObject);
             }
 
       docCommandLineEditor.WriteMessage("\n　");
