@@ -102,16 +102,16 @@ namespace selrenex
 
 
                     // 表示原点を指定
-                    PromptPointOptions ObjStute = new PromptPointOptions("\n原点ポイント: ");
-                    PromptPointResult str = docEd.GetPoint(ObjStute);
+                    PromptPointOptions originOptions = new PromptPointOptions("\n原点ポイント: ");
+                    PromptPointResult originResult = docEd.GetPoint(originOptions);
 
-                    if (str.Status == PromptStatus.OK)
+                    if (originResult.Status == PromptStatus.OK)
 
                     {
                         //x,y座標表示
 
                         docEd.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}Z{2, 0:F3}",
-                            str.Value.X, str.Value.Y, str.Value.Z);
+                            originResult.Value.X, originResult.Value.Y, originResult.Value.Z);
 
                         // 表示原点にｏマークをつける
                         using (var rb = new ResultBuffer())
@@ -121,7 +121,7 @@ namespace selrenex
                             // origin before the path is drawn.
                             rb.Add(new TypedValue((int)LispDataType.Text, "text"));
 
-                            rb.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(str.Value.X, str.Value.Y)));
+                            rb.Add(new TypedValue((int)LispDataType.Point2d, new Point2d(originResult.Value.X, originResult.Value.Y)));
                             rb.Add(new TypedValue((int)LispDataType.Double, 5));
                             rb.Add(new TypedValue((int)LispDataType.Double, 0));
 
@@ -134,7 +134,7 @@ namespace selrenex
                     }
                     else
                     {
-                        docEd.WriteMessage("\nステータス {0}", str.Status);
+                        docEd.WriteMessage("\nステータス {0}", originResult.Status);
                         return;
 
                     }
@@ -161,7 +161,7 @@ namespace selrenex
                         Point3d apt2 = new Point3d(X1, Y1, Z1);
                         Point3d apt1;
                         Point3d apt3;
-                        Point2d apt4;
+                        Point2d ptOnXAxis;
                         int Fadv = 0;
 
 
@@ -265,7 +265,7 @@ namespace selrenex
                                     }
 
                                     apt1 = apt2;
-                                    apt2 = new Point3d(X1 + str.Value.X, Y1 + str.Value.Y, Z1);
+                                    apt2 = new Point3d(X1 + originResult.Value.X, Y1 + originResult.Value.Y, Z1);
 
                                     Line TestLine2 = new Line(apt2, apt1);
 
@@ -403,7 +403,7 @@ namespace selrenex
                                     {
                                         if (Rd1 > 0 || Rd2 > 0 || Rd > 0 || Rd3 > 0)
                                         {
-                                            apt2 = new Point3d(X1 + str.Value.X, Y1 + str.Value.Y, Z1);
+                                            apt2 = new Point3d(X1 + originResult.Value.X, Y1 + originResult.Value.Y, Z1);
                                             R1 = 1;
                                         }
                                     }
@@ -416,7 +416,7 @@ namespace selrenex
                                             if (GmFlag == "G00")
                                             {
                                                 apt1 = apt2;
-                                                apt2 = new Point3d(X1 + str.Value.X, Y1 + str.Value.Y, Z1);
+                                                apt2 = new Point3d(X1 + originResult.Value.X, Y1 + originResult.Value.Y, Z1);
                                                 Line TestLine2 = new Line(apt2, apt1);
 
                                                 // 座標計算
@@ -449,7 +449,7 @@ namespace selrenex
                                             {
 
                                                 apt1 = apt2;
-                                                apt2 = new Point3d(X1 + str.Value.X, Y1 + str.Value.Y, Z1);
+                                                apt2 = new Point3d(X1 + originResult.Value.X, Y1 + originResult.Value.Y, Z1);
                                                 Line TestLine2 = new Line(apt2, apt1);
 
                                                 // 座標計算
@@ -483,7 +483,7 @@ namespace selrenex
                                             if (GmFlag == "G02")
                                             {
                                                 apt1 = apt2;
-                                                apt2 = new Point3d(X1 + str.Value.X, Y1 + str.Value.Y, Z1);
+                                                apt2 = new Point3d(X1 + originResult.Value.X, Y1 + originResult.Value.Y, Z1);
                                                 // The arc centre is the I/J offset from the previous
                                                 // point, placed at the current Z. The radius is the
                                                 // distance from the previous point, not from the new
@@ -493,8 +493,8 @@ namespace selrenex
 
                                                 // 角度計算
 
-                                                apt4 = Polar2Points(new Point2d(apt3.X, apt3.Y), 0, 10);
-                                                Vector2d v1 = new Point2d(apt3.X, apt3.Y).GetVectorTo(apt4);
+                                                ptOnXAxis = Polar2Points(new Point2d(apt3.X, apt3.Y), 0, 10);
+                                                Vector2d v1 = new Point2d(apt3.X, apt3.Y).GetVectorTo(ptOnXAxis);
                                                 Vector2d v2 = new Point2d(apt3.X, apt3.Y).GetVectorTo(new Point2d(apt1.X, apt1.Y));
                                                 Vector2d v3 = new Point2d(apt3.X, apt3.Y).GetVectorTo(new Point2d(apt2.X, apt2.Y));
                                                 Double D3 = v1.GetAngleTo(v2);
@@ -559,12 +559,12 @@ namespace selrenex
                                             if (GmFlag == "G03")
                                             {
                                                 apt1 = apt2;
-                                                apt2 = new Point3d(X1 + str.Value.X, Y1 + str.Value.Y, Z1);
+                                                apt2 = new Point3d(X1 + originResult.Value.X, Y1 + originResult.Value.Y, Z1);
                                                 apt3 = new Point3d(apt1.X + I1, apt1.Y + J1, Z1);
                                                 R2 = apt1.DistanceTo(apt3);
 
-                                                apt4 = Polar2Points(new Point2d(apt3.X, apt3.Y), 0, 10);
-                                                Vector2d v1 = new Point2d(apt3.X, apt3.Y).GetVectorTo(apt4);
+                                                ptOnXAxis = Polar2Points(new Point2d(apt3.X, apt3.Y), 0, 10);
+                                                Vector2d v1 = new Point2d(apt3.X, apt3.Y).GetVectorTo(ptOnXAxis);
                                                 Vector2d v2 = new Point2d(apt3.X, apt3.Y).GetVectorTo(new Point2d(apt1.X, apt1.Y));
                                                 Vector2d v3 = new Point2d(apt3.X, apt3.Y).GetVectorTo(new Point2d(apt2.X, apt2.Y));
                                                 Double D3 = v1.GetAngleTo(v2);

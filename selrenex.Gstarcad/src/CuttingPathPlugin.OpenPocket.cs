@@ -51,7 +51,7 @@ namespace selrenex
             int Ra = 0;
             int Rb = 0;
             int firstRecord = 0;
-            int Rd = 0;
+            int direction = 0;
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
             Database adb = doc.Database;
@@ -640,7 +640,7 @@ namespace selrenex
                                             // The direction is truncated to an int. Only 1 and 2
                                             // have meaning. Any other value ends the command
                                             // below.
-                                            Rd = (int)PDRes1.Value;
+                                            direction = (int)PDRes1.Value;
                                             ed.WriteMessage("\n" + "加工方向は {0} です", PDRes1.Value);
                                             // This undoes the "A" label placed at the first vertex
                                             // after the direction has been read, so the label
@@ -655,7 +655,7 @@ namespace selrenex
                                             ed.WriteMessage("\n" + "ステータス {0}", PDRes1.Status);
                                             return;
                                         }
-                                        if (Rd != 1 && Rd != 2)
+                                        if (direction != 1 && direction != 2)
                                         {
                                             ed.WriteMessage("\n入力値が範囲外です、中断します");
                                             return;
@@ -827,10 +827,10 @@ namespace selrenex
                                                 // The lead-in record is built before the ring's own
                                                 // segments. It is a straight move from the picked
                                                 // start point (sx/sy) to vertex 0 of the offset
-                                                // ring. With Rd 2, the record is written
+                                                // ring. With direction 2, the record is written
                                                 // pre-reversed, so the reverse below turns it back
                                                 // into normal order at the end of the list.
-                                                if (Rd == 1)
+                                                if (direction == 1)
                                                 {
                                                     dim2.Add(cau.GetPoint3dAt(0).X.ToString("0.000"));
                                                     dim2.Add(cau.GetPoint3dAt(0).Y.ToString("0.000"));
@@ -844,7 +844,7 @@ namespace selrenex
                                                 }
                                                 else
                                                 {
-                                                    // These nine values are the Rd 1 record laid out
+                                                    // These nine values are the direction 1 record laid out
                                                     // backwards. After dim2.Reverse() they read vertex 0
                                                     // X, Y, then sx, sy, then the 9999.999 pair, then
                                                     // zeros. The lead-in is then the last record, so the
@@ -1090,9 +1090,9 @@ namespace selrenex
                                                 }
                                                 test = 0;
                                             }
-                                            if (Rd == 2)
+                                            if (direction == 2)
                                             {
-                                                // When Rd is 2, the whole flat list is reversed and
+                                                // When direction is 2, the whole flat list is reversed and
                                                 // the polyline is cut from its far end. Each
                                                 // nine-field record then reads backwards, and the
                                                 // record order is reversed as well. The field switch
@@ -1131,9 +1131,9 @@ namespace selrenex
                                                 firstRecord = 0;
                                                 // The list is read as flat nine-field records, and
                                                 // fieldNo counts the position inside the current
-                                                // record. With Rd 1 a record is end X, end Y, start
+                                                // record. With direction 1 a record is end X, end Y, start
                                                 // X, start Y, centre X, centre Y, angle, radius, end
-                                                // angle. With Rd 2 the same record arrives reversed.
+                                                // angle. With direction 2 the same record arrives reversed.
                                                 // For example, for the record [a,b,c,d,e,f,g,h,i],
                                                 // field 0 receives i into x21 and field 8 receives a
                                                 // into x6. Both directions therefore leave the same
@@ -1145,7 +1145,7 @@ namespace selrenex
                                                     // of nine, or every later record is read shifted.
                                                     if (fieldNo == 0)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             x6 = Double.Parse(item);
                                                         }
@@ -1158,7 +1158,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 1)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             y2 = Double.Parse(item);
                                                         }
@@ -1171,7 +1171,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 2)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             x1 = Double.Parse(item);
                                                         }
@@ -1184,7 +1184,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 3)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             y5 = Double.Parse(item);
                                                         }
@@ -1197,7 +1197,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 4)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             x3 = Double.Parse(item);
                                                         }
@@ -1210,7 +1210,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 5)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             y4 = Double.Parse(item);
                                                         }
@@ -1223,7 +1223,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 6)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             x5 = Double.Parse(item);
                                                         }
@@ -1236,7 +1236,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 7)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             row6 = Double.Parse(item);
                                                         }
@@ -1249,7 +1249,7 @@ namespace selrenex
                                                     }
                                                     if (fieldNo == 8)
                                                     {
-                                                        if (Rd == 1)
+                                                        if (direction == 1)
                                                         {
                                                             x21 = Double.Parse(item);
                                                         }
@@ -1268,7 +1268,7 @@ namespace selrenex
                                                         if (firstRecord == 0)
                                                         {
                                                             ed.WriteMessage("\n" + "NCデータ作成中です。お待ちください。");
-                                                            if (Rd == 1)
+                                                            if (direction == 1)
                                                             {
                                                                 // This move has no G code. It inherits whatever
                                                                 // motion mode is modal from the previous line, which
@@ -1340,7 +1340,7 @@ namespace selrenex
                                                         // swapped so the motion runs from the far end toward
                                                         // the picked end. Cbx/Cby serve only as the swap
                                                         // temporary here.
-                                                        if (Rd == 2)
+                                                        if (direction == 2)
                                                         {
                                                             Cbx = x1;
                                                             Cby = y5;
@@ -1371,7 +1371,7 @@ namespace selrenex
                                                             // to the plain G01 in the else branch.
                                                             if (x5 == 0.001 && row6 == 0.001 && x21 == 0.001)
                                                             {
-                                                                if (Rd == 1)
+                                                                if (direction == 1)
                                                                 {
                                                                     // Straight segment in direction 1: this G01 is
                                                                     // written only while Rb is 1, which the code above
@@ -1504,7 +1504,7 @@ namespace selrenex
                                                             // written as clockwise (G02).
                                                             Point2d ppp = Polar2Points(new Point2d(x3, y4), x5 + x21, row6);
                                                             Point2d ppp1 = Polar2Points(new Point2d(x3, y4), x5 - x21, row6);
-                                                            if (Rd == 1)
+                                                            if (direction == 1)
                                                             {
                                                                 // The 0.1 window is an absolute drawing-unit
                                                                 // tolerance. If an arc is shorter than this window,
