@@ -28,9 +28,9 @@ namespace selrenex
             double y2 = 0.0;
             double x3 = 0.0;
             double y3 = 0.0;
-            double z1 = 0.0;
-            double cx = 0.0;
-            double cy = 0.0;
+            double polylineZ = 0.0;
+            double startPointX = 0.0;
+            double startPointY = 0.0;
 
             double endX = 0.0;
             double endY = 0.0;
@@ -42,8 +42,8 @@ namespace selrenex
             double arcRadius = 0.0;
             double arcEndAngle = 0.0;
 
-            int z = 0;
-            int i = 0;
+            int compensation = 0;
+            int headerWritten = 0;
             int j = 0;
             int k = 0;
             int p = 0;
@@ -57,11 +57,11 @@ namespace selrenex
             // Cutting direction entered by the user. 1 starts at point A; 2 follows the branch
             // for the opposite end. This value changes the field order both when
             // records are built and when they are read back.
-            int tyokusen = 0;
+            int direction = 0;
 
-            Point2d sx1;
-            Point2d sx2;
-            Point2d sx3;
+            Point2d referencePoint;
+            Point2d previousPoint;
+            Point2d followingPoint;
             Polyline polyline;
             Polyline pline;
 
@@ -73,9 +73,9 @@ namespace selrenex
             double enangle = 0.0;
             double gcx = 0.0;
             double gcy = 0.0;
-            // n marks whether the first vertex of the outline has been captured in x1, y1, z1. It
+            // firstVertexDone marks whether the first vertex of the outline has been captured in x1, y1, polylineZ. It
             // is reset per outline.
-            int n = 0;
+            int firstVertexDone = 0;
             // Count of the current outline's output strings. It is reset per outline. The M01
             // check below compares it against k, which is reset with it.
             int m = 0;
@@ -83,7 +83,7 @@ namespace selrenex
             Document doc = Itjp.Ijcad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
             // Same database as db. The later transactions are opened through this second name.
-            Database dbPlb = doc.Database;
+            Database commandDatabase = doc.Database;
             Editor ed = doc.Editor;
 
             Point3d Origin;
@@ -160,14 +160,14 @@ namespace selrenex
                 // The file prompt is used to pick the output file. Its status is checked only
                 // after the overwrite dialog, so on cancel the Exists test runs on the returned
                 // string first.
-                PromptFileNameResult pr2 = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
-                ed.WriteMessage("\nﾌｧｲﾙ名： {0}", pr2.StringResult);
+                PromptFileNameResult ncFileResult = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
+                ed.WriteMessage("\nﾌｧｲﾙ名： {0}", ncFileResult.StringResult);
 
-                form6.testData111 = pr2.StringResult;
+                form6.testData111 = ncFileResult.StringResult;
 
                 // Only an existing file triggers the confirmation dialog. A new file name goes
                 // straight on.
-                if (System.IO.File.Exists(pr2.StringResult))
+                if (System.IO.File.Exists(ncFileResult.StringResult))
                 {
                     if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(form6) == DialogResult.Cancel)
                     {
@@ -180,28 +180,28 @@ namespace selrenex
 
 
                 //戻り値でフォルダー名を処理
-                if (pr2.Status == PromptStatus.OK)
+                if (ncFileResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\n結果は {0} です", pr2.StringResult);
+                    ed.WriteMessage("\n結果は {0} です", ncFileResult.StringResult);
 
 
                     //==========================個人版==========================
-                    PromptDoubleOptions pkeiten = new PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
-                    PromptDoubleResult pkresult = ed.GetDouble(pkeiten);
+                    PromptDoubleOptions compensationOptions = new PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
+                    PromptDoubleResult compensationResult = ed.GetDouble(compensationOptions);
 
-                    if (pkresult.Status == PromptStatus.OK)
+                    if (compensationResult.Status == PromptStatus.OK)
                     {
-                        ed.WriteMessage("\n工具径補正は{0}", pkresult.Value);
+                        ed.WriteMessage("\n工具径補正は{0}", compensationResult.Value);
                         // The value is truncated to int. Only 0, 1 and 2 select G40, G41 or G42
                         // below; any other value ends the command.
-                        z = (int)pkresult.Value;
+                        compensation = (int)compensationResult.Value;
                     }
                     else
                     {
-                        ed.WriteMessage("\nステータス {0}", pkresult.Status);
+                        ed.WriteMessage("\nステータス {0}", compensationResult.Status);
                         return;
                     }
-                    if (z < 0 || z > 2)
+                    if (compensation < 0 || compensation > 2)
                     {
                         ed.WriteMessage("\n入力値が範囲外です、中断します");
                         return;
@@ -209,8 +209,8 @@ namespace selrenex
 
 
                     //==========================個人版==========================
-                    PromptEntityOptions res = new PromptEntityOptions("\nポリラインを選択:");
-                    PromptEntityResult result = ed.GetEntity(res);
+                    PromptEntityOptions entityOptions = new PromptEntityOptions("\nポリラインを選択:");
+                    PromptEntityResult result = ed.GetEntity(entityOptions);
                     if (result.Status != PromptStatus.OK)
                     {
                         ed.WriteMessage("\nステータス {0}", result.Status);
@@ -230,7 +230,7 @@ namespace selrenex
                     // One file receives every outline picked in this run. The header is written
                     // once, and each outline appends its own moves. The trailer is written after
                     // the last outline.
-                    using (StreamWriter sw = new StreamWriter(pr2.StringResult))
+                    using (StreamWriter sw = new StreamWriter(ncFileResult.StringResult))
                     {
                         // Repeats until the user picks something that is not an LWPOLYLINE. That
                         // new pick is made at the bottom of the loop.
@@ -242,7 +242,7 @@ namespace selrenex
                                 // パスポリラインを選択する
                                 ObjectId pid = result.ObjectId;
                                 polyline = tr.GetObject(pid, OpenMode.ForRead) as Polyline;
-                                n = 0;
+                                firstVertexDone = 0;
 
                                 // The polyline is opened for write only long enough to set colour
                                 // 3. This marks it as processed on screen, then it goes back to
@@ -254,21 +254,21 @@ namespace selrenex
                                 {
                                     // First pass over the vertices. Its record list is cleared at
                                     // the start of the second pass, so what this pass leaves
-                                    // behind is x1, y1, z1 (the first vertex) and the marker text
+                                    // behind is x1, y1, polylineZ (the first vertex) and the marker text
                                     // at that point.
                                     for (int j1 = 0; j1 <= polyline.NumberOfVertices - 1; j1++)
                                     {
                                         // Captures the first vertex once per outline. It also
                                         // reads vertex 1, so an outline with a single vertex fails
                                         // on the index.
-                                        if (n == 0)
+                                        if (firstVertexDone == 0)
                                         {
                                             x1 = polyline.GetPoint3dAt(j1).X;
                                             y1 = polyline.GetPoint3dAt(j1).Y;
-                                            z1 = polyline.GetPoint3dAt(j1).Z;
+                                            polylineZ = polyline.GetPoint3dAt(j1).Z;
                                             x3 = polyline.GetPoint3dAt(j1 + 1).X;
                                             y3 = polyline.GetPoint3dAt(j1 + 1).Y;
-                                            n = 1;
+                                            firstVertexDone = 1;
                                         }
 
                                         if (soeji != 0)
@@ -292,12 +292,12 @@ namespace selrenex
                                             // Point 10 units along +X from the centre. v1 is used
                                             // as the 0 degree reference direction for the start
                                             // and end angles.
-                                            sx1 = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
-                                            sx2 = new Point2d(mx2, my2);                                                      //始点
-                                            sx3 = new Point2d(x2, y2);                                                            //終点
+                                            referencePoint = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
+                                            previousPoint = new Point2d(mx2, my2);                                                      //始点
+                                            followingPoint = new Point2d(x2, y2);                                                            //終点
 
-                                            Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(sx1);    //中心から(ｘ1y1)へグサとした
-                                            Vector2d sta = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(sx2);   //          (x2y2)
+                                            Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(referencePoint);    //中心から(ｘ1y1)へグサとした
+                                            Vector2d sta = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(previousPoint);   //          (x2y2)
                                             Vector2d v2 = sta;
                                             if (j1 == polyline.NumberOfVertices - 1)//ポリライン点数LAST
                                             {
@@ -305,7 +305,7 @@ namespace selrenex
                                             }
                                             else
                                             {
-                                                v2 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(sx3);
+                                                v2 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(followingPoint);
                                             }
                                             // GetAngleTo gives an unsigned angle from 0 to pi, so
                                             // the side of the centre line is decided from gcy
@@ -399,8 +399,8 @@ namespace selrenex
                                         {
                                             CircularArc3d arc3d = polyline.GetArcSegmentAt(j1);
 
-                                            sx1 = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
-                                            Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(sx1);    //中心から(ｘ1y1)へグサとした
+                                            referencePoint = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
+                                            Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(referencePoint);    //中心から(ｘ1y1)へグサとした
                                             Vector2d sta = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(new Point2d(polyline.GetPoint3dAt(j1).X, polyline.GetPoint3dAt(j1).Y));   //          (x2y2)
                                             Vector2d v2 = sta;
 
@@ -517,7 +517,7 @@ namespace selrenex
                                         cmdObj.Add(new TypedValue((int)LispDataType.Text, "_view"));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Text, "_top"));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                        cmdObj.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(x1, y1, z1)));
+                                        cmdObj.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(x1, y1, polylineZ)));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Double, 5));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Double, 0));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Text, "A"));
@@ -527,17 +527,17 @@ namespace selrenex
                                 }
 
                                 //==========================ポイント集め==========================
-                                using (Transaction tr1 = dbPlb.TransactionManager.StartTransaction())
+                                using (Transaction tr1 = commandDatabase.TransactionManager.StartTransaction())
                                 {
                                     // 1 cuts from A, 2 from the opposite end. Any other value,
                                     // like a cancel, ends the outline loop and the program.
-                                    PromptDoubleOptions pko2 = new PromptDoubleOptions("\n加工方向は < A点ｽﾀｰﾄ--1 or Aの逆端点からｽﾀｰﾄ--2 >:");
-                                    PromptDoubleResult pkr2 = ed.GetDouble(pko2);
+                                    PromptDoubleOptions directionOptions = new PromptDoubleOptions("\n加工方向は < A点ｽﾀｰﾄ--1 or Aの逆端点からｽﾀｰﾄ--2 >:");
+                                    PromptDoubleResult directionResult = ed.GetDouble(directionOptions);
 
-                                    if (pkr2.Status == PromptStatus.OK)
+                                    if (directionResult.Status == PromptStatus.OK)
                                     {
-                                        tyokusen = (int)pkr2.Value;
-                                        ed.WriteMessage("\n加工方向は {0} です", pkr2.Value);
+                                        direction = (int)directionResult.Value;
+                                        ed.WriteMessage("\n加工方向は {0} です", directionResult.Value);
                                         //==========================個人版==========================
                                         using (ResultBuffer cmdObj = new ResultBuffer())
                                         {
@@ -549,10 +549,10 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", pkr2.Status);
+                                        ed.WriteMessage("\nステータス {0}", directionResult.Status);
                                         break;
                                     }
-                                    if (tyokusen != 1 && tyokusen != 2)
+                                    if (direction != 1 && direction != 2)
                                     {
                                         ed.WriteMessage("\n入力値が範囲外です、中断します");
                                         break;
@@ -566,8 +566,8 @@ namespace selrenex
                                     if (resFrom.Status == PromptStatus.OK)
                                     {
                                         ed.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}", resFrom.Value.X, resFrom.Value.Y);
-                                        cx = resFrom.Value.X;
-                                        cy = resFrom.Value.Y;
+                                        startPointX = resFrom.Value.X;
+                                        startPointY = resFrom.Value.Y;
                                     }
                                     else
                                     {
@@ -580,7 +580,7 @@ namespace selrenex
                                         cmdObj.Add(new TypedValue((int)LispDataType.Text, "text"));
                                         // Marks the picked start point with "S" at the outline's Z
                                         // so it lies in the same plane as the "A" text.
-                                        cmdObj.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(resFrom.Value.X, resFrom.Value.Y, z1)));
+                                        cmdObj.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(resFrom.Value.X, resFrom.Value.Y, polylineZ)));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Double, 5));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Double, 0));
                                         cmdObj.Add(new TypedValue((int)LispDataType.Text, "S"));
@@ -589,11 +589,11 @@ namespace selrenex
                                     tr1.Commit();
                                 }
 
-                                using (Transaction tr2 = dbPlb.TransactionManager.StartTransaction())
+                                using (Transaction tr2 = commandDatabase.TransactionManager.StartTransaction())
                                 {
                                     // outputをクリア
                                     output.Clear();
-                                    n = 0;
+                                    firstVertexDone = 0;
                                     // Resetting soeji makes the first segment of this pass use its
                                     // own start vertex again.
                                     soeji = 0;
@@ -620,7 +620,7 @@ namespace selrenex
                                     if (result.Status == PromptStatus.OK)
                                     {
                                         //始点の方向で
-                                        if (tyokusen == 1)
+                                        if (direction == 1)
                                         {
                                             // Lead-in record from vertex 0 to the first vertex,
                                             // laid out as a straight record (9999.999 centre
@@ -678,9 +678,9 @@ namespace selrenex
                                                 //==============================Arc図形処理=
                                                 CircularArc3d arc3d = pline.GetArcSegmentAt(j1);
 
-                                                sx1 = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
+                                                referencePoint = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
 
-                                                Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(sx1);    //中心から(ｘ1y1)へグサとした
+                                                Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(referencePoint);    //中心から(ｘ1y1)へグサとした
                                                 // In this pass the start vector uses mx2, my2, the
                                                 // previous segment's end, as in the first pass.
                                                 Vector2d sta = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(new Point2d(mx2, my2));   //          (x2y2)
@@ -768,8 +768,8 @@ namespace selrenex
                                             {
                                                 CircularArc3d arc3d = pline.GetArcSegmentAt(j1);
 
-                                                sx1 = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
-                                                Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(sx1);    //中心から(ｘ1y1)へグサとした
+                                                referencePoint = Polar2Points(new Point2d(arc3d.Center.X, arc3d.Center.Y), 0, 10.0);
+                                                Vector2d v1 = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(referencePoint);    //中心から(ｘ1y1)へグサとした
                                                 Vector2d sta = new Point2d(arc3d.Center.X, arc3d.Center.Y).GetVectorTo(new Point2d(pline.GetPoint3dAt(j1).X, pline.GetPoint3dAt(j1).Y));   //          (x2y2)
                                                 Vector2d v2 = sta;
 
@@ -888,7 +888,7 @@ namespace selrenex
                                     // Reversing the whole string list flips both the segment order
                                     // and the field order inside each record. That is why the
                                     // reader uses a second, mirrored field map for direction 2.
-                                    if (tyokusen == 2)
+                                    if (direction == 2)
                                     {
                                         outputb.Reverse();
                                     }
@@ -909,35 +909,35 @@ namespace selrenex
                                         m++;
                                     }
 
-                                    // i acts as a once-only flag. The program start, absolute
+                                    // headerWritten acts as a once-only flag. The program start, absolute
                                     // mode, coordinate reset and rapid to zero are written only
                                     // before the first outline.
-                                    if (i == 0)
+                                    if (headerWritten == 0)
                                     {
                                         sw.WriteLine("%");
                                         sw.WriteLine("G90");
                                         sw.WriteLine("G92X0.Y0.");
                                         sw.WriteLine("G00X0.Y0.");
 
-                                        i = 1;
+                                        headerWritten = 1;
                                     }
 
                                     //==========================個人版==========================
 
-                                    sw.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", cx - Origin.X, cy - Origin.Y);
+                                    sw.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", startPointX - Origin.X, startPointY - Origin.Y);
 
 
                                     ed.WriteMessage("\nﾜｲﾔｶｯﾄ先頭条件を選択");
                                     // Optional header file, copied line by line into the output.
                                     // If the prompt is cancelled or the file does not exist,
                                     // nothing is copied and writing continues.
-                                    PromptFileNameResult pr1 = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ先頭条件を選択");
+                                    PromptFileNameResult headFileResult = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ先頭条件を選択");
 
-                                    if (pr1.Status == PromptStatus.OK)
+                                    if (headFileResult.Status == PromptStatus.OK)
                                     {
-                                        if (System.IO.File.Exists(pr1.StringResult))
+                                        if (System.IO.File.Exists(headFileResult.StringResult))
                                         {
-                                            using (System.IO.StreamReader reader = new System.IO.StreamReader(pr1.StringResult))
+                                            using (System.IO.StreamReader reader = new System.IO.StreamReader(headFileResult.StringResult))
                                             {
                                                 string readVal;
                                                 while ((readVal = reader.ReadLine()) != null)
@@ -949,7 +949,7 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", pr1.Status);
+                                        ed.WriteMessage("\nステータス {0}", headFileResult.Status);
                                     }
 
 
@@ -984,7 +984,7 @@ namespace selrenex
 
                                     // For direction 1, m is lowered by one record so the M01 test
                                     // fires one record earlier than for direction 2.
-                                    if (tyokusen == 1)
+                                    if (direction == 1)
                                     {
                                         m -= 9;
                                     }
@@ -1003,7 +1003,7 @@ namespace selrenex
                                         // reversed.
                                         if (j == 0)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 endX = double.Parse(b);
                                             }
@@ -1015,7 +1015,7 @@ namespace selrenex
                                         }
                                         else if (j == 1)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 endY = double.Parse(b);
                                             }
@@ -1027,7 +1027,7 @@ namespace selrenex
                                         }
                                         else if (j == 2)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 startX = double.Parse(b);
                                             }
@@ -1039,7 +1039,7 @@ namespace selrenex
                                         }
                                         else if (j == 3)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 startY = double.Parse(b);
                                             }
@@ -1051,7 +1051,7 @@ namespace selrenex
                                         }
                                         else if (j == 4)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 centerX = double.Parse(b);
                                             }
@@ -1063,7 +1063,7 @@ namespace selrenex
                                         }
                                         else if (j == 5)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 centerY = double.Parse(b);
                                             }
@@ -1075,7 +1075,7 @@ namespace selrenex
                                         }
                                         else if (j == 6)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 arcAngle = double.Parse(b);
                                             }
@@ -1087,7 +1087,7 @@ namespace selrenex
                                         }
                                         else if (j == 7)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 arcRadius = double.Parse(b);
                                             }
@@ -1099,7 +1099,7 @@ namespace selrenex
                                         }
                                         else if (j == 8)
                                         {
-                                            if (tyokusen == 1)
+                                            if (direction == 1)
                                             {
                                                 arcEndAngle = double.Parse(b);
                                             }
@@ -1115,7 +1115,7 @@ namespace selrenex
                                             // In direction 2 the first complete record is skipped
                                             // and writes no move. The flag is then set to 2, so
                                             // the next move still carries the compensation code.
-                                            if (ni == 0 && (tyokusen == 2))                            //最初の移動だけ
+                                            if (ni == 0 && (direction == 2))                            //最初の移動だけ
                                             {
                                                 ni = 2;
                                             }
@@ -1128,7 +1128,7 @@ namespace selrenex
                                                 // Reversed records describe the segment backwards,
                                                 // so start and end are swapped to cut in the new
                                                 // direction. mx2 and my2 are used as the temporary.
-                                                if (tyokusen == 2)  //ｶｯﾄ方向２
+                                                if (direction == 2)  //ｶｯﾄ方向２
                                                 {
                                                     mx2 = startX;
                                                     my2 = startY;
@@ -1158,7 +1158,7 @@ namespace selrenex
                                                     // mode and end point tests below.
                                                     if (arcAngle == 0.001 && arcRadius == 0.001 && arcEndAngle == 0.001)
                                                     {
-                                                        if (tyokusen == 1)
+                                                        if (direction == 1)
                                                         {
                                                             // With WireCutMode fixed at 2, direction 1 writes
                                                             // nothing for the closing record.
@@ -1175,15 +1175,15 @@ namespace selrenex
                                                                     }
                                                                     else
                                                                     {
-                                                                        if (z == 0)
+                                                                        if (compensation == 0)
                                                                         {
                                                                             sw.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                         }
-                                                                        if (z == 1)
+                                                                        if (compensation == 1)
                                                                         {
                                                                             sw.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                         }
-                                                                        if (z == 2)
+                                                                        if (compensation == 2)
                                                                         {
                                                                             sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                         }
@@ -1203,15 +1203,15 @@ namespace selrenex
                                                                 }
                                                                 else
                                                                 {
-                                                                    if (z == 0)
+                                                                    if (compensation == 0)
                                                                     {
                                                                         sw.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                     }
-                                                                    if (z == 1)
+                                                                    if (compensation == 1)
                                                                     {
                                                                         sw.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                     }
-                                                                    if (z == 2)
+                                                                    if (compensation == 2)
                                                                     {
                                                                         sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                     }
@@ -1231,15 +1231,15 @@ namespace selrenex
                                                                     }
                                                                     else
                                                                     {
-                                                                        if (z == 0)
+                                                                        if (compensation == 0)
                                                                         {
                                                                             sw.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                         }
-                                                                        if (z == 1)
+                                                                        if (compensation == 1)
                                                                         {
                                                                             sw.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                         }
-                                                                        if (z == 2)
+                                                                        if (compensation == 2)
                                                                         {
                                                                             sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                                         }
@@ -1254,15 +1254,15 @@ namespace selrenex
                                                                     }
                                                                     else
                                                                     {
-                                                                        if (z == 0)
+                                                                        if (compensation == 0)
                                                                         {
                                                                             sw.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (startX - Origin.X), (startY - Origin.Y));
                                                                         }
-                                                                        if (z == 1)
+                                                                        if (compensation == 1)
                                                                         {
                                                                             sw.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (startX - Origin.X), (startY - Origin.Y));
                                                                         }
-                                                                        if (z == 2)
+                                                                        if (compensation == 2)
                                                                         {
                                                                             sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (startX - Origin.X), (startY - Origin.Y));
                                                                         }
@@ -1284,15 +1284,15 @@ namespace selrenex
                                                         }
                                                         else
                                                         {
-                                                            if (z == 0)
+                                                            if (compensation == 0)
                                                             {
                                                                 sw.WriteLine("G40G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                             }
-                                                            if (z == 1)
+                                                            if (compensation == 1)
                                                             {
                                                                 sw.WriteLine("G41G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                             }
-                                                            if (z == 2)
+                                                            if (compensation == 2)
                                                             {
                                                                 sw.WriteLine("G42G01X{0:0.000}Y{1:0.000}", (endX - Origin.X), (endY - Origin.Y));
                                                             }
@@ -1310,12 +1310,12 @@ namespace selrenex
                                                 else
                                                 {
                                                     //================================================================================Arc移動=================
-                                                    Point2d sx31 = Polar2Points(new Point2d(centerX, centerY), arcAngle + arcEndAngle, arcRadius);
-                                                    Point2d sx32 = Polar2Points(new Point2d(centerX, centerY), arcAngle - arcEndAngle, arcRadius);
+                                                    Point2d forwardEnd = Polar2Points(new Point2d(centerX, centerY), arcAngle + arcEndAngle, arcRadius);
+                                                    Point2d reverseEnd = Polar2Points(new Point2d(centerX, centerY), arcAngle - arcEndAngle, arcRadius);
 
-                                                    if (tyokusen == 1)
+                                                    if (direction == 1)
                                                     {
-                                                        if (endX > sx31.X - 0.1 && endX < sx31.X + 0.1 && endY > sx31.Y - 0.1 && endY < sx31.Y + 0.1)
+                                                        if (endX > forwardEnd.X - 0.1 && endX < forwardEnd.X + 0.1 && endY > forwardEnd.Y - 0.1 && endY < forwardEnd.Y + 0.1)
                                                         {
                                                             sw.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", (endX - Origin.X), (endY - Origin.Y), (centerX - startX), (centerY - startY));
                                                             mx2 = endX;
@@ -1330,7 +1330,7 @@ namespace selrenex
                                                     }
                                                     else
                                                     {
-                                                        if (startX > sx32.X - 0.1 && startX < sx32.X + 0.1 && startY > sx32.Y - 0.1 && startY < sx32.Y + 0.1)
+                                                        if (startX > reverseEnd.X - 0.1 && startX < reverseEnd.X + 0.1 && startY > reverseEnd.Y - 0.1 && startY < reverseEnd.Y + 0.1)
                                                         {
                                                             sw.WriteLine("G03X{0:0.000}Y{1:0.000}I{2:0.000}J{3:0.000}", (endX - Origin.X), (endY - Origin.Y), (centerX - startX), (centerY - startY));
                                                             mx2 = endX;
@@ -1357,13 +1357,13 @@ namespace selrenex
 
                                     ed.WriteMessage("\nﾜｲﾔｶｯﾄ終了条件を選択");
                                     // Optional footer file, handled the same way as the header.
-                                    PromptFileNameResult pr3 = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ終了条件を選択");
+                                    PromptFileNameResult tailFileResult = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ終了条件を選択");
 
-                                    if (pr3.Status == PromptStatus.OK)
+                                    if (tailFileResult.Status == PromptStatus.OK)
                                     {
-                                        if (System.IO.File.Exists(pr3.StringResult))
+                                        if (System.IO.File.Exists(tailFileResult.StringResult))
                                         {
-                                            using (System.IO.StreamReader reader = new System.IO.StreamReader(pr3.StringResult))
+                                            using (System.IO.StreamReader reader = new System.IO.StreamReader(tailFileResult.StringResult))
                                             {
                                                 string readVal;
                                                 while ((readVal = reader.ReadLine()) != null)
@@ -1375,17 +1375,17 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", pr3.Status);
+                                        ed.WriteMessage("\nステータス {0}", tailFileResult.Status);
                                     }
                                 }
 
                                 // Clears the read-back list so the next outline's record groups
                                 // start fresh.
                                 outputb.Clear();
-                                PromptEntityOptions ress2 = new PromptEntityOptions("\nポリラインを選択:");
+                                PromptEntityOptions nextEntityOptions = new PromptEntityOptions("\nポリラインを選択:");
                                 // Picking anything other than an LWPOLYLINE ends the loop and
                                 // leads to the program end codes.
-                                result = ed.GetEntity(ress2);
+                                result = ed.GetEntity(nextEntityOptions);
                             }
                         }
 
