@@ -598,7 +598,7 @@ namespace selrenex{
                                                 // already in reversed field order: end angle,
                                                 // radius, angle, center Y, center X, from Y, from X,
                                                 // to Y, to X. It sits in front of the segment
-                                                // records, which are reversed separately at 636, so
+                                                // records, which are reversed separately below, so
                                                 // it must already match the reversed parser layout.
                                                 segmentRecords.Add("0.000");
                                                 segmentRecords.Add("0.000");
@@ -907,7 +907,7 @@ namespace selrenex{
                                             {
                                                 // Each field slot maps to a different variable
                                                 // depending on direction. This mirrors the field
-                                                // order inverted by the Reverse call at 636, so all
+                                                // order inverted by the Reverse call above, so all
                                                 // variables end up with the same meaning in both
                                                 // directions.
                                                 if (direction == 1)
