@@ -20,12 +20,12 @@ namespace selrenex
             Itjp.Ijcad.EditorInput.Editor ed = acDocActive.Editor;
 
             Itjp.Ijcad.Geometry.Point3d slpo;
-            Form6 form6Input111 = new Form6();
+            Form6 overwriteDialog = new Form6();
             Form5 form5Input111 = new Form5();
 
-            double xx = 0.0;
-            double yy = 0.0;
-            double x1 = 0.0;
+            double startPointX = 0.0;
+            double startPointY = 0.0;
+            double pointBX = 0.0;
             double x2 = 0.0;
             double x3 = 0.0;
             double x4 = 0.0;
@@ -42,9 +42,9 @@ namespace selrenex
             double x17 = 0.0;
             double x18 = 0.0;
             double x19 = 0.0;
-            double y1 = 0.0;
+            double pointBY = 0.0;
             double y3 = 0.0;
-            double z3 = 0.0;
+            double polylineZ = 0.0;
             int k = 0;
             int kk = 0;
             int kkk = 0;
@@ -53,14 +53,14 @@ namespace selrenex
             int t = 0;
             int p = 0;
             Itjp.Ijcad.Geometry.Point2d pt0;
-            string nmd;
+            string txtFileName;
             Itjp.Ijcad.DatabaseServices.Polyline acPoly;
             double anga = 0;
             double angb = 0;
             int bb = 0;
-            int n = 0;
-            int m = 0;
-            int m2 = 0;
+            int headerWritten = 0;
+            int fieldTotal = 0;
+            int fieldCount = 0;
             List<string> asm = new List<string>();
             List<string> asm2 = new List<string>();
             DateTime dt = DateTime.Now;
@@ -127,11 +127,11 @@ namespace selrenex
 
                 // Form6 receives the chosen path before it is shown. If that file already exists,
                 // Cancel on the dialog stops the command before anything is overwritten.
-                form6Input111.testData111 = pfn.StringResult;
+                overwriteDialog.testData111 = pfn.StringResult;
 
                 if (File.Exists(pfn.StringResult))
                 {
-                    if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(form6Input111) == System.Windows.Forms.DialogResult.Cancel)
+                    if (Itjp.Ijcad.ApplicationServices.Application.ShowModalDialog(overwriteDialog) == System.Windows.Forms.DialogResult.Cancel)
                     {
                         ed.WriteMessage("\nﾌﾟﾛｸﾞﾗﾑを中断します");
                         return;
@@ -144,20 +144,20 @@ namespace selrenex
                     try
                     {
                         ed.WriteMessage("\n結果は {0} です", pfn.StringResult);
-                        // nmd is built from the path but the output is written to pfn.StringResult
+                        // txtFileName is built from the path but the output is written to pfn.StringResult
                         // itself, without the ".txt" suffix.
-                        nmd = pfn.StringResult + ".txt";
+                        txtFileName = pfn.StringResult + ".txt";
                         // 工具径補正
 
-                        Itjp.Ijcad.EditorInput.PromptDoubleOptions pptsse = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
-                        Itjp.Ijcad.EditorInput.PromptDoubleResult pptsse0;
-                        pptsse0 = ed.GetDouble(pptsse);
-                        if (pptsse0.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
+                        Itjp.Ijcad.EditorInput.PromptDoubleOptions compensationOptions = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\n工具径補正< G40--0, G41--1, G42--2 >:");
+                        Itjp.Ijcad.EditorInput.PromptDoubleResult compensationResult;
+                        compensationResult = ed.GetDouble(compensationOptions);
+                        if (compensationResult.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
                         {
-                            ed.WriteMessage("\n工具径補正は{0}", pptsse0.Value);
+                            ed.WriteMessage("\n工具径補正は{0}", compensationResult.Value);
                             // The cast truncates, so 1.7 becomes 1. Only 0, 1 and 2 produce a G40,
                             // G41 or G42 prefix later; any other value ends the command.
-                            bb = (int)pptsse0.Value;
+                            bb = (int)compensationResult.Value;
                             if (bb < 0 || bb > 2)
                             {
                                 ed.WriteMessage("\n入力値が範囲外です、中断します");
@@ -167,11 +167,11 @@ namespace selrenex
                         }
                         else
                         {
-                            ed.WriteMessage("\nステータス {0}", pptsse0.Status);
+                            ed.WriteMessage("\nステータス {0}", compensationResult.Status);
                             return;
                         }
                         //wire start
-                        Itjp.Ijcad.EditorInput.PromptDoubleOptions pptsse20 = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\nﾜｲﾔ結線< なし--0, あり--1>:");
+                        Itjp.Ijcad.EditorInput.PromptDoubleOptions wireConnectOptions = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\nﾜｲﾔ結線< なし--0, あり--1>:");
                     }
                     finally
                     {
@@ -217,9 +217,9 @@ namespace selrenex
 
                                 Itjp.Ijcad.DatabaseServices.Polyline pline = tr.GetObject(per.ObjectId, Itjp.Ijcad.DatabaseServices.OpenMode.ForRead) as Itjp.Ijcad.DatabaseServices.Polyline;
 
-                                Itjp.Ijcad.EditorInput.PromptPointResult strt_pt = ed.GetPoint("\nアプローチポイントは：");
+                                Itjp.Ijcad.EditorInput.PromptPointResult approachPoint = ed.GetPoint("\nアプローチポイントは：");
 
-                                if (strt_pt.Status != Itjp.Ijcad.EditorInput.PromptStatus.OK) return;
+                                if (approachPoint.Status != Itjp.Ijcad.EditorInput.PromptStatus.OK) return;
 
                                 using (Itjp.Ijcad.DatabaseServices.ResultBuffer rbes = new Itjp.Ijcad.DatabaseServices.ResultBuffer())
                                 {
@@ -229,7 +229,7 @@ namespace selrenex
 
                                     // A tiny circle of radius 0.04 is drawn at the approach point
                                     // as a marker.
-                                    rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(strt_pt.Value.X, strt_pt.Value.Y, strt_pt.Value.Z)));
+                                    rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(approachPoint.Value.X, approachPoint.Value.Y, approachPoint.Value.Z)));
                                     rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 0.04));
 
                                     rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "zoom"));
@@ -247,7 +247,7 @@ namespace selrenex
                                     rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "L"));
                                     rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, ""));
 
-                                    rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(strt_pt.Value.X, strt_pt.Value.Y, strt_pt.Value.Z)));
+                                    rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(approachPoint.Value.X, approachPoint.Value.Y, approachPoint.Value.Z)));
 
                                     rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, ""));
 
@@ -257,7 +257,7 @@ namespace selrenex
 
 
                                     rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "text"));
-                                    rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(strt_pt.Value.X, strt_pt.Value.Y, strt_pt.Value.Z)));
+                                    rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(approachPoint.Value.X, approachPoint.Value.Y, approachPoint.Value.Z)));
 
 
                                     rbes.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 5));
@@ -278,15 +278,15 @@ namespace selrenex
                                     {
                                         if (k == 0)
                                         {
-                                            // x3, y3, z3 take vertex 0, where label "A" goes. x1,
-                                            // y1 take vertex 2, where label "B" goes, or the last
+                                            // x3, y3, polylineZ take vertex 0, where label "A" goes. pointBX,
+                                            // pointBY take vertex 2, where label "B" goes, or the last
                                             // vertex when the polyline has only two.
                                             x3 = pline.GetPoint3dAt(b).X;
                                             y3 = pline.GetPoint3dAt(b).Y;
-                                            z3 = pline.GetPoint3dAt(b).Z;
+                                            polylineZ = pline.GetPoint3dAt(b).Z;
 
-                                            x1 = pline.GetPoint3dAt(Math.Min(b + 2, pline.NumberOfVertices - 1)).X;
-                                            y1 = pline.GetPoint3dAt(Math.Min(b + 2, pline.NumberOfVertices - 1)).Y;
+                                            pointBX = pline.GetPoint3dAt(Math.Min(b + 2, pline.NumberOfVertices - 1)).X;
+                                            pointBY = pline.GetPoint3dAt(Math.Min(b + 2, pline.NumberOfVertices - 1)).Y;
                                             k = 1;
                                         }
                                         var segType = pline.GetSegmentType(b);
@@ -345,7 +345,7 @@ namespace selrenex
                                                 anga = 6.28318 - anga;
                                                 angb = 6.28318 - angb;
                                             }
-                                            Itjp.Ijcad.Geometry.Point2d AsdB = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc.Center.X, arc.Center.Y), anga + arc.EndAngle, arc.Radius));
+                                            Itjp.Ijcad.Geometry.Point2d arcEndPoint = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc.Center.X, arc.Center.Y), anga + arc.EndAngle, arc.Radius));
                                             // A segment whose arc comes back with radius 1 centred
                                             // on the origin is treated as a straight line. A
                                             // polyline arc that really has radius 1 at the origin
@@ -454,7 +454,7 @@ namespace selrenex
                                                 angb = 6.28318 - angb;
                                             }
 
-                                            Itjp.Ijcad.Geometry.Point2d AsdB = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc2.Center.X, arc2.Center.Y), anga + arc2.EndAngle, arc2.Radius));
+                                            Itjp.Ijcad.Geometry.Point2d arcEndPoint = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc2.Center.X, arc2.Center.Y), anga + arc2.EndAngle, arc2.Radius));
                                             if (arc2.Radius == 1 && arc2.Center.X == 0 && arc2.Center.Y == 0)
                                             {
                                                 if (b == pline.NumberOfVertices - 1)
@@ -543,14 +543,14 @@ namespace selrenex
                                         // The rbe command places labels "A" at vertex 0 and "B" at
                                         // vertex 2, so the user can choose the cutting direction
                                         // in the prompt that follows.
-                                        rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(x3, y3, z3)));
+                                        rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(x3, y3, polylineZ)));
                                         rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 5));
                                         rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 0));
                                         rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "A"));
 
                                         rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "text"));
 
-                                        rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(x1, y1, z3)));
+                                        rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(pointBX, pointBY, polylineZ)));
 
                                         rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 5));
                                         rbe.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 0));
@@ -567,14 +567,14 @@ namespace selrenex
                                 Itjp.Ijcad.DatabaseServices.Transaction acTrans2 = acCurDb.TransactionManager.StartTransaction();
                                 try
                                 {
-                                    Itjp.Ijcad.EditorInput.PromptDoubleOptions pds = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\nｽﾀｰﾄはP点, 加工方向は < (A→B)--1 or (B→A)--2 >:");
-                                    Itjp.Ijcad.EditorInput.PromptDoubleResult pds0 = ed.GetDouble(pds);
-                                    if (pds0.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
+                                    Itjp.Ijcad.EditorInput.PromptDoubleOptions directionOptions = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\nｽﾀｰﾄはP点, 加工方向は < (A→B)--1 or (B→A)--2 >:");
+                                    Itjp.Ijcad.EditorInput.PromptDoubleResult directionResult = ed.GetDouble(directionOptions);
+                                    if (directionResult.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
                                     {
                                         // t5 is truncated like bb. 1 means A→B and 2 means B→A.
                                         // Any other value ends the command.
-                                        t5 = (int)pds0.Value;
-                                        ed.WriteMessage("\n加工方向は {0} です", pds0.Value);
+                                        t5 = (int)directionResult.Value;
+                                        ed.WriteMessage("\n加工方向は {0} です", directionResult.Value);
                                         if (t5 != 1 && t5 != 2)
                                         {
                                             ed.WriteMessage("\n入力値が範囲外です、中断します");
@@ -591,7 +591,7 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", pds0.Status);
+                                        ed.WriteMessage("\nステータス {0}", directionResult.Status);
                                         return;
                                     }
 
@@ -600,10 +600,10 @@ namespace selrenex
                                     if (pPtRes2.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
                                     {
                                         ed.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}", pPtRes2.Value.X, pPtRes2.Value.Y);
-                                        // xx, yy are the start point, where the rapid move goes
+                                        // startPointX, startPointY are the start point, where the rapid move goes
                                         // before cutting.
-                                        xx = pPtRes2.Value.X;
-                                        yy = pPtRes2.Value.Y;
+                                        startPointX = pPtRes2.Value.X;
+                                        startPointY = pPtRes2.Value.Y;
                                     }
                                     else
                                     {
@@ -615,7 +615,7 @@ namespace selrenex
                                     {
                                         rbS.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "text"));
 
-                                        rbS.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(pPtRes2.Value.X, pPtRes2.Value.Y, z3)));
+                                        rbS.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Point3d, new Itjp.Ijcad.Geometry.Point3d(pPtRes2.Value.X, pPtRes2.Value.Y, polylineZ)));
                                         rbS.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 5));
                                         rbS.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Double, 0));
                                         rbS.Add(new Itjp.Ijcad.DatabaseServices.TypedValue((int)Itjp.Ijcad.DatabaseServices.LispDataType.Text, "S"));
@@ -725,7 +725,7 @@ namespace selrenex
                                                     angb = 6.28318 - angb;
                                                 }
 
-                                                Itjp.Ijcad.Geometry.Point2d AsdB = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc.Center.X, arc.Center.Y), anga + arc.EndAngle, arc.Radius));
+                                                Itjp.Ijcad.Geometry.Point2d arcEndPoint = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc.Center.X, arc.Center.Y), anga + arc.EndAngle, arc.Radius));
                                                 if (arc.Radius == 1 && arc.Center.X == 0 && arc.Center.Y == 0)
                                                 {
                                                     if (i == acPoly.NumberOfVertices - 1)
@@ -817,7 +817,7 @@ namespace selrenex
                                                     angb = 6.28318 - angb;
                                                 }
 
-                                                Itjp.Ijcad.Geometry.Point2d AsdB = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc1.Center.X, arc1.Center.Y), anga + arc1.EndAngle, arc1.Radius));
+                                                Itjp.Ijcad.Geometry.Point2d arcEndPoint = (Polar2Points(new Itjp.Ijcad.Geometry.Point2d(arc1.Center.X, arc1.Center.Y), anga + arc1.EndAngle, arc1.Radius));
                                                 if (arc1.Radius == 1 && arc1.Center.X == 0 && arc1.Center.Y == 0)
                                                 {
                                                     if (i == acPoly.NumberOfVertices - 1)
@@ -918,42 +918,42 @@ namespace selrenex
                                     kk = 0;
                                     asm2.Clear();
                                     // asm2 now holds the whole record list: lead-in first, then
-                                    // the segments. m receives its length; m is never reset, so it
+                                    // the segments. fieldTotal receives its length; fieldTotal is never reset, so it
                                     // keeps counting across polylines in one file.
                                     asm2.AddRange(asm);
                                     foreach (string bse in asm2)
                                     {
-                                        m++;
+                                        fieldTotal++;
                                     }
 
 
-                                    if (n == 0)
+                                    if (headerWritten == 0)
                                     {
-                                        // n makes the program header appear only once per output
+                                        // headerWritten makes the program header appear only once per output
                                         // file, however many polylines are processed.
                                         sw.WriteLine("%");
                                         sw.WriteLine("G90");
                                         sw.WriteLine("G92X0.Y0.");
                                         sw.WriteLine("G00X0.Y0.");
-                                        n = 1;
+                                        headerWritten = 1;
                                     }
 
                                     // This is the rapid move to the start point, relative to the
                                     // origin. The cut itself begins at the first record parsed
                                     // below.
-                                    sw.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", xx - slpo.X, yy - slpo.Y);
+                                    sw.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", startPointX - slpo.X, startPointY - slpo.Y);
                                     //start
                                     ed.WriteMessage("\nﾜｲﾔｶｯﾄ先頭条件を選択");
-                                    Itjp.Ijcad.EditorInput.PromptFileNameResult pfn2 = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ先頭条件を選択");
-                                    if (pfn2.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
+                                    Itjp.Ijcad.EditorInput.PromptFileNameResult headFileResult = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ先頭条件を選択");
+                                    if (headFileResult.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
                                     {
 
                                         // The start-condition file is copied line by line
                                         // unchanged. If it is cancelled or missing, nothing is
                                         // inserted and the command goes on.
-                                        if (File.Exists(pfn2.StringResult))
+                                        if (File.Exists(headFileResult.StringResult))
                                         {
-                                            using (StreamReader streamReader2 = new StreamReader(pfn2.StringResult))
+                                            using (StreamReader streamReader2 = new StreamReader(headFileResult.StringResult))
                                             {
                                                 string lineHjo2;
                                                 while ((lineHjo2 = streamReader2.ReadLine()) != null)
@@ -967,11 +967,11 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", pfn2.Status);
+                                        ed.WriteMessage("\nステータス {0}", headFileResult.Status);
                                     }
 
 
-                                    Itjp.Ijcad.EditorInput.PromptDoubleOptions pds2 = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\nループ処理< Yes--１, No--2 >:");
+                                    Itjp.Ijcad.EditorInput.PromptDoubleOptions loopOptions = new Itjp.Ijcad.EditorInput.PromptDoubleOptions("\nループ処理< Yes--１, No--2 >:");
                                     // The loop prompt is created but never asked. t is fixed at 1,
                                     // so the t == 2 branches below cannot run. p = 0 makes the
                                     // next cutting move carry the compensation code again.
@@ -1001,7 +1001,7 @@ namespace selrenex
                                     // reversed field order.
                                     foreach (string bse in asm2)
                                     {
-                                        m2++;
+                                        fieldCount++;
                                         if (m5 == 0)
                                         {
                                             if (t5 == 1)
@@ -1166,13 +1166,13 @@ namespace selrenex
                                                                             }
 
                                                                             // M01 (optional stop) is written just before the
-                                                                            // last record is emitted. Example: with 36 fields in
-                                                                            // total, it fires at m2 == 27, after the
-                                                                            // fourth-from-last record is parsed. Because m and
-                                                                            // m2 both carry over from polyline to polyline, the
+                                                                            // second-to-last record's move. Example: with 36 fields in
+                                                                            // total, it fires at fieldCount == 27, after the
+                                                                            // third of four records is parsed. Because fieldTotal and
+                                                                            // fieldCount both carry over from polyline to polyline, the
                                                                             // test stays aligned for later outlines only while
                                                                             // both counts grow in step.
-                                                                            if (m - 9 == m2)
+                                                                            if (fieldTotal - 9 == fieldCount)
                                                                             {
                                                                                 sw.WriteLine("M01");
                                                                             }
@@ -1392,16 +1392,16 @@ namespace selrenex
                                     sw.WriteLine("G40");
                                     //end
                                     ed.WriteMessage("\nﾜｲﾔｶｯﾄ終了条件を選択");
-                                    Itjp.Ijcad.EditorInput.PromptFileNameResult pfn3 = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ終了条件を選択");
-                                    if (pfn3.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
+                                    Itjp.Ijcad.EditorInput.PromptFileNameResult tailFileResult = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ終了条件を選択");
+                                    if (tailFileResult.Status == Itjp.Ijcad.EditorInput.PromptStatus.OK)
                                     {
 
                                         // The end-condition file is merged the same way as the
                                         // start file; if it is cancelled or missing, nothing is
                                         // inserted.
-                                        if (File.Exists(pfn3.StringResult))
+                                        if (File.Exists(tailFileResult.StringResult))
                                         {
-                                            using (StreamReader streamReader3 = new StreamReader(pfn3.StringResult))
+                                            using (StreamReader streamReader3 = new StreamReader(tailFileResult.StringResult))
                                             {
                                                 string lineHjo;
                                                 while ((lineHjo = streamReader3.ReadLine()) != null)
@@ -1415,7 +1415,7 @@ namespace selrenex
                                     }
                                     else
                                     {
-                                        ed.WriteMessage("\nステータス {0}", pfn3.Status);
+                                        ed.WriteMessage("\nステータス {0}", tailFileResult.Status);
                                     }
 
 
