@@ -25,10 +25,10 @@ namespace selrenex
             Form5 form = new Form5();
             Form6 form6 = new Form6();
 
-            double testData1 = 0, testData2 = 0, testData3 = 0, testData4 = 0, testData5 = 0, testData6 = 0, testData7 = 0, testData8 = 0, testDataC = 0, testData9 = 0, testData10 = 0, testData11 = 0, testData12 = 0;
-            int           fieldNo = 0, SS = 0, t = 0, toolRadio1 = 0, i2 = 0, i3 = 0;
+            double testData1 = 0, testData2 = 0, testData3 = 0, testData4 = 0, testData5 = 0, testData6 = 0, testData7 = 0, testData8 = 0, testDataC = 0, startPointX = 0, startPointY = 0, pointBX = 0, pointBY = 0;
+            int           fieldNo = 0, SS = 0, headerWritten = 0, toolRadio1 = 0, i2 = 0, i3 = 0;
             Point2d       p1;
-            double        startX = 0, startY = 0, g2 = 0;
+            double        startX = 0, startY = 0, polylineZ = 0;
             double        startX1 = 0, startY1 = 0, AX = 0, BX = 0, ox1 = 0, oy1 = 0;
             int           i = 0, count = 0, lineTotal = 0, K = 0, Wire_Y = 1;
             Editor        ed        = Application.DocumentManager.MdiActiveDocument.Editor;
@@ -107,14 +107,14 @@ namespace selrenex
                 // SelectImplied is called before the file prompt. Its result is not used here.
                 ed.SelectImplied();
 
-                PromptFileNameResult opt = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
-                ed.WriteMessage("\nﾌｧｲﾙ名： {0}", opt.StringResult);
+                PromptFileNameResult ncFileResult = ed.GetFileNameForOpen("NCデータ作成ファイルを記入");
+                ed.WriteMessage("\nﾌｧｲﾙ名： {0}", ncFileResult.StringResult);
                 // The chosen path is handed to form6 before it is shown, so the dialog can name
                 // the file that is about to be overwritten.
-                form6.testData111 = opt.StringResult;
+                form6.testData111 = ncFileResult.StringResult;
                 // The confirmation dialog appears only when the file already exists. Cancel stops
                 // the command before the StreamWriter below can truncate the file.
-                if (File.Exists(opt.StringResult))
+                if (File.Exists(ncFileResult.StringResult))
                 {
                     DialogResult dialogResult = Application.ShowModalDialog(form6);
                     if (dialogResult == DialogResult.Cancel)
@@ -126,9 +126,9 @@ namespace selrenex
 
                 // If the file prompt is cancelled, everything inside this block is skipped,
                 // including the polyline loop. Control falls through to the closing messages.
-                if (opt.Status == PromptStatus.OK)
+                if (ncFileResult.Status == PromptStatus.OK)
                 {
-                    ed.WriteMessage("\n結果は {0} です", opt.StringResult);
+                    ed.WriteMessage("\n結果は {0} です", ncFileResult.StringResult);
 
                     using (Transaction tr = db.TransactionManager.StartTransaction())
                     {
@@ -169,7 +169,7 @@ namespace selrenex
 
                     // One StreamWriter stays open for every outline processed in the while loop,
                     // so all outlines go into a single program file.
-                    using (StreamWriter file = new System.IO.StreamWriter(opt.StringResult))
+                    using (StreamWriter file = new System.IO.StreamWriter(ncFileResult.StringResult))
                     {
                         ed.WriteMessage("\n図形は: {0}", res2.ObjectId.ObjectClass.DxfName);
 
@@ -252,15 +252,15 @@ namespace selrenex
                                             if (i3 == 0)
                                             {
                                                 // Vertex 0 becomes point A and the start of the
-                                                // approach move. Its Z is kept in g2 so that all
+                                                // approach move. Its Z is kept in polylineZ so that all
                                                 // labels sit at the outline's elevation.
                                                 startX = pl.GetPoint3dAt(i).X;
                                                 startY = pl.GetPoint3dAt(i).Y;
-                                                g2 = pl.GetPoint3dAt(i).Z;
+                                                polylineZ = pl.GetPoint3dAt(i).Z;
                                                 // Point B is vertex 2, or the last vertex when the
                                                 // outline has only two.
-                                                testData11 = pl.GetPoint3dAt(System.Math.Min(i + 2, pl.NumberOfVertices - 1)).X;
-                                                testData12 = pl.GetPoint3dAt(System.Math.Min(i + 2, pl.NumberOfVertices - 1)).Y;
+                                                pointBX = pl.GetPoint3dAt(System.Math.Min(i + 2, pl.NumberOfVertices - 1)).X;
+                                                pointBY = pl.GetPoint3dAt(System.Math.Min(i + 2, pl.NumberOfVertices - 1)).Y;
                                                 i3 = 1;
                                             }
 
@@ -441,13 +441,13 @@ namespace selrenex
                                             // vertex 2, both at height 5 with rotation 0. These
                                             // are the two ends named in the direction prompt.
                                             rb.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(startX, startY, g2)));
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(startX, startY, polylineZ)));
                                             rb.Add(new TypedValue((int)LispDataType.Double, 5)); //高さ
                                             rb.Add(new TypedValue((int)LispDataType.Double, 0)); //回転角度
                                             rb.Add(new TypedValue((int)LispDataType.Text, "A"));
 
                                             rb.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(testData11, testData12, g2)));
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(pointBX, pointBY, polylineZ)));
                                             rb.Add(new TypedValue((int)LispDataType.Double, (5))); //高さ
                                             rb.Add(new TypedValue((int)LispDataType.Double, 0)); //回転角度
                                             rb.Add(new TypedValue((int)LispDataType.Text, "B"));
@@ -464,12 +464,12 @@ namespace selrenex
                                         // Direction 1 walks A to B in vertex order. Direction 2
                                         // writes the same records reversed. Any other number ends
                                         // the command.
-                                        PromptDoubleOptions CutDadapMoveOp = new PromptDoubleOptions("\nｽﾀｰﾄはP点, 加工方向は < (A→B)--1 or (B→A)--2 >:");
-                                        PromptDoubleResult  NC_cutMove     = ed.GetDouble(CutDadapMoveOp);
-                                        if (NC_cutMove.Status == PromptStatus.OK)
+                                        PromptDoubleOptions directionOptions = new PromptDoubleOptions("\nｽﾀｰﾄはP点, 加工方向は < (A→B)--1 or (B→A)--2 >:");
+                                        PromptDoubleResult  directionResult     = ed.GetDouble(directionOptions);
+                                        if (directionResult.Status == PromptStatus.OK)
                                         {
-                                            K = (int)NC_cutMove.Value;
-                                            ed.WriteMessage("\n加工方向は {0} です", NC_cutMove.Value);
+                                            K = (int)directionResult.Value;
+                                            ed.WriteMessage("\n加工方向は {0} です", directionResult.Value);
                                             if (K != 1 && K != 2)
                                             {
                                                 ed.WriteMessage("\n入力値が範囲外です、中断します");
@@ -486,7 +486,7 @@ namespace selrenex
                                         }
                                         else
                                         {
-                                            ed.WriteMessage("\nステータス {0}", NC_cutMove.Status);
+                                            ed.WriteMessage("\nステータス {0}", directionResult.Status);
                                             return;
                                         }
 
@@ -497,7 +497,7 @@ namespace selrenex
                                             ed.WriteMessage("\nX{0, 0:F3}Y{1, 0:F3}",  ppr.Value.X, ppr.Value.Y);
                                             // The start point is where the wire enters. It becomes
                                             // the G00 rapid target just after the program header.
-                                            testData9  = ppr.Value.X; testData10 = ppr.Value.Y;
+                                            startPointX  = ppr.Value.X; startPointY = ppr.Value.Y;
                                         }
                                         else
                                         {
@@ -508,7 +508,7 @@ namespace selrenex
                                         using (ResultBuffer rb = new ResultBuffer())//スタートポイントから始める
                                         {
                                             rb.Add(new TypedValue((int)LispDataType.Text, "text"));
-                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(ppr.Value.X, ppr.Value.Y, g2)));
+                                            rb.Add(new TypedValue((int)LispDataType.Point3d, new Point3d(ppr.Value.X, ppr.Value.Y, polylineZ)));
                                             rb.Add(new TypedValue((int)LispDataType.Double, 5));
                                             rb.Add(new TypedValue((int)LispDataType.Double, 0)); //回転角度
                                             rb.Add(new TypedValue((int)LispDataType.Text, "S"));
@@ -729,18 +729,18 @@ namespace selrenex
                                         // absolute coordinates, and G92X0.Y0. makes the current
                                         // machine position the program zero before the first rapid
                                         // move.
-                                        if (t == 0)
+                                        if (headerWritten == 0)
                                         {
                                             file.WriteLine("%");
                                             file.WriteLine("G90");
                                             file.WriteLine("G92X0.Y0.");
                                             file.WriteLine("G00X0.Y0.");
-                                            t = 1;
+                                            headerWritten = 1;
                                         }
 
                                         // This rapid move goes to the picked start point, shifted
                                         // by the origin OP.
-                                        file.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", testData9 - OP.X, testData10 - OP.Y);
+                                        file.WriteLine("G00X{0, 0:F3}Y{1, 0:F3}", startPointX - OP.X, startPointY - OP.Y);
 
                                         #region  ﾜｲﾔｶｯﾄ先頭条件ファイルの呼び出し
 
@@ -748,14 +748,14 @@ namespace selrenex
                                         // The start-condition file is copied line for line into
                                         // the program. A missing file or a cancelled prompt adds
                                         // nothing, and the command continues.
-                                        PromptFileNameResult Stset = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ先頭条件を選択");
+                                        PromptFileNameResult headFileResult = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ先頭条件を選択");
 
-                                        if (Stset.Status == PromptStatus.OK)
+                                        if (headFileResult.Status == PromptStatus.OK)
                                         {
 
-                                            if (File.Exists(Stset.StringResult))
+                                            if (File.Exists(headFileResult.StringResult))
                                             {
-                                                using (StreamReader sr = new StreamReader(Stset.StringResult))
+                                                using (StreamReader sr = new StreamReader(headFileResult.StringResult))
                                                 {
                                                     string line;
 
@@ -769,12 +769,12 @@ namespace selrenex
                                         }
                                         else
                                         {
-                                            ed.WriteMessage("\nステータス {0}", Stset.Status);
+                                            ed.WriteMessage("\nステータス {0}", headFileResult.Status);
                                         }
                                         #endregion
                                         {
                                             #region  ループ処理
-                                            PromptDoubleOptions subalm = new PromptDoubleOptions("\nループ処理< Yes--１, No--2 >:");
+                                            PromptDoubleOptions loopOptions = new PromptDoubleOptions("\nループ処理< Yes--１, No--2 >:");
                                             int yesno;
                                             // yesno is fixed at 1, so the yesno == 2 branches
                                             // below never run.
@@ -1157,14 +1157,14 @@ namespace selrenex
                                             // The end-condition file is copied line for line, just
                                             // like the start-condition file. A cancelled prompt or
                                             // a missing file writes nothing more here.
-                                            PromptFileNameResult FINset = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ終了条件を選択");
+                                            PromptFileNameResult tailFileResult = ed.GetFileNameForOpen("ﾜｲﾔｶｯﾄ終了条件を選択");
 
-                                            if (FINset.Status == PromptStatus.OK)
+                                            if (tailFileResult.Status == PromptStatus.OK)
                                             {
 
-                                                if (File.Exists(FINset.StringResult))
+                                                if (File.Exists(tailFileResult.StringResult))
                                                 {
-                                                    using (StreamReader sr = new StreamReader(FINset.StringResult))
+                                                    using (StreamReader sr = new StreamReader(tailFileResult.StringResult))
                                                     {
                                                         string line;
 
@@ -1178,7 +1178,7 @@ namespace selrenex
                                             }
                                             else
                                             {
-                                                ed.WriteMessage("\nステータス {0}", FINset.Status);
+                                                ed.WriteMessage("\nステータス {0}", tailFileResult.Status);
                                             }
                                             #endregion
                                         }
